@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Concrete empty ScriptableObject type.
+/// </summary>
+public class BasicScriptableObject : ScriptableObject
+{
+}

@@ -1,0 +1,49 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public static class BrainsssHelpDialog
+{
+    static GameObject s_prefabInstance = null;
+
+    static Dictionary<GUIHitCheck, bool> s_GUIHitCheckState;
+
+    /// <summary>
+    /// The id "close" closes the current dialog. An unknown id changes nothing, not even the input
+    /// state.
+    /// </summary>
+    public static void Show(string p_id)
+    {
+        if (p_id == "close")
+        {
+            Close();
+            return;
+        }
+
+        GameObject helpDialogPrefab = (PrefabLinks.Get("helpDialogs", p_id)) as GameObject;
+        if (helpDialogPrefab == null)
+            return;
+
+        //Store state on all GUIHitChecks; disable all
+        s_GUIHitCheckState = GUIHitCheck.StoreState();
+        GUIHitCheck.DisableAll();
+
+        // A second Show replaces the stored instance and saved state without destroying the first
+        // dialog.
+        s_prefabInstance = Object.Instantiate(helpDialogPrefab) as GameObject;
+    }
+
+    /// <summary>
+    /// Restores input even if no dialog exists. The reference is not nulled after destroy, but a
+    /// destroyed Object compares equal to null.
+    /// </summary>
+    public static void Close()
+    {
+        GUIHitCheck.RestoreState(s_GUIHitCheckState);
+        s_GUIHitCheckState = null;
+
+        if (s_prefabInstance == null)
+            return;
+
+        Object.DestroyImmediate(s_prefabInstance);
+    }
+}

@@ -1,0 +1,110 @@
+using UnityEngine;
+
+public static class BrainsssRateApp
+{
+    private enum RateStatus
+    {
+        NONE,
+        REMIND,
+        NO,
+        YES,
+    }
+    
+    public static void Force()
+    {
+        if (BrainsssUserStats.SuperStar)
+        {
+            return;
+        }
+        
+        RateStatus v_currentStars = GetRateStatus();
+        if (v_currentStars == RateStatus.NO || v_currentStars == RateStatus.YES)
+        {
+            return;
+        }
+
+        if (UserQuery.Query("rta"))
+        {
+            Show();
+        }
+    }
+    
+    public static void Query()
+    {
+        if (BrainsssUserStats.SuperStar)
+        {
+            return;
+        }
+        
+        RateStatus v_currentStars = GetRateStatus();
+        if (v_currentStars == RateStatus.NO || v_currentStars == RateStatus.YES)
+        {
+            return;
+        }
+
+        bool v_query = false;
+        
+        if (v_currentStars == RateStatus.NONE)
+        {
+            v_query = UserQuery.Query("rta", 5, 24 * 60);  // 5 starts, 24 hours
+        }
+        else if (v_currentStars == RateStatus.REMIND)
+        {
+            v_query = UserQuery.Query("rta", 2, 24 * 60);  // 2 starts, 24 hours
+        }
+        
+        if (v_query)
+        {
+            Show();
+        }
+    }
+    
+    private static void Show()
+    {
+        BrainsssModalDialog.ShowDialog(string.Empty,
+                                       StringDef.GetString("rateThisApp_desc"),
+                                       StringDef.GetString("rateThisApp_no"),
+                                       StringDef.GetString("rateThisApp_remindMe"),
+                                       StringDef.GetString("rateThisApp_yes"),
+                                       true,
+                                       NoRate,
+                                       RemindRate,
+                                       YesRate);
+    }
+    
+    private static void Hide()
+    {
+        BrainsssModalDialog.HideDialog();
+    }
+    
+    private static RateStatus GetRateStatus()
+    {
+        return (RateStatus)PersistentData.GetInt("rta_" + BrainsssGlobals.Version(), (int)RateStatus.NONE);
+    }
+    
+    private static void SetRateStatus(RateStatus p_status)
+    {
+        PersistentData.SetInt("rta_" + BrainsssGlobals.Version(), (int)p_status);
+        PersistentData.ForceSave();
+    }
+    
+    private static void NoRate()
+    {
+        Hide();
+        SetRateStatus(RateStatus.NO);
+    }
+    
+    private static void RemindRate()
+    {
+        Hide();
+        SetRateStatus(RateStatus.REMIND);
+    }
+    
+    private static void YesRate()
+    {
+        SetRateStatus(RateStatus.YES);
+        BrainsssUserStats.TotalBrainsssBucks += 250;
+        BrainsssGlobals.OpenURL(BrainsssGlobals.StoreRateURL);
+        Hide();
+    }
+}

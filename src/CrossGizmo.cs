@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty type with no members.
+/// </summary>
+public class CrossGizmo {
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Empty reference type with no fields, so an instance holds only per-object overhead.
+/// </summary>
+public class TestClass {
+
+	public TestClass()
+	{
+	}
+}

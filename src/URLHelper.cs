@@ -1,0 +1,13 @@
+using UnityEngine;
+using MitaRa.Extentions;
+
+
+/// <summary>
+/// Holds no members; any instance has nothing to use.
+/// </summary>
+public class URLHelper
+{
+    public URLHelper()
+    {
+    }
+}

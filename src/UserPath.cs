@@ -1,0 +1,10 @@
+using UnityEngine;
+using MitaRa.Extentions;
+
+
+/// <summary>
+/// Holds no members.
+/// </summary>
+public class UserPath
+{
+}
