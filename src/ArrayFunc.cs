@@ -409,7 +409,7 @@ public static class ArrayFunc
 
     #endregion Math
  
-    public static bool HasShared<T>(List<T> inListA, List<T> inListB)
+    public static bool HasShared<T>(this List<T> inListA, List<T> inListB)
     {
         return Shared(inListA, inListB, true).Count > 0;
     }

@@ -2817,7 +2817,7 @@ public class BrainsssApplication : MonoBehaviour, IApplicationGlobals
 		GlobalsDef.ParseGameData();
 		LevelDef.ParseGameData();
 		AudioClipPicker.ParseGameData();
-		PersistentData.LoadPatch();
+		SaveGameData.LoadPatch();
 	}
 	
 	private static void SetDeviceTypeAndName()

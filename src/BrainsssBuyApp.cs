@@ -90,7 +90,7 @@ public static class BrainsssBuyApp
 	private static BuyStatus GetBuyStatus()
 	{
 		// The key includes the version, so each new version starts again from NONE.
-		return (BuyStatus)PersistentData.GetInt("bta_"+BrainsssGlobals.Version(), 0);
+		return (BuyStatus)SaveGameData.GetInt("bta_"+BrainsssGlobals.Version(), 0);
 	}
 	
 	/// <summary>
@@ -99,9 +99,9 @@ public static class BrainsssBuyApp
 	/// <param name="p_status">The new status.</param>
 	private static void SetRateStatus(BuyStatus p_status)
 	{
-		PersistentData.SetInt("bta_"+BrainsssGlobals.Version(), (int)p_status);
+		SaveGameData.SetInt("bta_"+BrainsssGlobals.Version(), (int)p_status);
 		// Saved immediately so the choice survives the app closing while the store opens.
-		PersistentData.ForceSave();
+		SaveGameData.ForceSave();
 	}
 	
 	/// <summary>

@@ -279,7 +279,7 @@ public static class BrainsssGlobals
     private const string c_androidStoreID = "com.mitara.brainsss";
 
     private static LevelDef s_currentLevel = null;
-    private static BrainsssGameState s_gameState = null;
+    private static BrainsssGameState s_gameState = BrainsssGameState.NONE;
     private static BrainsssLevelStateManager s_levelStateManager = null;
     private static HeroDef s_hero = null;
     private static UserLevelScoreStatus s_userLevelScoreStatus;

@@ -9,14 +9,31 @@ public static class BrainsssIAP
 
     public static void Initialize()
     {
+        AppStore.Open();
     }
 
     public static void BuyIAP(string p_parameters)
     {
+        s_buyingProduct = true;
+        ToggleProcessingPurchase();
+        AppStore.Purchase(p_parameters, (p_paid, p_message) =>
+        {
+            int l_index = System.Array.IndexOf(BrainsssGlobals.ProductIdentifiers, p_parameters);
+            if (p_paid)
+            {
+                PurchaseSuccess(p_parameters);
+                if (l_index >= 0)
+                    p_message = BrainsssGlobals.ProductSuccessStrings[l_index];
+            }
+            s_processingPurchaseResultText.text = p_message;
+            s_processingPurchaseMenuItem.enabled = true;
+            s_buyingProduct = false;
+        });
     }
 
     public static void UpdateProducts()
     {
+        AppStore.RequestProducts(BrainsssGlobals.ProductIdentifiers);
     }
 
     private static void PurchaseSuccess(string p_transaction)

@@ -92,7 +92,7 @@ public class BrainsssMenu : MonoBehaviour
     void Update()
     {
         // A menu item with no option, no action and no URL ignores all input.
-        if(m_menuOption == BrainsssMenuItem.None && m_runAction == null && m_URL == string.Empty)
+        if(m_menuOption == BrainsssMenuItem.NONE && m_runAction == null && m_URL == string.Empty)
         {
             return;
         }

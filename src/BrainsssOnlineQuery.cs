@@ -73,13 +73,13 @@ public static class BrainsssOnlineQuery
     
     private static OnlineQueryStatus GetOnlineQueryStatus()
     {
-        return (OnlineQueryStatus)PersistentData.GetInt(s_prefix + "_" + BrainsssGlobals.Version(), (int)OnlineQueryStatus.NONE);
+        return (OnlineQueryStatus)SaveGameData.GetInt(s_prefix + "_" + BrainsssGlobals.Version(), (int)OnlineQueryStatus.NONE);
     }
     
     private static void SetRateStatus(OnlineQueryStatus p_status)
     {
-        PersistentData.SetInt(s_prefix + "_" + BrainsssGlobals.Version(), (int)p_status);
-        PersistentData.ForceSave();
+        SaveGameData.SetInt(s_prefix + "_" + BrainsssGlobals.Version(), (int)p_status);
+        SaveGameData.ForceSave();
     }
 
     private static void OKOnlineQuery()

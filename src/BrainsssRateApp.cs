@@ -79,13 +79,13 @@ public static class BrainsssRateApp
     
     private static RateStatus GetRateStatus()
     {
-        return (RateStatus)PersistentData.GetInt("rta_" + BrainsssGlobals.Version(), (int)RateStatus.NONE);
+        return (RateStatus)SaveGameData.GetInt("rta_" + BrainsssGlobals.Version(), (int)RateStatus.NONE);
     }
     
     private static void SetRateStatus(RateStatus p_status)
     {
-        PersistentData.SetInt("rta_" + BrainsssGlobals.Version(), (int)p_status);
-        PersistentData.ForceSave();
+        SaveGameData.SetInt("rta_" + BrainsssGlobals.Version(), (int)p_status);
+        SaveGameData.ForceSave();
     }
     
     private static void NoRate()

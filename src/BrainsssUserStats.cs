@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Static store of player records. Every value lives in PersistentData under a key built from an
+/// Static store of player records. Every value lives in SaveGameData under a key built from an
 /// enum's integer value, so renumbering any enum member orphans values already saved on the device.
 /// </summary>
 public class BrainsssUserStats {
@@ -184,41 +184,41 @@ public class BrainsssUserStats {
     public static string GetValue(GlobalKeys p_key, string p_def) {
         // The key is the enum's number as a string, e.g. GlobalKeys.soundVolume gives "201". It is
         // the same key the matching named property uses, so both read and write one value.
-        return PersistentData.GetString("" + (int)p_key, p_def);
+        return SaveGameData.GetString("" + (int)p_key, p_def);
     }
 
     public static int GetValue(GlobalKeys p_key, int p_def) {
-        return PersistentData.GetInt("" + (int)p_key, p_def);
+        return SaveGameData.GetInt("" + (int)p_key, p_def);
     }
 
     public static float GetValue(GlobalKeys p_key, float p_def) {
-        return PersistentData.GetFloat("" + (int)p_key, p_def);
+        return SaveGameData.GetFloat("" + (int)p_key, p_def);
     }
 
     public static bool GetValue(GlobalKeys p_key, bool p_def) {
-        return PersistentData.GetBool("" + (int)p_key, p_def);
+        return SaveGameData.GetBool("" + (int)p_key, p_def);
     }
 
     public static void SetValue(GlobalKeys p_key, string p_value) {
-        PersistentData.SetString("" + (int)p_key, p_value);
+        SaveGameData.SetString("" + (int)p_key, p_value);
         // Every generic setter asks for a save with 5f, whereas some named properties below pass
         // 1f and many pass nothing at all.
-        PersistentData.Save(5f);
+        SaveGameData.Save(5f);
     }
 
     public static void SetValue(GlobalKeys p_key, int p_value) {
-        PersistentData.SetInt("" + (int)p_key, p_value);
-        PersistentData.Save(5f);
+        SaveGameData.SetInt("" + (int)p_key, p_value);
+        SaveGameData.Save(5f);
     }
 
     public static void SetValue(GlobalKeys p_key, float p_value) {
-        PersistentData.SetFloat("" + (int)p_key, p_value);
-        PersistentData.Save(5f);
+        SaveGameData.SetFloat("" + (int)p_key, p_value);
+        SaveGameData.Save(5f);
     }
 
     public static void SetValue(GlobalKeys p_key, bool p_value) {
-        PersistentData.SetBool("" + (int)p_key, p_value);
-        PersistentData.Save(5f);
+        SaveGameData.SetBool("" + (int)p_key, p_value);
+        SaveGameData.Save(5f);
     }
 
     /// <summary>
@@ -232,80 +232,80 @@ public class BrainsssUserStats {
 
     public static string AppVersion {                               //  App version. Set on first run only
         // Returns "" when unset. Initialize writes this only on first run.
-        get { return PersistentData.GetString("" + (int)GlobalKeys.appVersion, ""); }
-        set { PersistentData.SetString("" + (int)GlobalKeys.appVersion, value); }
+        get { return SaveGameData.GetString("" + (int)GlobalKeys.appVersion, ""); }
+        set { SaveGameData.SetString("" + (int)GlobalKeys.appVersion, value); }
     }
 
     public static DateTime FirstRun {                                   //  DateTime. Set on first run only
         // DateTime.MinValue means never set.
-        get { return PersistentData.GetDateTime("" + (int)GlobalKeys.firstRun, DateTime.MinValue); }
+        get { return SaveGameData.GetDateTime("" + (int)GlobalKeys.firstRun, DateTime.MinValue); }
         set {
-            PersistentData.SetDateTime("" + (int)GlobalKeys.firstRun, value);
-            PersistentData.Save(1f);
+            SaveGameData.SetDateTime("" + (int)GlobalKeys.firstRun, value);
+            SaveGameData.Save(1f);
         }
     }
 
     public static string ID {                                       //  Unique user identifier
         // Returns "" until Initialize runs; Initialize treats that empty value as the first-run
         // signal.
-        get { return PersistentData.GetString("" + (int)GlobalKeys.ID, ""); }
-        set { PersistentData.SetString("" + (int)GlobalKeys.ID, value); }
+        get { return SaveGameData.GetString("" + (int)GlobalKeys.ID, ""); }
+        set { SaveGameData.SetString("" + (int)GlobalKeys.ID, value); }
     }
 
     public static string LastUpdateID {                   //  ID of the online server from which we are most up to date
         get {
             return (
-                PersistentData.GetString("" + (int)GlobalKeys.LastUpdateID, ""));
+                SaveGameData.GetString("" + (int)GlobalKeys.LastUpdateID, ""));
         }
         set {
-            PersistentData.SetString("" + (int)GlobalKeys.LastUpdateID, value);
+            SaveGameData.SetString("" + (int)GlobalKeys.LastUpdateID, value);
         }
     }
 
     //  User prefs
     public static float SoundVolume {                                   //  Sound volume scale
         // Volumes default to 1 when never set.
-        get { return PersistentData.GetFloat("" + (int)GlobalKeys.soundVolume, 1f); }
+        get { return SaveGameData.GetFloat("" + (int)GlobalKeys.soundVolume, 1f); }
         set {
-            PersistentData.SetFloat("" + (int)GlobalKeys.soundVolume, value);
-            PersistentData.Save(5f);
+            SaveGameData.SetFloat("" + (int)GlobalKeys.soundVolume, value);
+            SaveGameData.Save(5f);
         }
     }
     public static float MusicVolume {                                   //  Music volume scale
-        get { return PersistentData.GetFloat("" + (int)GlobalKeys.musicVolume, 1f); }
+        get { return SaveGameData.GetFloat("" + (int)GlobalKeys.musicVolume, 1f); }
         set {
-            PersistentData.SetFloat("" + (int)GlobalKeys.musicVolume, value);
-            PersistentData.Save(5f);
+            SaveGameData.SetFloat("" + (int)GlobalKeys.musicVolume, value);
+            SaveGameData.Save(5f);
         }
     }
     public static float DialogVolume {                                  //  Dialog volume scale
-        get { return PersistentData.GetFloat("" + (int)GlobalKeys.dialogVolume, 1f); }
+        get { return SaveGameData.GetFloat("" + (int)GlobalKeys.dialogVolume, 1f); }
         set {
-            PersistentData.SetFloat("" + (int)GlobalKeys.dialogVolume, value);
-            PersistentData.Save(5f);
+            SaveGameData.SetFloat("" + (int)GlobalKeys.dialogVolume, value);
+            SaveGameData.Save(5f);
         }
     }
     public static bool LeftHanded {
-        get { return PersistentData.GetBool("" + (int)GlobalKeys.leftHanded, false); }
+        get { return SaveGameData.GetBool("" + (int)GlobalKeys.leftHanded, false); }
         set {
-            PersistentData.SetBool("" + (int)GlobalKeys.leftHanded, value);
-            PersistentData.Save(5f);
+            SaveGameData.SetBool("" + (int)GlobalKeys.leftHanded, value);
+            SaveGameData.Save(5f);
         }
     }
 
     public static bool UnlockAllPhases {
-        get { return PersistentData.GetBool("" + (int)GlobalKeys.unlockAllPhases, false); }
+        get { return SaveGameData.GetBool("" + (int)GlobalKeys.unlockAllPhases, false); }
         set {
-            PersistentData.SetBool("" + (int)GlobalKeys.unlockAllPhases, value);
-            PersistentData.Save(1f);
+            SaveGameData.SetBool("" + (int)GlobalKeys.unlockAllPhases, value);
+            SaveGameData.Save(1f);
         }
     }
 
     public static bool UnlockAllHeroes {
-        get { return PersistentData.GetBool("" + (int)GlobalKeys.unlockAllHeroes, false); }
+        get { return SaveGameData.GetBool("" + (int)GlobalKeys.unlockAllHeroes, false); }
         set {
-            PersistentData.SetBool("" + (int)GlobalKeys.unlockAllHeroes, value);
-            PersistentData.Save(1f);
+            SaveGameData.SetBool("" + (int)GlobalKeys.unlockAllHeroes, value);
+            SaveGameData.Save(1f);
         }
     }
 
@@ -313,146 +313,146 @@ public class BrainsssUserStats {
     public static bool FullGameBought {                                 //  Obfuscated
         // These use the OBF accessors, so their stored form differs from plain bools; reading them
         // with GetBool or GetValue would not give the same result.
-        get { return PersistentData.GetBoolOBF("" + (int)GlobalKeys.fullGameBought, false); }
-        set { PersistentData.SetBoolOBF("" + (int)GlobalKeys.fullGameBought, value); }
+        get { return SaveGameData.GetBoolOBF("" + (int)GlobalKeys.fullGameBought, false); }
+        set { SaveGameData.SetBoolOBF("" + (int)GlobalKeys.fullGameBought, value); }
     }
 
     public static bool FreeBird {                                   //  Obfuscated
-        get { return PersistentData.GetBoolOBF("" + (int)GlobalKeys.freeBird, false); }
-        set { PersistentData.SetBoolOBF("" + (int)GlobalKeys.freeBird, value); }
+        get { return SaveGameData.GetBoolOBF("" + (int)GlobalKeys.freeBird, false); }
+        set { SaveGameData.SetBoolOBF("" + (int)GlobalKeys.freeBird, value); }
     }
 
     public static bool SuperStar {                                      //  Obfuscated
-        get { return PersistentData.GetBoolOBF("" + (int)GlobalKeys.superStar, false); }
-        set { PersistentData.SetBoolOBF("" + (int)GlobalKeys.superStar, value); }
+        get { return SaveGameData.GetBoolOBF("" + (int)GlobalKeys.superStar, false); }
+        set { SaveGameData.SetBoolOBF("" + (int)GlobalKeys.superStar, value); }
     }
 
     //********************************************************************
 
     public static string DeviceType {                               //  Type of the user's device
-        get { return PersistentData.GetString("" + (int)GlobalKeys.deviceType, ""); }
-        set { PersistentData.SetString("" + (int)GlobalKeys.deviceType, value); }
+        get { return SaveGameData.GetString("" + (int)GlobalKeys.deviceType, ""); }
+        set { SaveGameData.SetString("" + (int)GlobalKeys.deviceType, value); }
     }
 
     public static string DeviceName {                               //  Name (possibly unique) of the device
-        get { return PersistentData.GetString("" + (int)GlobalKeys.deviceName, ""); }
-        set { PersistentData.SetString("" + (int)GlobalKeys.deviceName, value); }
+        get { return SaveGameData.GetString("" + (int)GlobalKeys.deviceName, ""); }
+        set { SaveGameData.SetString("" + (int)GlobalKeys.deviceName, value); }
     }
 
     public static string GameCenterID {                             //  Game Center user Id (if on an iPhone/iPad)
-        get { return PersistentData.GetString("" + (int)GlobalKeys.gameCenterID, ""); }
-        set { PersistentData.SetString("" + (int)GlobalKeys.gameCenterID, value); }
+        get { return SaveGameData.GetString("" + (int)GlobalKeys.gameCenterID, ""); }
+        set { SaveGameData.SetString("" + (int)GlobalKeys.gameCenterID, value); }
     }
 
     public static string GameCenterName {
-        get { return PersistentData.GetString("" + (int)GlobalKeys.gameCenterName, ""); }
+        get { return SaveGameData.GetString("" + (int)GlobalKeys.gameCenterName, ""); }
         set {
-            PersistentData.SetString("" + (int)GlobalKeys.gameCenterName, value);
+            SaveGameData.SetString("" + (int)GlobalKeys.gameCenterName, value);
         }
     }
 
     public static bool GameCenterUnderage {
-        get { return PersistentData.GetBool("" + (int)GlobalKeys.gameCenterUnderage, false); }
+        get { return SaveGameData.GetBool("" + (int)GlobalKeys.gameCenterUnderage, false); }
         set {
-            PersistentData.SetBool("" + (int)GlobalKeys.gameCenterUnderage, value);
+            SaveGameData.SetBool("" + (int)GlobalKeys.gameCenterUnderage, value);
         }
     }
 
     public static string PreviousID {                             //  Previous ID
-        get { return PersistentData.GetString("" + (int)GlobalKeys.previousID, ""); }
-        set { PersistentData.SetString("" + (int)GlobalKeys.previousID, value); }
+        get { return SaveGameData.GetString("" + (int)GlobalKeys.previousID, ""); }
+        set { SaveGameData.SetString("" + (int)GlobalKeys.previousID, value); }
     }
 
     //********************************************************************
 
     public static bool FinishWith1Zombie {
-        get { return PersistentData.GetBool("" + (int)GlobalKeys.finishWith1Zombie, false); }
+        get { return SaveGameData.GetBool("" + (int)GlobalKeys.finishWith1Zombie, false); }
         set {
-            PersistentData.SetBool("" + (int)GlobalKeys.finishWith1Zombie, value);
+            SaveGameData.SetBool("" + (int)GlobalKeys.finishWith1Zombie, value);
             // Every set reports to achievements, including a set to false.
             BrainsssAchievements.ReportFinishWithOnly1Zombie(value);
         }
     }
 
     public static DateTime LastOnline {                             //  DateTime last run
-        get { return PersistentData.GetDateTime("" + (int)GlobalKeys.lastOnline, DateTime.MinValue); }
-        set { PersistentData.SetDateTime("" + (int)GlobalKeys.lastOnline, value); }
+        get { return SaveGameData.GetDateTime("" + (int)GlobalKeys.lastOnline, DateTime.MinValue); }
+        set { SaveGameData.SetDateTime("" + (int)GlobalKeys.lastOnline, value); }
     }
 
     //********************************************************************
 
     public static int TotalLaunches {
-        get { return PersistentData.GetInt("" + (int)GlobalKeys.totalLaunches, 0); }
-        set { PersistentData.SetInt("" + (int)GlobalKeys.totalLaunches, value); }
+        get { return SaveGameData.GetInt("" + (int)GlobalKeys.totalLaunches, 0); }
+        set { SaveGameData.SetInt("" + (int)GlobalKeys.totalLaunches, value); }
     }
 
     public static int TotalResumes {
-        get { return PersistentData.GetInt("" + (int)GlobalKeys.totalResumes, 0); }
+        get { return SaveGameData.GetInt("" + (int)GlobalKeys.totalResumes, 0); }
         set {
-            PersistentData.SetInt("" + (int)GlobalKeys.totalResumes, value);
-            PersistentData.Save(5f);
+            SaveGameData.SetInt("" + (int)GlobalKeys.totalResumes, value);
+            SaveGameData.Save(5f);
             BrainsssAchievements.ReportPlay100GameSessions(value);
         }
     }
 
     public static int TotalMidDaySessions {
-        get { return PersistentData.GetInt("" + (int)GlobalKeys.totalMidDaySessions, 0); }
-        set { PersistentData.SetInt("" + (int)GlobalKeys.totalMidDaySessions, value); }
+        get { return SaveGameData.GetInt("" + (int)GlobalKeys.totalMidDaySessions, 0); }
+        set { SaveGameData.SetInt("" + (int)GlobalKeys.totalMidDaySessions, value); }
     }
 
     public static int TotalEveningSessions {
-        get { return PersistentData.GetInt("" + (int)GlobalKeys.totalEveningSessions, 0); }
-        set { PersistentData.SetInt("" + (int)GlobalKeys.totalEveningSessions, value); }
+        get { return SaveGameData.GetInt("" + (int)GlobalKeys.totalEveningSessions, 0); }
+        set { SaveGameData.SetInt("" + (int)GlobalKeys.totalEveningSessions, value); }
     }
 
     public static int TotalEarlyMorningSessions {
-        get { return PersistentData.GetInt("" + (int)GlobalKeys.totalEarlyMorningSessions, 0); }
-        set { PersistentData.SetInt("" + (int)GlobalKeys.totalEarlyMorningSessions, value); }
+        get { return SaveGameData.GetInt("" + (int)GlobalKeys.totalEarlyMorningSessions, 0); }
+        set { SaveGameData.SetInt("" + (int)GlobalKeys.totalEarlyMorningSessions, value); }
     }
 
     public static int TotalMorningSessions {
-        get { return PersistentData.GetInt("" + (int)GlobalKeys.totalMorningSessions, 0); }
-        set { PersistentData.SetInt("" + (int)GlobalKeys.totalMorningSessions, value); }
+        get { return SaveGameData.GetInt("" + (int)GlobalKeys.totalMorningSessions, 0); }
+        set { SaveGameData.SetInt("" + (int)GlobalKeys.totalMorningSessions, value); }
     }
 
     public static int TotalSessionTime  //  In seconds
     {
-        get { return PersistentData.GetInt("" + (int)GlobalKeys.totalSessionTime, 0); }
+        get { return SaveGameData.GetInt("" + (int)GlobalKeys.totalSessionTime, 0); }
         set {
-            PersistentData.SetInt("" + (int)GlobalKeys.totalSessionTime, value);
+            SaveGameData.SetInt("" + (int)GlobalKeys.totalSessionTime, value);
             // Converts seconds to whole minutes, truncated: 3599 s reports 59.
             BrainsssAchievements.ReportPlay1kMins((int)((float)value / 60f));
         }
     }
 
     public static int TotalAchievements {
-        get { return PersistentData.GetInt("" + (int)GlobalKeys.totalAchievements, 0); }
-        set { PersistentData.SetInt("" + (int)GlobalKeys.totalAchievements, value); }
+        get { return SaveGameData.GetInt("" + (int)GlobalKeys.totalAchievements, 0); }
+        set { SaveGameData.SetInt("" + (int)GlobalKeys.totalAchievements, value); }
     }
 
     public static int TotalAchievementsMenu {
-        get { return PersistentData.GetInt("" + (int)GlobalKeys.totalAchievementsMenu, 0); }
-        set { PersistentData.SetInt("" + (int)GlobalKeys.totalAchievementsMenu, value); }
+        get { return SaveGameData.GetInt("" + (int)GlobalKeys.totalAchievementsMenu, 0); }
+        set { SaveGameData.SetInt("" + (int)GlobalKeys.totalAchievementsMenu, value); }
     }
 
     public static int TotalFacebookMenu {
-        get { return PersistentData.GetInt("" + (int)GlobalKeys.totalFacebookMenu, 0); }
-        set { PersistentData.SetInt("" + (int)GlobalKeys.totalFacebookMenu, value); }
+        get { return SaveGameData.GetInt("" + (int)GlobalKeys.totalFacebookMenu, 0); }
+        set { SaveGameData.SetInt("" + (int)GlobalKeys.totalFacebookMenu, value); }
     }
 
     public static int TotalTwitterMenu {
-        get { return PersistentData.GetInt("" + (int)GlobalKeys.totalTwitterMenu, 0); }
-        set { PersistentData.SetInt("" + (int)GlobalKeys.totalTwitterMenu, value); }
+        get { return SaveGameData.GetInt("" + (int)GlobalKeys.totalTwitterMenu, 0); }
+        set { SaveGameData.SetInt("" + (int)GlobalKeys.totalTwitterMenu, value); }
     }
 
     public static int TotalOptions {
-        get { return PersistentData.GetInt("" + (int)GlobalKeys.totalOptions, 0); }
-        set { PersistentData.SetInt("" + (int)GlobalKeys.totalOptions, value); }
+        get { return SaveGameData.GetInt("" + (int)GlobalKeys.totalOptions, 0); }
+        set { SaveGameData.SetInt("" + (int)GlobalKeys.totalOptions, value); }
     }
 
     public static int TotalHeroes {
-        get { return PersistentData.GetInt("" + (int)GlobalKeys.totalHeroes, 0); }
-        set { PersistentData.SetInt("" + (int)GlobalKeys.totalHeroes, value); }
+        get { return SaveGameData.GetInt("" + (int)GlobalKeys.totalHeroes, 0); }
+        set { SaveGameData.SetInt("" + (int)GlobalKeys.totalHeroes, value); }
     }
 
     public static int TotalStarsCollected {
@@ -461,75 +461,75 @@ public class BrainsssUserStats {
             // read or written. Switching CasualMode between a read and a write sends the value to
             // the other counter.
             if (BrainsssGlobals.CasualMode) {
-                return PersistentData.GetInt("" + (int)GlobalKeys.totalCasualStarsCollected, 0);
+                return SaveGameData.GetInt("" + (int)GlobalKeys.totalCasualStarsCollected, 0);
             } else {
-                return PersistentData.GetInt("" + (int)GlobalKeys.totalStarsCollected, 0);
+                return SaveGameData.GetInt("" + (int)GlobalKeys.totalStarsCollected, 0);
             }
         }
         set {
             if (BrainsssGlobals.CasualMode) {
-                PersistentData.SetInt("" + (int)GlobalKeys.totalCasualStarsCollected, value);
+                SaveGameData.SetInt("" + (int)GlobalKeys.totalCasualStarsCollected, value);
             } else {
-                PersistentData.SetInt("" + (int)GlobalKeys.totalStarsCollected, value);
+                SaveGameData.SetInt("" + (int)GlobalKeys.totalStarsCollected, value);
             }
-            PersistentData.Save(1f);
+            SaveGameData.Save(1f);
         }
     }
 
     public static int TotalHumansConverted {
-        get { return PersistentData.GetInt("" + (int)GlobalKeys.totalHumansConverted, 0); }
+        get { return SaveGameData.GetInt("" + (int)GlobalKeys.totalHumansConverted, 0); }
         set {
-            PersistentData.SetInt("" + (int)GlobalKeys.totalHumansConverted, value);
+            SaveGameData.SetInt("" + (int)GlobalKeys.totalHumansConverted, value);
 
             BrainsssAchievements.ReportConvert1kHumans(value);
         }
     }
 
     public static int TotalHumansConvertedRaging {
-        get { return PersistentData.GetInt("" + (int)GlobalKeys.totalHumansConvertedRaging, 0); }
+        get { return SaveGameData.GetInt("" + (int)GlobalKeys.totalHumansConvertedRaging, 0); }
         set {
-            PersistentData.SetInt("" + (int)GlobalKeys.totalHumansConvertedRaging, value);
+            SaveGameData.SetInt("" + (int)GlobalKeys.totalHumansConvertedRaging, value);
             BrainsssAchievements.ReportConvert1kHumansWhileRaging(value);
         }
     }
 
     public static int TotalZombiesConverted {
-        get { return PersistentData.GetInt("" + (int)GlobalKeys.totalZombiesConverted, 0); }
+        get { return SaveGameData.GetInt("" + (int)GlobalKeys.totalZombiesConverted, 0); }
         set {
-            PersistentData.SetInt("" + (int)GlobalKeys.totalZombiesConverted, value);
+            SaveGameData.SetInt("" + (int)GlobalKeys.totalZombiesConverted, value);
             BrainsssAchievements.ReportConvertMedicCures50Zombies(value);
         }
     }
 
     public static int TotalZombiesKilled {
-        get { return PersistentData.GetInt("" + (int)GlobalKeys.totalZombiesKilled, 0); }
-        set { PersistentData.SetInt("" + (int)GlobalKeys.totalZombiesKilled, value); }
+        get { return SaveGameData.GetInt("" + (int)GlobalKeys.totalZombiesKilled, 0); }
+        set { SaveGameData.SetInt("" + (int)GlobalKeys.totalZombiesKilled, value); }
     }
 
     public static int TotalHumansKilled {
-        get { return PersistentData.GetInt("" + (int)GlobalKeys.totalHumansKilled, 0); }
-        set { PersistentData.SetInt("" + (int)GlobalKeys.totalHumansKilled, value); }
+        get { return SaveGameData.GetInt("" + (int)GlobalKeys.totalHumansKilled, 0); }
+        set { SaveGameData.SetInt("" + (int)GlobalKeys.totalHumansKilled, value); }
     }
 
     public static int TotalHumansScared {
-        get { return PersistentData.GetInt("" + (int)GlobalKeys.totalHumansScared, 0); }
-        set { PersistentData.SetInt("" + (int)GlobalKeys.totalHumansScared, value); }
+        get { return SaveGameData.GetInt("" + (int)GlobalKeys.totalHumansScared, 0); }
+        set { SaveGameData.SetInt("" + (int)GlobalKeys.totalHumansScared, value); }
     }
 
     public static int TotalHumansFled {
-        get { return PersistentData.GetInt("" + (int)GlobalKeys.totalHumansFled, 0); }
-        set { PersistentData.SetInt("" + (int)GlobalKeys.totalHumansFled, value); }
+        get { return SaveGameData.GetInt("" + (int)GlobalKeys.totalHumansFled, 0); }
+        set { SaveGameData.SetInt("" + (int)GlobalKeys.totalHumansFled, value); }
     }
 
     public static int TotalBrainsssBucks {
         get {
-            int result = PersistentData.GetInt("" + (int)GlobalKeys.totalBBs, 0);
+            int result = SaveGameData.GetInt("" + (int)GlobalKeys.totalBBs, 0);
 
             return result;
         }
         set {
-            PersistentData.SetInt("" + (int)GlobalKeys.totalBBs, value);
-            PersistentData.Save(1f);
+            SaveGameData.SetInt("" + (int)GlobalKeys.totalBBs, value);
+            SaveGameData.Save(1f);
 
             // The flag is set on every write of 3000 or more and is never cleared when the balance
             // falls again.
@@ -541,94 +541,94 @@ public class BrainsssUserStats {
     }
 
     public static int TotalBoughtLevelPowerups {
-        get { return PersistentData.GetInt("" + (int)GlobalKeys.totalBoughtLevelPowerups, 0); }
+        get { return SaveGameData.GetInt("" + (int)GlobalKeys.totalBoughtLevelPowerups, 0); }
         set {
-            PersistentData.SetInt("" + (int)GlobalKeys.totalBoughtLevelPowerups, value);
+            SaveGameData.SetInt("" + (int)GlobalKeys.totalBoughtLevelPowerups, value);
             BrainsssAchievements.ReportUnlock12Powerups(value);
         }
     }
 
     public static int TotalBoughtBrainsssBucks {
-        get { return PersistentData.GetInt("" + (int)GlobalKeys.totalBoughtBBs, 0); }
+        get { return SaveGameData.GetInt("" + (int)GlobalKeys.totalBoughtBBs, 0); }
         set {
-            PersistentData.SetInt("" + (int)GlobalKeys.totalBoughtBBs, value);
+            SaveGameData.SetInt("" + (int)GlobalKeys.totalBoughtBBs, value);
         }
     }
 
     public static int Total1000BoughtBrainsssBucks {
-        get { return PersistentData.GetInt("" + (int)GlobalKeys.total1kBoughtBBs, 0); }
+        get { return SaveGameData.GetInt("" + (int)GlobalKeys.total1kBoughtBBs, 0); }
         set {
             // The overall total goes up by 1000 on every assignment, whatever the new value is.
             // Only assign when a pack is actually bought, e.g. Total1000BoughtBrainsssBucks += 1.
             TotalBoughtBrainsssBucks += 1000; //  Keep overall counter in sync
-            PersistentData.SetInt("" + (int)GlobalKeys.total1kBoughtBBs, value);
+            SaveGameData.SetInt("" + (int)GlobalKeys.total1kBoughtBBs, value);
         }
     }
 
     public static int Total7000BoughtBrainsssBucks {
-        get { return PersistentData.GetInt("" + (int)GlobalKeys.total7kBoughtBBs, 0); }
+        get { return SaveGameData.GetInt("" + (int)GlobalKeys.total7kBoughtBBs, 0); }
         set {
             // Same rule: each assignment adds 7000 to the overall total.
             TotalBoughtBrainsssBucks += 7000; //  Keep overall counter in sync
-            PersistentData.SetInt("" + (int)GlobalKeys.total7kBoughtBBs, value);
+            SaveGameData.SetInt("" + (int)GlobalKeys.total7kBoughtBBs, value);
         }
     }
 
     public static int Total30000BoughtBrainsssBucks {
-        get { return PersistentData.GetInt("" + (int)GlobalKeys.total30kBoughtBBs, 0); }
+        get { return SaveGameData.GetInt("" + (int)GlobalKeys.total30kBoughtBBs, 0); }
         set {
             // Same rule: each assignment adds 30000 to the overall total.
             TotalBoughtBrainsssBucks += 30000; //  Keep overall counter in sync
-            PersistentData.SetInt("" + (int)GlobalKeys.total30kBoughtBBs, value);
+            SaveGameData.SetInt("" + (int)GlobalKeys.total30kBoughtBBs, value);
         }
     }
 
     //****************************************************************************************************************
 
     public static int TotalRageUsed {
-        get { return PersistentData.GetInt("" + (int)GlobalKeys.totalRageUsed, 0); }
+        get { return SaveGameData.GetInt("" + (int)GlobalKeys.totalRageUsed, 0); }
         set {
-            PersistentData.SetInt("" + (int)GlobalKeys.totalRageUsed, value);
+            SaveGameData.SetInt("" + (int)GlobalKeys.totalRageUsed, value);
             BrainsssAchievements.ReportActivateRage100Times(value);
         }
     }
 
     public static int TotalHumanStructuresDestroyed {
-        get { return PersistentData.GetInt("" + (int)GlobalKeys.totalHumanStructuresDestroyed, 0); }
+        get { return SaveGameData.GetInt("" + (int)GlobalKeys.totalHumanStructuresDestroyed, 0); }
         set {
-            PersistentData.SetInt("" + (int)GlobalKeys.totalHumanStructuresDestroyed, value);
+            SaveGameData.SetInt("" + (int)GlobalKeys.totalHumanStructuresDestroyed, value);
             BrainsssAchievements.ReportDestory1kRandomObjects(value);
         }
     }
 
     public static int TotalPoliceConverted {
-        get { return PersistentData.GetInt("" + (int)GlobalKeys.totalPoliceConverted, 0); }
+        get { return SaveGameData.GetInt("" + (int)GlobalKeys.totalPoliceConverted, 0); }
         set {
-            PersistentData.SetInt("" + (int)GlobalKeys.totalPoliceConverted, value);
+            SaveGameData.SetInt("" + (int)GlobalKeys.totalPoliceConverted, value);
             BrainsssAchievements.ReportConvert100Police(value);
         }
     }
 
     public static int TotalScientistsConverted {
-        get { return PersistentData.GetInt("" + (int)GlobalKeys.totalScientistsConverted, 0); }
+        get { return SaveGameData.GetInt("" + (int)GlobalKeys.totalScientistsConverted, 0); }
         set {
-            PersistentData.SetInt("" + (int)GlobalKeys.totalScientistsConverted, value);
+            SaveGameData.SetInt("" + (int)GlobalKeys.totalScientistsConverted, value);
             BrainsssAchievements.ReportConvert100Scientists(value);
         }
     }
 
     public static int TotalSoldiersConverted {
-        get { return PersistentData.GetInt("" + (int)GlobalKeys.totalSoldiersConverted, 0); }
+        get { return SaveGameData.GetInt("" + (int)GlobalKeys.totalSoldiersConverted, 0); }
         set {
-            PersistentData.SetInt("" + (int)GlobalKeys.totalSoldiersConverted, value);
+            SaveGameData.SetInt("" + (int)GlobalKeys.totalSoldiersConverted, value);
             BrainsssAchievements.ReportConvert50Soldiers(value);
         }
     }
 
     public static int TotalHazmatsConverted {
-        get { return PersistentData.GetInt("" + (int)GlobalKeys.totalHazmatsConverted, 0); }
+        get { return SaveGameData.GetInt("" + (int)GlobalKeys.totalHazmatsConverted, 0); }
         set {
-            PersistentData.SetInt("" + (int)GlobalKeys.totalHazmatsConverted, value);
+            SaveGameData.SetInt("" + (int)GlobalKeys.totalHazmatsConverted, value);
             BrainsssAchievements.ReportConvert20Hazmats(value);
         }
     }
@@ -638,16 +638,16 @@ public class BrainsssUserStats {
     //  Phase related data
     public static void SetPhaseEntered(int p_phaseID, bool p_value) {
         // Phase 7 gives the key "1001_0007". IDs of more than four digits are written in full.
-        PersistentData.SetBool(string.Format("{0}_{1, 4:0000}", (int)PhaseKeys.phaseEntered, p_phaseID), p_value);
+        SaveGameData.SetBool(string.Format("{0}_{1, 4:0000}", (int)PhaseKeys.phaseEntered, p_phaseID), p_value);
     }
 
     public static bool GetPhaseEntered(int p_phaseID) {
-        return (PersistentData.GetBool(string.Format("{0}_{1, 4:0000}", (int)PhaseKeys.phaseEntered, p_phaseID), false));
+        return (SaveGameData.GetBool(string.Format("{0}_{1, 4:0000}", (int)PhaseKeys.phaseEntered, p_phaseID), false));
     }
 
 
     public static void SetPhasePackBought(int p_packID, bool p_value) {
-        PersistentData.SetBool(string.Format("{0}_{1, 4:0000}", (int)PhaseKeys.packBought, p_packID), p_value);
+        SaveGameData.SetBool(string.Format("{0}_{1, 4:0000}", (int)PhaseKeys.packBought, p_packID), p_value);
     }
 
     public static bool GetPhasePackBought(int p_packID) {
@@ -655,7 +655,7 @@ public class BrainsssUserStats {
         if (p_packID == 0) {
             return true;
         }
-        return (PersistentData.GetBool(string.Format("{0}_{1, 4:0000}", (int)PhaseKeys.packBought, p_packID), false));
+        return (SaveGameData.GetBool(string.Format("{0}_{1, 4:0000}", (int)PhaseKeys.packBought, p_packID), false));
     }
 
 
@@ -665,11 +665,11 @@ public class BrainsssUserStats {
     public static void SetLevelCounter(string p_levelID, int p_value, LevelKeys p_counterID) {
         // For level "L3" and playCount the key is "2001_L3". The int, float and bool overloads
         // share this key pattern, so one counter ID must keep one type per level.
-        PersistentData.SetInt((int)p_counterID + "_" + p_levelID, p_value);
+        SaveGameData.SetInt((int)p_counterID + "_" + p_levelID, p_value);
     }
 
     public static int GetLevelCounter(string p_levelID, int p_def, LevelKeys p_counterID) {
-        return (PersistentData.GetInt((int)p_counterID + "_" + p_levelID, p_def));
+        return (SaveGameData.GetInt((int)p_counterID + "_" + p_levelID, p_def));
     }
 
     public static void IncLevelCounter(string p_levelID, int p_value, LevelKeys p_counterID) {
@@ -680,11 +680,11 @@ public class BrainsssUserStats {
 
 
     public static void SetLevelCounter(string p_levelID, float p_value, LevelKeys p_counterID) {
-        PersistentData.SetFloat((int)p_counterID + "_" + p_levelID, p_value);
+        SaveGameData.SetFloat((int)p_counterID + "_" + p_levelID, p_value);
     }
 
     public static float GetLevelCounter(string p_levelID, float p_def, LevelKeys p_counterID) {
-        return (PersistentData.GetFloat((int)p_counterID + "_" + p_levelID, p_def));
+        return (SaveGameData.GetFloat((int)p_counterID + "_" + p_levelID, p_def));
     }
 
     public static void IncLevelCounter(string p_levelID, float p_value, LevelKeys p_counterID) {
@@ -694,21 +694,21 @@ public class BrainsssUserStats {
 
 
     public static void SetLevelCounter(string p_levelID, bool p_value, LevelKeys p_counterID) {
-        PersistentData.SetBool((int)p_counterID + "_" + p_levelID, p_value);
+        SaveGameData.SetBool((int)p_counterID + "_" + p_levelID, p_value);
     }
 
     public static bool GetLevelCounter(string p_levelID, bool p_def, LevelKeys p_counterID) {
-        return (PersistentData.GetBool((int)p_counterID + "_" + p_levelID, p_def));
+        return (SaveGameData.GetBool((int)p_counterID + "_" + p_levelID, p_def));
     }
 
     public static bool GetLevelCounter(LevelDef p_inLevel, int p_subIndex, bool p_def, LevelKeys p_counterID) {
         // The sub-index is appended, e.g. "2012_<UID>_2", giving one flag per slot on the same
         // level.
-        return (PersistentData.GetBool((int)p_counterID + "_" + p_inLevel.UID + "_" + p_subIndex, p_def));
+        return (SaveGameData.GetBool((int)p_counterID + "_" + p_inLevel.UID + "_" + p_subIndex, p_def));
     }
 
     public static void SetLevelCounter(LevelDef p_inLevel, int p_subIndex, bool p_value, LevelKeys p_counterID) {
-        PersistentData.SetBool((int)p_counterID + "_" + p_inLevel.UID + "_" + p_subIndex, p_value);
+        SaveGameData.SetBool((int)p_counterID + "_" + p_inLevel.UID + "_" + p_subIndex, p_value);
     }
 
 
@@ -716,23 +716,23 @@ public class BrainsssUserStats {
     public static void SetLevelPowerupUnlocked(LevelDef p_inLevel, LevelPowerupDef p_inDef, bool p_value) {
         // Keyed by the level's slot for this powerup rather than by the powerup itself, so the
         // same powerup in another level has a separate flag.
-        PersistentData.SetBool((int)LevelKeys.levelPowerupUnlocked + "_" + p_inLevel.UID + "_" +
+        SaveGameData.SetBool((int)LevelKeys.levelPowerupUnlocked + "_" + p_inLevel.UID + "_" +
                                p_inLevel.GetPowerupSlot(p_inDef), p_value);
     }
 
     public static bool GetLevelPowerupUnlocked(LevelDef p_inLevel, LevelPowerupDef p_inDef, bool p_def) {
-        return (PersistentData.GetBool((int)LevelKeys.levelPowerupUnlocked + "_" + p_inLevel.UID + "_" +
+        return (SaveGameData.GetBool((int)LevelKeys.levelPowerupUnlocked + "_" + p_inLevel.UID + "_" +
                                        p_inLevel.GetPowerupSlot(p_inDef), p_def));
     }
 
 
     public static void SetLevelPowerup(LevelDef p_inLevel, LevelPowerupDef p_inDef, bool p_value) {
-        PersistentData.SetBool((int)LevelKeys.levelPowerup + "_" + p_inLevel.UID + "_" + p_inLevel.GetPowerupSlot(p_inDef),
+        SaveGameData.SetBool((int)LevelKeys.levelPowerup + "_" + p_inLevel.UID + "_" + p_inLevel.GetPowerupSlot(p_inDef),
                                p_value);
     }
 
     public static bool GetLevelPowerup(LevelDef p_inLevel, LevelPowerupDef p_inDef, bool p_def) {
-        return (PersistentData.GetBool((int)LevelKeys.levelPowerup + "_" + p_inLevel.UID + "_" +
+        return (SaveGameData.GetBool((int)LevelKeys.levelPowerup + "_" + p_inLevel.UID + "_" +
                                        p_inLevel.GetPowerupSlot(p_inDef), p_def));
     }
 
@@ -744,25 +744,25 @@ public class BrainsssUserStats {
         // Stars are split by mode like TotalStarsCollected. Use the Casual or Strategy getters
         // below to read a specific mode regardless of the current one.
         if (BrainsssGlobals.CasualMode) {
-            PersistentData.SetInt((int)LevelKeys.casualStarsCollected + "_" + p_levelID, p_value);
+            SaveGameData.SetInt((int)LevelKeys.casualStarsCollected + "_" + p_levelID, p_value);
         } else {
-            PersistentData.SetInt((int)LevelKeys.starsCollected + "_" + p_levelID, p_value);
+            SaveGameData.SetInt((int)LevelKeys.starsCollected + "_" + p_levelID, p_value);
         }
     }
 
     public static int GetLevelStarsCollected(string p_levelID, int p_def) {
         if (BrainsssGlobals.CasualMode) {
-            return PersistentData.GetInt((int)LevelKeys.casualStarsCollected + "_" + p_levelID, p_def);
+            return SaveGameData.GetInt((int)LevelKeys.casualStarsCollected + "_" + p_levelID, p_def);
         } else {
-            return PersistentData.GetInt((int)LevelKeys.starsCollected + "_" + p_levelID, p_def);
+            return SaveGameData.GetInt((int)LevelKeys.starsCollected + "_" + p_levelID, p_def);
         }
     }
 
     public static int GetLevelStarsCollectedCasual(string p_levelID, int p_def) {
-        return PersistentData.GetInt((int)LevelKeys.casualStarsCollected + "_" + p_levelID, p_def);
+        return SaveGameData.GetInt((int)LevelKeys.casualStarsCollected + "_" + p_levelID, p_def);
     }
 
     public static int GetLevelStarsCollectedStrategy(string p_levelID, int p_def) {
-        return PersistentData.GetInt((int)LevelKeys.starsCollected + "_" + p_levelID, p_def);
+        return SaveGameData.GetInt((int)LevelKeys.starsCollected + "_" + p_levelID, p_def);
     }
 }

@@ -653,6 +653,11 @@ public class Character : Entity
         PlayAnimation(p_anim, p_randomStart, WrapMode.Loop, true, true);
     }
 
+    public void PlayAnimation(AnimationClip p_anim, bool p_randomStart, WrapMode p_wrapMode)
+    {
+        PlayAnimation(p_anim, p_randomStart, p_wrapMode, true, true);
+    }
+
     public void PlayAnimation(AnimationClip p_anim, bool p_randomStart, WrapMode p_wrapMode, bool p_skipIfPlaying)
     {
         PlayAnimation(p_anim, p_randomStart, p_wrapMode, p_skipIfPlaying, true);
@@ -792,9 +797,9 @@ public class Character : Entity
                     }
                     else if (effectSpawner.SourceLookatDest == LookatType.Continious)
                     {
-                        // Continuous tracking needs an UpdateLookAt component on the prefab.
-                        UpdateLookAt ula = doNotDeleteSpawner.GetComponent<UpdateLookAt>();
-                        ula.m_target = target.gameObject;
+                        // Continuous tracking needs a LookAtConstraint component on the prefab.
+                        LookAtConstraint ula = doNotDeleteSpawner.GetComponent<LookAtConstraint>();
+                        ula.target = target.gameObject;
                     }
                     
                     if (effectSpawner.LifetimeSourceDist)

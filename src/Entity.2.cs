@@ -841,7 +841,7 @@ public class Entity : MonoBehaviour, IUnityCache
                 continue;
             }
 
-            if (ie.attribute == EffectAttribute.None)
+            if (ie.attribute == EffectAttribute.NONE)
             {
                 effects.RemoveAt(count);
             }

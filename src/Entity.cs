@@ -26,6 +26,10 @@ public class EntityAttribute
 	bool offsetMinDirty;
 	bool offsetMaxDirty;
 	
+	public EntityAttribute( float inMin, float inMax, float inDefault ) : this ( inMin, inMax, inDefault, 0 )
+	{
+	}
+	
 	public EntityAttribute( float inMin, float inMax, float inDefault, float inValueAdjustOverTime ) : this ( inMin, inMax, inDefault, inValueAdjustOverTime, 0 )
 	{
 	}

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using BrainsssUnityExtensions;
 
 /// <summary>
 /// 人間自身の Behaviour。

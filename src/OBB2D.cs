@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Extensions;
 
 /// <summary>
 /// Rectangle on the ground plane with a center, a width and height in scale, and a rotation in

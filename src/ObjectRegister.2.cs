@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using MitaRa.IO;
-using MitaRa.Collections;
 
 /// <summary>
 /// Registry entry naming an object and, optionally, a component to fetch from it by type name.

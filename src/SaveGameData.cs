@@ -31,6 +31,13 @@ public static class SaveGameData
 
     private static char m_sep = '!';
 
+    /// <summary>
+    /// When the pending Save is due (Time.realtimeSinceStartup), or -1 with none pending; the
+    /// coroutine on s_saveHost writes it.
+    /// </summary>
+    private static float s_saveDue = -1f;
+    private static BlankMono s_saveHost = null;
+
     // ==========================================================
     // Inernal
     // ==========================================================
@@ -131,6 +138,19 @@ public static class SaveGameData
         DeleteLoadDataPatch();
 
         SaveData();
+    }
+
+    /// <summary>
+    /// Merges the patch file as LoadDataPatch does, loading the saved data first so the patch is
+    /// not lost to a later first load.
+    /// </summary>
+    public static void LoadPatch()
+    {
+        if (!s_loadedData)
+        {
+            LoadData();
+        }
+        LoadDataPatch();
     }
 
     public static void LoadDataCloud()
@@ -373,6 +393,51 @@ public static class SaveGameData
         WriteFileData(s_dataFilename, line);
     }
 
+
+    /// <summary>
+    /// Saves within p_delay seconds of real time, so many changes in a row make one write. A save
+    /// already due sooner is kept.
+    /// </summary>
+    public static void Save(float p_delay)
+    {
+        if (s_saveHost == null)
+        {
+            // A save pending on a lost host is started again on the new one.
+            s_saveDue = -1f;
+            GameObject l_host = new GameObject("SaveGameData");
+            UnityEngine.Object.DontDestroyOnLoad(l_host);
+            s_saveHost = l_host.AddComponent<BlankMono>();
+        }
+        float l_due = Time.realtimeSinceStartup + p_delay;
+        if (s_saveDue >= 0f && s_saveDue <= l_due)
+        {
+            return;
+        }
+        s_saveDue = l_due;
+        s_saveHost.StartCoroutine(SaveWhenDue());
+    }
+
+    private static System.Collections.IEnumerator SaveWhenDue()
+    {
+        // Real time, so a paused game (time scale 0) still saves.
+        while (s_saveDue >= 0f && Time.realtimeSinceStartup < s_saveDue)
+        {
+            yield return null;
+        }
+        if (s_saveDue >= 0f)
+        {
+            ForceSave();
+        }
+    }
+
+    /// <summary>
+    /// Saves now, which also settles a pending Save.
+    /// </summary>
+    public static void ForceSave()
+    {
+        s_saveDue = -1f;
+        SaveData();
+    }
 
     private static bool HasPair (string p_key)
 	{

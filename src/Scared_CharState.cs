@@ -72,7 +72,7 @@ public class Scared_CharState : Global_CharState
 		for (int p = 0; p < poss.Length; p++)
 			poss[p] = enemies[p].Position;
 
-		Vector3 dir = Vector3Helper.GetAverageDirection(poss, Character.Position);
+		Vector3 dir = ArrayFunc.GetAverageDirection(Character.Position, new List<Vector3>(poss));
 
 		// The character looks at Position - dir, the side opposite dir.
 		Character.LookAt(Character.Position - dir);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using MitaRa.IO;
-using MitaRa.Collections;
 
 /// <summary>
 /// Definition of the effects that apply while a named state is active.

@@ -95,7 +95,7 @@ public class TestSOLink : MonoBehaviour
 	   if (m_zeroY) { newPos.y = 0; }
 	   if (m_snap > 0)
 	   {
-		  newPos = Vector3Helper.Snap(newPos, m_snap);
+		  newPos = newPos.Snap(m_snap);
 	   }
 	   transform.position = newPos;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using MitaRa.Extentions;
 
 
 /// <summary>

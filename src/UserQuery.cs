@@ -25,7 +25,7 @@ public static class UserQuery
 
     public static bool Query(string p_ID, int p_minCount, float p_minMins)
     {
-	   DateTime lastQuery = PersistentData.GetDateTime("uql_" + p_ID, DateTime.MinValue);
+	   DateTime lastQuery = SaveGameData.GetDateTime("uql_" + p_ID, DateTime.MinValue);
 
 	   // Always perform a min time check
 	   if (p_minMins > 0)
@@ -35,7 +35,7 @@ public static class UserQuery
 		  // until an hour after that call.
 		  if (lastQuery == DateTime.MinValue)
 		  {
-			 PersistentData.SetDateTime("uql_" + p_ID, now);
+			 SaveGameData.SetDateTime("uql_" + p_ID, now);
 			 lastQuery = now;
 		  }
 	   }
@@ -45,10 +45,10 @@ public static class UserQuery
 	   {
 		  // With a minimum count of 3, the first three calls return false and the fourth may
 		  // succeed.
-		  int counter = PersistentData.GetInt("uqc_" + p_ID, 0);
+		  int counter = SaveGameData.GetInt("uqc_" + p_ID, 0);
 		  if (counter < p_minCount)
 		  {
-			 PersistentData.SetInt("uqc_" + p_ID, (counter + 1));
+			 SaveGameData.SetInt("uqc_" + p_ID, (counter + 1));
 			 return false;
 		  }
 	   }
@@ -59,8 +59,8 @@ public static class UserQuery
 	   }
 
 	   // Success
-	   PersistentData.SetInt("uqc_" + p_ID, 0);
-	   PersistentData.SetDateTime("uql_" + p_ID, DateTime.Now);
+	   SaveGameData.SetInt("uqc_" + p_ID, 0);
+	   SaveGameData.SetDateTime("uql_" + p_ID, DateTime.Now);
 	   return true;
     }
 

@@ -21,6 +21,15 @@ public enum AnimationActivateType
 
 //////////////////////////////////////////////////////////////////////
 
+public enum AudioClipPickerMode
+{
+    RANDOM = 0,
+    SEQUENTIAL,
+    NO_REPEAT
+};
+
+//////////////////////////////////////////////////////////////////////
+
 public enum BrainsssGameState
 {
     /// <summary>
@@ -208,6 +217,18 @@ internal enum CSV_EffectSpawnerDef
     LifetimeDestDist,
     SourceLookatDest,
     DestLookatSource, 
+
+    ENUM_SIZE
+}
+
+//////////////////////////////////////////////////////////////////////
+
+internal enum CSV_Globals
+{
+    DropMin = 0,
+    DropMax,
+    DropPickup,
+    DropRange,
 
     ENUM_SIZE
 }
