@@ -105,6 +105,8 @@ namespace UnityEngine
 				if (l_req.m_Type0 != null && GetComponent(l_req.m_Type0) == null) AddComponent(l_req.m_Type0);
 			}
 			Component l_c = (Component)Activator.CreateInstance(p_type, true);
+			// as Unity's serializer leaves a new component: no serialized string, list or class is null
+			Serial.Normalize(l_c, 0);
 			l_c.m_gameObject = this;
 			m_components.Add(l_c);
 			EngineHost.SyncComponent(l_c);
