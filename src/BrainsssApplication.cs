@@ -2920,6 +2920,8 @@ public class BrainsssApplication : MonoBehaviour, IApplicationGlobals
 	private void OnApplicationPause(bool p_pause)
 	{
 		GlobalDebug.Log("[OAP] " + p_pause);
+		// The system may end a paused app, so changes not yet saved are written now.
+		if(p_pause) { SaveGameData.ForceSave(); }
 		if(!p_pause)
 		{
 			// We got resumed

@@ -1,0 +1,26 @@
+using System.Diagnostics;
+using UnityEngine;
+using Xunit;
+
+public class PlayerStartTests : GameTest
+{
+	[Fact]
+	public void BootFetchesExpansionFileThenSplashLeadsToMainMenu()
+	{
+		Player.Start(m_dataPath);
+		Run(0.5f);
+		Assert.Contains("[screen] text Title: DOWNLOAD NOW?", Player.ScreenText());
+
+		Assert.True(Player.Tap("DownloadButton"));
+		// the bundle loads in the background, so frames run until the menu is up or 10 s of real time pass
+		Stopwatch l_clock = Stopwatch.StartNew();
+		while (!Player.ScreenText().Contains("[screen] button PlayButton\n") && l_clock.Elapsed.TotalSeconds < 10)
+		{
+			EngineHost.Step(Player.c_step);
+		}
+
+		Assert.Equal(BrainsssGameState.MAIN_MENU, BrainsssGlobals.GameState);
+		Assert.Contains("[screen] button OptionsButton\n", Player.ScreenText());
+		Assert.Empty(EngineHost.Exceptions);
+	}
+}
