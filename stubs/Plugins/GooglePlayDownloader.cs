@@ -9,8 +9,15 @@ public static class GooglePlayDownloader
 	public const string c_package = "com.mitara.brainsss";
 	public const int c_versionCode = 1;
 
+	// A phone may have no external storage mounted; a test may unmount it.
+	public static bool s_externalStorage = true;
+
 	public static string GetExpansionFilePath()
 	{
+		if (!s_externalStorage)
+		{
+			return null;
+		}
 		return Path.Combine(Application.persistentDataPath, "Android", "obb", c_package);
 	}
 

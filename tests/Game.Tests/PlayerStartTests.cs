@@ -23,4 +23,23 @@ public class PlayerStartTests : GameTest
 		Assert.Contains("[screen] button OptionsButton\n", Player.ScreenText());
 		Assert.Empty(EngineHost.Exceptions);
 	}
+
+	[Fact]
+	public void BootWithoutExternalStorageSaysSoAndHidesTheButton()
+	{
+		GooglePlayDownloader.s_externalStorage = false;
+		try
+		{
+			Player.Start(m_dataPath);
+			Run(0.5f);
+		}
+		finally
+		{
+			GooglePlayDownloader.s_externalStorage = true;
+		}
+
+		string l_screen = Player.ScreenText();
+		Assert.Contains("No External Storage!", l_screen);
+		Assert.DoesNotContain("button DownloadButton", l_screen);
+	}
 }
