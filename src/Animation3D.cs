@@ -83,11 +83,11 @@ public class Animation3D : MonoBehaviour {
 				newPos = Vector3.Min( translateMaxLimitValue, localPos );
 			
 			if ( translateMinLimit )
-				newPos = Vector3.Max( translateMinLimitValue, localPos );
+				newPos = Vector3.Max( translateMinLimitValue, newPos );
 			
 			if ( newPos != localPos )
 			{
-				thisTransform.localPosition = newPos;
+				thisTransform.localPosition = startPostion + newPos;
 			}
 				
 		}

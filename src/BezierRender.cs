@@ -70,7 +70,7 @@ public class BezierRender : MonoBehaviour
 
 		// The curve is only rebuilt when an endpoint or handle has changed, so an unchanged scene
 		// reuses the existing Bezier.
-		if (myBezier == null || myBezier.p0 != m_pointA || myBezier.p3 !=m_pointB || myBezier.p1 != m_pointAh || myBezier.p1 != m_pointBh)
+		if (myBezier == null || myBezier.p0 != m_pointA || myBezier.p3 !=m_pointB || myBezier.p1 != m_pointAh || myBezier.p2 != m_pointBh)
 			UpdateBezier ();
 
 		Vector3 lastPoint = m_pointA;

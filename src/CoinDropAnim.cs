@@ -49,8 +49,8 @@ public class CoinDropAnim : MonoBehaviour {
         m_timeFactor = (BrainsssLevel.GameTime - m_startTime) / (m_time + m_realTimeRandom);
 
         // Longer throws arc higher, kept between one and two times the base height; for example, a
-        // target of length 8 with height 4 gives 8.
-        float adjustedHeight = Mathf.Clamp (catchupHeight * (m_target.magnitude / 4f), catchupHeight, catchupHeight * 2);
+        // throw of length 8 with height 4 gives 8.
+        float adjustedHeight = Mathf.Clamp (catchupHeight * ((m_target - new Vector2 (m_startPos.x, m_startPos.z)).magnitude / 4f), catchupHeight, catchupHeight * 2);
 
         // After landing, m_afterBounce more bounces each take half the drop time, and their height
         // falls off by e to the power of the time factor.

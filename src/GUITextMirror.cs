@@ -29,6 +29,9 @@ public class GUITextMirror : MonoBehaviour
 			m_thisGUIText = guiText;			
 		}
 		
+		if( m_source == null && m_useParentForSource && transform.parent != null )
+			m_source = transform.parent.guiText;
+		
 		if( m_source == null)
 		{		
 			if(Application.isPlaying)

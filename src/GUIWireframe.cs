@@ -117,9 +117,8 @@ public class GUIWireframe : MonoBehaviour
 			if(!mouse_in)
 				hitfirst = false;
 			
-			// onDown fires on any first press, even one outside the texture.
 			if((mouse_in && onUp && released )
-				|| (onDown && firstDown)
+				|| (mouse_in && onDown && firstDown)
 				|| (released && hitfirst && mouse_in))
 			{
 				DoIt();

@@ -135,7 +135,7 @@ public class ScreenPaintTest : MonoBehaviour {
 
 		}
 		// Marks the second-to-last point as done, keeping the newest point back for the next call.
-		lastAppendedIndex = m_points.Count-2;
+		lastAppendedIndex = Mathf.Max(lastAppendedIndex, m_points.Count-2);
 
 
 		mesh.vertices = verts.ToArray();

@@ -55,6 +55,9 @@ public class TiltRotateTest : MonoBehaviour
 			return;
 		}
 		
+		// SPEED CAP
+		if( rotateAxis.sqrMagnitude > 1.0f ) { rotateAxis.Normalize(); }
+
 		// The step is trimmed so one frame never carries the position past the min or max of an
 		// unlocked axis.
 		Vector3 translation = rotateAxis * Time.deltaTime * speed;
@@ -81,9 +84,6 @@ public class TiltRotateTest : MonoBehaviour
 				translation.x = xMin - transform.localPosition.x;
 			}
 		
-		// SPEED CAP
-		if( rotateAxis.sqrMagnitude > 1.0f ) { rotateAxis.Normalize(); }
-
 
 		transform.Translate(translation);
 	}

@@ -46,7 +46,7 @@ public class TiltSlide : MonoBehaviour
     {
 	   Vector3 acc = Input.acceleration;
 	   acc.x = Mathf.Clamp(acc.x, -1, 1);
-	   acc.z = Mathf.Clamp(acc.z, -1, 1);
+	   acc.y = Mathf.Clamp(acc.y, -1, 1);
 
 	   // Only the change since the last frame adds force, so a steady tilt creates none.
 	   Vector3 accDiff = (acc - lastAcc) * scale;
