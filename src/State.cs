@@ -43,8 +43,8 @@ public class State
 	}
 
 	/// <summary>
-	/// Changes the machine to the state that p_key leads to; keys this state lacks are looked up
-	/// in a state named "global". A key leading to this state enters it again.
+	/// Changes the machine to the state that p_key leads to. A key leading to this state enters it
+	/// again.
 	/// </summary>
 	public bool DoTransition(string p_key)
 	{
@@ -54,12 +54,7 @@ public class State
 		string target;
 
 		if(!m_transitions.TryGetValue(p_key, out target))
-		{
-			State global = m_stateMachine.GetState("global");
-
-			if(global == null || global == this || !global.m_transitions.TryGetValue(p_key, out target))
-				return false;
-		}
+			return false;
 
 		return m_stateMachine.ChangeState(target);
 	}
