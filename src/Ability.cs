@@ -349,10 +349,9 @@ public class Ability
 			// while the string shrinks.
 			for (int j = output.Count - 1; j >= 0; j--)
 			{
-				// Each removal spans the open delimiter, the enclosed text, the close delimiter
-				// and one more character after it. For "a{bc}d" the point is (2, 2), so Remove(1,
-				// 5) leaves "a".
-				objectValues = objectValues.Remove(output[j].x - open.Length, output[j].y + open.Length + close.Length + 1);
+				// Each removal spans the open delimiter, the enclosed text and the close delimiter.
+				// For "a{bc}d" the point is (2, 2), so Remove(1, 4) leaves "ad".
+				objectValues = objectValues.Remove(output[j].x - open.Length, output[j].y + open.Length + close.Length);
 			}
 		}
 

@@ -52,11 +52,15 @@ public static class ArrayFunc
     }
 
     /// <summary>
-    /// Compares element by element in order with Equals. Two null lists fall through to the Count
-    /// check.
+    /// Compares element by element in order with Equals. Two null lists are equal.
     /// </summary>
     public static bool AllEqual<T>(List<T> listA, List<T> listB) 
     {
+		if (listA == null && listB == null) 
+		{
+			return true;
+		}
+		
 		if (listA == null && listB != null) 
 		{
 			return false;
@@ -94,10 +98,9 @@ public static class ArrayFunc
         if (allSourceSets == null || allSourceSets.Count == 0)
             return results;
 
-        // With a single set the result is one combination holding every item of it, not one
-        // combination per item.
+        // With a single set each item is a combination of its own.
         if (allSourceSets.Count == 1){
-            results.Add(new List<GameObject>(allSourceSets[0]));
+            allSourceSets[0].ForEach(item => results.Add(new List<GameObject> { item }));
             return results;
         }
 
@@ -625,13 +628,6 @@ public static class ArrayFunc
     /// </summary>
     public static bool IsSubset<T>(List<T> baseList, List<T> subsetTest)
     {
-        // The count shortcut assumes no duplicates in subsetTest. If subsetTest repeats values, a
-        // true subset can be rejected.
-        if (baseList.Count < subsetTest.Count)
-        {
-            return false;
-        }
-
         for (int i = 0; i < subsetTest.Count; i++)
         {
             if (!ArrayFunc.Contains(baseList, subsetTest[i]))
@@ -695,7 +691,7 @@ public static class ArrayFunc
     /// </summary>
     public static T[] GetRange<T>(T[] inArray, int start, int count)
     {
-        start = Math.Max(0, start);
+        start = Math.Max(0, Math.Min(start, inArray.Length));
 
         count = Math.Max(Math.Min(count, inArray.Length - start), 0);
 

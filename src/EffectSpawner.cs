@@ -190,11 +190,11 @@ public class EffectSpawner
 		if( getValues )
 		{
 			objectValues = source;
-			// Removes back to front so earlier indices stay valid. The length reaches one
-			// character past close, so 'a[bc]d' becomes 'a'.
+			// Removes back to front so earlier indices stay valid. The length reaches the end of
+			// close, so 'a[bc]d' becomes 'ad'.
 			for( int i = retValue.Count-1; i >= 0 ; i-- )
 			{
-				objectValues = objectValues.Remove( retValue[i].x - open.Length, retValue[i].y + open.Length + close.Length + 1 );
+				objectValues = objectValues.Remove( retValue[i].x - open.Length, retValue[i].y + open.Length + close.Length );
 			}
 		}
 		

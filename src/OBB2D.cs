@@ -554,9 +554,8 @@ public struct OBB2D
 	{
 		Vector2 X = new Vector2(1, 0);
 		Vector2 Y = new Vector2(0, 1);
-		// Negative angles skip this and are treated as unrotated; only positive angles rotate the
-		// box.
-		if (angle > 0.0f)
+		// Any angle but zero rotates the box, negative ones the other way.
+		if (angle != 0.0f)
 		{
 			X = new Vector2(Mathf.Cos(angle), -Mathf.Sin(angle));
 			Y = new Vector2(Mathf.Sin(angle), Mathf.Cos(angle));

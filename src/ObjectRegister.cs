@@ -78,8 +78,7 @@ public class ObjectRegister : MonoBehaviour
             return;
         }
 
-        // Removes by name, not by instance, so destroying any object with a shared name drops
-        // whichever entry currently holds that name.
+        // Removes by name, not by instance; OnDestroy keeps an entry that ReplaceObject handed on.
         m_items.RemoveAt(index);
     }
 
@@ -184,12 +183,14 @@ public class ObjectRegister : MonoBehaviour
             return;
         }
 
+        m_object = m_registration.m_object;
         ObjectRegister.Register(m_registration);
     }
 
     void OnDestroy()
     {
-        if (m_ignore || m_registration.m_name == string.Empty || m_registration.m_object == null)
+        // An entry that ReplaceObject handed to another object stays registered.
+        if (m_ignore || m_registration.m_name == string.Empty || m_registration.m_object == null || m_registration.m_object != m_object)
         {
             return;
         }

@@ -11,10 +11,10 @@ public class OnWillRenderObjectTester : MonoBehaviour
 		if (m_cameras == null)
 			m_cameras = new List<Camera>();
 		
-		// m_lastUpdate is never assigned, so the list is cleared on nearly every call and holds
-		// only the camera of the current call.
+		// Cleared on the first call of a frame, so the list holds the cameras of this frame.
 		if (!Mathf.Approximately(Time.time, m_lastUpdate))
 			m_cameras.Clear();
+		m_lastUpdate = Time.time;
 		
 		if (m_cameras.Contains(Camera.current))
 			return;

@@ -59,6 +59,8 @@ public class SampleBackground : MonoBehaviour {
 		{
 			return;
 		}
+		// The current texture serves as the alpha mask of the capture that replaces it.
+		m_GUITexture.texture = Capture(m_GUITexture.GetScreenRect(), m_GUITexture.texture as Texture2D);
 	}
 
 	void Update()

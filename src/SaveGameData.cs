@@ -155,8 +155,13 @@ public static class SaveGameData
 
     public static void LoadDataCloud()
     {
-        // The local lists are cleared even when the cloud read comes back empty. In that case the
-        // method returns without saving, so the local file keeps its old contents.
+        // An empty cloud read returns before anything changes, so the local data stays.
+        string cloudData = GetLoadDataCloud();
+        if (cloudData == string.Empty)
+        {
+            return;
+        }
+
         s_loadedData = true;
 
         if (s_dataKeys != null)
@@ -166,12 +171,6 @@ public static class SaveGameData
         if (s_dataValues != null)
         {
             s_dataValues.Clear();
-        }
-
-        string cloudData = GetLoadDataCloud();
-        if (cloudData == string.Empty)
-        {
-            return;
         }
 
         ParseData(cloudData);

@@ -16,13 +16,14 @@ public class SelfDestructor : MonoBehaviour
 
 	public void DoIt()
 	{
-		// Starts the wait once. When the coroutine calls back with the delay complete, nothing
-		// more happens here.
+		// Starts the wait once; when the coroutine calls back with the delay complete, the object
+		// goes.
 		if (!m_delayComplete && m_delay > 0)
 		{
 			StartCoroutine(DoDelay());
 			return ;
 		}
+		Destroy(gameObject);
 	}
 
 	public void Update()

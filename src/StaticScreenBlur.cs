@@ -182,8 +182,8 @@ public class StaticScreenBlur : MonoBehaviour
 		Color[] oColor = new Color[iColor.Length];
 		bool alphaOne = false;
 		float aBias = 0;
-		// GetUpperBound is length minus one and the loops run below it, so a size-5 kernel samples
-		// a 4 by 4 window.
+		// GetUpperBound is length minus one and the loops run up to it, so a size-5 kernel samples
+		// a 5 by 5 window centred on the pixel.
 		float upperBoundX = filter.GetUpperBound(0);
 		float upperBoundY = filter.GetUpperBound(1);
 		int width = texture.width;
@@ -201,12 +201,12 @@ public class StaticScreenBlur : MonoBehaviour
 				int setOffX = (int)(-1f*upperBoundX/2);
 				int idx = x + y*width;
 
-				for (int fx = 0; fx < upperBoundX; fx++)
+				for (int fx = 0; fx <= upperBoundX; fx++)
 				{
 					if (((setOffX + x) < width) && ((setOffX + x) >= 0))
 					{
 						int setOffY = (int)(-1f*upperBoundY/2);
-						for (int fy = 0; fy < upperBoundY; fy++)
+						for (int fy = 0; fy <= upperBoundY; fy++)
 						{
 							if (((setOffY + y) < height) && ((setOffY + y) >= 0))
 							{
@@ -271,7 +271,7 @@ public class StaticScreenBlur : MonoBehaviour
 			// Alpha grows by 0.1 per second, reaching 0.5 after about five seconds; the mip bias
 			// grows with it and blurs the image further.
 			alpha += Time.deltaTime*0.1f;
-			blurTexture.color = new Color(0.5f, 0.5f, 0.5f, 0.5f);
+			blurTexture.color = new Color(0.5f, 0.5f, 0.5f, alpha);
 			blurTexture.texture.mipMapBias = alpha*10f;
 		}
 	}

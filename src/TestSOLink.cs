@@ -78,6 +78,7 @@ public class TestSOLink : MonoBehaviour
 				 DestroyImmediate(allRelatedComponents[i].gameObject);
 			  }
 		  }
+		  m_purge = false;
 		  return;
 	   }
 

@@ -8,7 +8,7 @@ namespace UnityEngine
 {
 	public static partial class EngineHost
 	{
-		internal enum Msg { Awake, OnEnable, Start, Update, LateUpdate, FixedUpdate, OnDisable, OnDestroy, OnApplicationPause, OnLevelWasLoaded, Count }
+		internal enum Msg { Awake, OnEnable, Start, Update, LateUpdate, FixedUpdate, OnDisable, OnDestroy, OnApplicationPause, OnLevelWasLoaded, OnWillRenderObject, Count }
 
 		static readonly Dictionary<Type, MethodInfo[]> s_methods = new Dictionary<Type, MethodInfo[]>();
 		static readonly List<GameObject> s_roots = new List<GameObject>();
@@ -98,6 +98,7 @@ namespace UnityEngine
 			Coroutine.Run(Coroutine.Wait.Frame);
 			RunStarts();
 			SendAll(Msg.LateUpdate);
+			Render();
 			RunDestroys();
 			Coroutine.Run(Coroutine.Wait.EndOfFrame);
 			RunDestroys();
@@ -194,6 +195,26 @@ namespace UnityEngine
 				if ((p_msg == Msg.Update || p_msg == Msg.LateUpdate || p_msg == Msg.FixedUpdate) && !l_mb.m_started) continue;
 				Send(l_mb, p_msg, p_arg);
 			}
+		}
+
+		// nothing is drawn, but each enabled camera, in depth order, tells the scripts of the renderers it sees (OnWillRenderObject)
+		static void Render()
+		{
+			List<MonoBehaviour> l_told = s_behaviours.FindAll(b => !b.m_destroyed && b.m_enableSent && Method(b.GetType(), Msg.OnWillRenderObject) != null);
+			if (l_told.Count == 0) return;
+			List<Camera> l_cameras = new List<Camera>((Camera[])Object.FindObjectsOfType(typeof(Camera)));
+			l_cameras.RemoveAll(c => !c.enabled);
+			l_cameras.Sort((a, b) => a.depth.CompareTo(b.depth));
+			foreach (Camera l_camera in l_cameras)
+			{
+				Camera.s_current = l_camera;
+				foreach (MonoBehaviour l_mb in l_told)
+				{
+					Renderer l_renderer = l_mb.m_destroyed ? null : l_mb.GetComponent<Renderer>();
+					if (l_renderer != null && l_renderer.isVisible && (l_camera.cullingMask & (1 << l_mb.gameObject.layer)) != 0) Send(l_mb, Msg.OnWillRenderObject);
+				}
+			}
+			Camera.s_current = null;
 		}
 
 		static void RunStarts()

@@ -29,10 +29,12 @@ namespace UnityEngine
 		}
 	}
 
-	// a bundle found is blank: it holds no assets
+	// a bundle found holds, as its main asset, the view its file holds (JSON, as Resources' prefabs), else nothing
 	public sealed class AssetBundle : Object
 	{
-		public Object mainAsset { get { return null; } }
+		internal Object m_mainAsset;
+
+		public Object mainAsset { get { return m_mainAsset; } }
 
 		public void Unload(bool p_unloadAllLoadedObjects)
 		{
@@ -160,6 +162,10 @@ namespace UnityEngine
 				{
 					m_assetBundle = new AssetBundle();
 					m_assetBundle.name = Path.GetFileNameWithoutExtension(m_url);
+					if (bytes.Length > 0 && bytes[0] == (byte)'{')
+					{
+						m_assetBundle.m_mainAsset = JsonView.Load(text, m_assetBundle.name);
+					}
 				}
 				return m_assetBundle;
 			}

@@ -24,7 +24,7 @@ namespace UnityEngine
 		internal Shader m_replacementShader;
 		internal string m_replacementTag;
 
-		// the camera rendering now: none, as nothing renders
+		// the camera rendering now: set while EngineHost sends OnWillRenderObject
 		internal static Camera s_current;
 
 		public static Camera current { get { return s_current; } }
