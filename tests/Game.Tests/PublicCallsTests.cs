@@ -60,6 +60,30 @@ public class PublicCallsTests : GameTest
 	#region L1 tables
 
 	[Fact]
+	public void ShippedTablesParseIntoTheDefsTheJobsRead()
+	{
+		BrainsssApplication.ReprocessDefs();
+		CharacterDef.ParseGameData();
+		HeroDef.ParseGameData();
+		StringDef.ParseGameData();
+
+		Assert.Equal(new[] { 2, 2, 1 }, PhaseDef.s_phaseDefs.ConvertAll(p => p.m_levels.Count).ToArray());
+		Assert.Equal(2, PhaseDef.Get(1).m_starsNeeded);
+		Assert.True(PhaseDef.Get(2).m_comingSoon);
+		Assert.NotNull(PhaseDef.Get(0).m_comic);
+		Assert.Equal(LevelType.TowerDefense, LevelDef.Get("Level_2_1").Type);
+		Assert.Equal("Level_1_1", Scene.GetLoadName("Level_1_1", "any", true));
+		Assert.True(GlobalsDef.s_dropMax >= GlobalsDef.s_dropMin && GlobalsDef.s_dropMin > 0);
+		Assert.NotNull(AudioClipPicker.GetNextCached("ding"));
+		Assert.Null(AudioClipPicker.GetNextCached("no such picker"));
+		Assert.Single(CharacterDef.Get("c_zombie").m_abilities);
+		Assert.Equal(0, HeroDef.Get("h_tux").m_stars);
+		Assert.NotEmpty(StringDef.GetMatchingStrings("levelTip_"));
+		Assert.NotEmpty(EffectSpawnerDef.Get("es_bite"));
+		Assert.NotEmpty(EffectDef.Get("e_z_bite_MR"));
+	}
+
+	[Fact]
 	public void TableSkipsHeaderLabelAndEmptyRows()
 	{
 		string l_table = "Label\tA\tB\nrow1\t1\t\"x, y\"\n\nrow2\t\t\nrow3\t2.5\t3";
