@@ -102,7 +102,7 @@ public static class Player
 		return l_value;
 	}
 
-	/// <summary>Presses and releases at the centre of the enabled GUITexture of the active object so named.</summary>
+	/// <summary>Presses and releases at the centre of the enabled GUITexture on screen of the active object so named.</summary>
 	public static bool Tap(string p_name)
 	{
 		foreach (GUITexture l_texture in (GUITexture[])UnityEngine.Object.FindObjectsOfType(typeof(GUITexture)))
@@ -110,6 +110,8 @@ public static class Player
 			string l_name = l_texture.gameObject.name;
 			if (!l_texture.enabled || (l_name != p_name && l_name != p_name + "(Clone)")) { continue; }
 			Rect l_r = l_texture.GetScreenRect();
+			// a copy slid off screen (another page of a menu) is not there for a finger
+			if (!new Rect(0f, 0f, Screen.width, Screen.height).Contains(new Vector2(l_r.x + l_r.width * 0.5f, l_r.y + l_r.height * 0.5f))) { continue; }
 			Press(new Vector2(l_r.x + l_r.width * 0.5f, l_r.y + l_r.height * 0.5f));
 			return true;
 		}

@@ -8,7 +8,7 @@ public static class Scenes
 	{
 		EngineHost.RegisterScene("Boot", BuildBoot);
 		EngineHost.RegisterScene("Main", BuildMain);
-		// The level scenes (the scene map's load names) are registered here with the level issue.
+		LevelScenes.Register();
 	}
 
 	// Scene 0: the expansion file check and download screen.
@@ -56,6 +56,7 @@ public static class Scenes
 		l_app.m_globalDialogPlayer = Audio("DialogPlayer", l_go);
 		l_app.m_menuMusic = (AudioClip)Resources.Load("Audio/Music/MainMenu", typeof(AudioClip));
 		l_app.m_audioSourcePrefab3D = Prefab("Prefabs/AudioSource3D");
+		l_app.m_generalSpeechBubble = Prefab("Prefabs/Effects/SpeechBubble");
 		l_app.m_splashClearObjects = new List<GameObject> { l_splash };
 		l_app.splashDelay = 2f;
 		l_app.m_mainMenuBackdropMorningTime = Prefab("Prefabs/Backdrops/MainMenuBackdropMorning");

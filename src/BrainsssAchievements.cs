@@ -18,7 +18,7 @@ public static class BrainsssAchievements
         ReportConvert100Scientists(BrainsssUserStats.TotalScientistsConverted);
         ReportConvertMedicCures50Zombies(BrainsssUserStats.TotalZombiesConverted);
         ReportPlay100GameSessions(BrainsssUserStats.TotalResumes);
-        ReportPlay1kMins(BrainsssUserStats.TotalSessionTime);
+        ReportPlay1kMins(BrainsssUserStats.TotalSessionTime / 60);
         ReportDestory1kRandomObjects(BrainsssUserStats.TotalHumanStructuresDestroyed);
         ReportActivateRage100Times(BrainsssUserStats.TotalRageUsed);
         ReportConvert1kHumansWhileRaging(BrainsssUserStats.TotalHumansConvertedRaging);

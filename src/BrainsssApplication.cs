@@ -875,6 +875,8 @@ public class BrainsssApplication : MonoBehaviour, IApplicationGlobals
 			BrainsssChooseGameMode.CloseDialog();
 			break;
 		case BrainsssMenuItem.CHOOSE_GAMEMODE_HELP_CASUAL:
+			// Closed first, so the help dialog keeps the buttons under it off.
+			BrainsssChooseGameMode.CloseDialog();
 			BrainsssModalDialog.ShowDialog(
 				"CASUAL",
 				"MANAGE A SINGLE GROUP of\nZombies to chase and Convert\nthe HUMANS\n(one finger touch, AUTO CAMERA)",
@@ -882,9 +884,10 @@ public class BrainsssApplication : MonoBehaviour, IApplicationGlobals
 				BrainsssMenuItem.SHOW_CHOOSE_GAMEMODE,
 				true
 				);
-			BrainsssChooseGameMode.CloseDialog();
 			break;
 		case BrainsssMenuItem.CHOOSE_GAMEMODE_HELP_STRATEGY:
+			// Closed first, so the help dialog keeps the buttons under it off.
+			BrainsssChooseGameMode.CloseDialog();
 			BrainsssModalDialog.ShowDialog(
 				"STRATEGY",
 				"MANAGE MULTIPLE GROUPS of\nZombies to chase, TRAP\nand Convert the HUMANS\n(ADVANCED controls, lite RTS)",
@@ -892,7 +895,6 @@ public class BrainsssApplication : MonoBehaviour, IApplicationGlobals
 				BrainsssMenuItem.SHOW_CHOOSE_GAMEMODE,
 				true
 				);
-			BrainsssChooseGameMode.CloseDialog();
 			break;
 		case BrainsssMenuItem.CHOOSE_GAMEMODE_CASUAL:
 			BrainsssGlobals.CasualMode = true;
@@ -1271,9 +1273,10 @@ public class BrainsssApplication : MonoBehaviour, IApplicationGlobals
 			BrainsssFastForward.Reset();
 			BrainsssLevel.PauseGame(true, true);
 			ResetRage();
+			// The comic confirm's "No" comes back here for the same finish, which is scored once.
+			if(GameState != BrainsssGameState.LEVEL_SUCCESS) { BrainsssGlobals.DoLevelScoring(); }
 			GameState = BrainsssGameState.LEVEL_SUCCESS;
 			l_pauseButton.active = false;
-			BrainsssGlobals.DoLevelScoring();
 			// A newly unlocked comic replaces the success screen with the comic confirmation; -1
 			// means none.
 			int l_comicIndex = BrainsssGlobals.GetUnlockedComicIndex();

@@ -75,6 +75,9 @@ public class BrainsssMenu : MonoBehaviour
 
     void Go()
     {
+        // The action (a dialog closing itself) runs first, so a menu the option opens is not undone by it.
+        if(m_runAction != null) { m_runAction(); }
+
         BrainsssApplication.TriggerMenuOption(this);
 
         foreach(GameObject each in m_disableObjects)
@@ -85,8 +88,6 @@ public class BrainsssMenu : MonoBehaviour
         }
 
         BrainsssGlobals.OpenURL(m_URL);
-
-        if(m_runAction != null) { m_runAction(); }
     }
 
     void Update()

@@ -399,8 +399,9 @@ public static class BrainsssModalDialog
 
         int     theHash     = p_data.ConvertToHashCode();
 
-        // A splash or a level load also blocks the dialog, so the two kinds never overlap.
-        if( s_visible || BrainsssModalSplash.IsVisible || Application.isLoadingLevel )
+        // A splash or a level load also blocks the dialog, so the two kinds never overlap; so does
+        // the start screen, which would bring the main menu up live under a modal dialog.
+        if( s_visible || BrainsssModalSplash.IsVisible || Application.isLoadingLevel || GameState == BrainsssGameState.SPLASH )
         {
             // Drops a request that is already waiting or already on screen, so repeated calls do
             // not stack up copies of the same dialog.

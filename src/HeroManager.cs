@@ -165,6 +165,8 @@ public static class HeroManager
 
                 var sourcePrefab     = GetGameObject( "heroesGUI.heroPrefab" );
                 var globalEnable     = ObjectRegister.GetComponent<LinkEnable>( "heroesGUI.global" );
+                // The templates it hid at the end of the last build are shown again to be cloned.
+                globalEnable.enabled = true;
 
                 sourcePrefab.SetActiveRecursively( false );
 
@@ -243,7 +245,8 @@ public static class HeroManager
                         dict.Add( cloned[i], gos[i] );
                         slideCanvas.m_attachedGUIs.Add( gos[i] );
 
-                        gos[i].transform.localPosition = cloned[i].transform.localPosition + offset*placeIndex;
+                        // The canvas moves its GUIs by changes only, so a rebuild on a slid page adds its offset.
+                        gos[i].transform.localPosition = cloned[i].transform.localPosition + offset*placeIndex + new Vector3( slideCanvas.totalSlideX, 0, 0 );
                         gos[i].name += "_" + placeIndex;
                     }
 
@@ -259,7 +262,7 @@ public static class HeroManager
                     else if( isCurrent == true )
                     {
                         bgTexture = bgTextureSelect;
-                        sourceButton.gameObject.active = false;
+                        dict[ sourceButton.gameObject ].active = false;
                         defaultChoice = placeIndex;
                     }
                         

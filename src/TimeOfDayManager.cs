@@ -33,17 +33,16 @@ public static class TimeOfDayManager
         {
             isHallowEen = true;
         }
-	   // Hours at or below morningStart fall through to night, and with the defaults hour 4 is
-	   // still night.
+	   // Each period begins at its start hour; hours before morningStart fall through to night.
 	   TimeOfDay toReturn = TimeOfDay.NIGHT;
         if (isHallowEen)
         {
             toReturn = TimeOfDay.HALLOWEEN;
         }
-	   else if (thisHour > nightStart) { toReturn = TimeOfDay.NIGHT; }
-	   else if (thisHour > sunsetStart) { toReturn = TimeOfDay.SUNSET; }
-	   else if (thisHour > dayStart) { toReturn = TimeOfDay.DAY; }
-	   else if (thisHour > morningStart) { toReturn = TimeOfDay.MORNING; }
+	   else if (thisHour >= nightStart) { toReturn = TimeOfDay.NIGHT; }
+	   else if (thisHour >= sunsetStart) { toReturn = TimeOfDay.SUNSET; }
+	   else if (thisHour >= dayStart) { toReturn = TimeOfDay.DAY; }
+	   else if (thisHour >= morningStart) { toReturn = TimeOfDay.MORNING; }
 
 	   return toReturn;
     }

@@ -241,14 +241,15 @@ public class Zombie : Character
         {
             m_healthMax = Health.Max;
             m_speedMax = Speed.Max;
+            float healthValue = Health.Value, speedValue = Speed.Value;
 
             SetMaxHealth(Health.Max * BrainsssApplication.RageHealthScale);
             SetMaxSpeed(Speed.Max * BrainsssApplication.RageSpeedScale);
 
             // Current values are scaled too, keeping the same fraction of the new maximum, e.g. 40
             // of 100 health at scale 1.5 becomes 60 of 150.
-            Health.Value *= BrainsssApplication.RageHealthScale;
-            Speed.Value *= BrainsssApplication.RageSpeedScale;
+            Health.Value = healthValue * BrainsssApplication.RageHealthScale;
+            Speed.Value = speedValue * BrainsssApplication.RageSpeedScale;
 
             StartCoroutine(SpawnRageEffect());
 
@@ -259,8 +260,11 @@ public class Zombie : Character
             StopRageEffect();
 
             // Only the maxima are restored; the current health and speed are not scaled back here.
+            float healthValue = Health.Value, speedValue = Speed.Value;
             SetMaxHealth(m_healthMax);
             SetMaxSpeed(m_speedMax);
+            Health.Value = healthValue;
+            Speed.Value = speedValue;
 
             m_isRaging = false;
         }

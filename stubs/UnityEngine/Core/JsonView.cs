@@ -31,7 +31,8 @@ namespace UnityEngine
 			return null;
 		}
 
-		internal static GameObject Load(string p_json, string p_name)
+		// p_built gets the root before its fields are read, so prefabs that refer to each other load once (as Unity's assets)
+		internal static GameObject Load(string p_json, string p_name, Action<GameObject> p_built = null)
 		{
 			bool l_asset = EngineHost.s_buildingAsset;
 			EngineHost.s_buildingAsset = true;
@@ -41,6 +42,7 @@ namespace UnityEngine
 				{
 					List<KeyValuePair<object, JsonElement>> l_fields = new List<KeyValuePair<object, JsonElement>>();
 					GameObject l_root = Build(l_doc.RootElement, null, l_fields);
+					p_built?.Invoke(l_root);
 					foreach (KeyValuePair<object, JsonElement> l_entry in l_fields) SetFields(l_entry.Key, l_entry.Value, l_root);
 					return l_root;
 				}

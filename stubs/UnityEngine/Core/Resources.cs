@@ -35,7 +35,7 @@ namespace UnityEngine
 			l_files.Sort((a, b) => Rank(a).CompareTo(Rank(b)));
 			foreach (string l_file in l_files)
 			{
-				Object l_o = LoadFile(l_file, l_name, p_type);
+				Object l_o = LoadFile(l_file, l_name, p_type, l_key);
 				if (l_o == null) continue;
 				s_cache[l_key] = l_o;
 				return l_o;
@@ -49,13 +49,13 @@ namespace UnityEngine
 			return l_ext == ".json" ? 0 : l_ext == ".txt" || l_ext == ".bytes" ? 1 : 2;
 		}
 
-		static Object LoadFile(string p_file, string p_name, Type p_type)
+		static Object LoadFile(string p_file, string p_name, Type p_type, string p_key)
 		{
 			string l_ext = Path.GetExtension(p_file).ToLowerInvariant();
 			Object l_o = null;
 			if (l_ext == ".json" && p_type.IsAssignableFrom(typeof(GameObject)))
 			{
-				l_o = JsonView.Load(File.ReadAllText(p_file), p_name);
+				l_o = JsonView.Load(File.ReadAllText(p_file), p_name, g => s_cache[p_key] = g);
 			}
 			else if (Array.IndexOf(s_images, l_ext) >= 0 && p_type.IsAssignableFrom(typeof(Texture2D)))
 			{
