@@ -730,9 +730,9 @@ public static class BrainsssGlobals
             s_userLevelScoreStatus.m_lastTimer = lastTimer;
             s_userLevelScoreStatus.m_thisTimer = thisTimer;
             if (score == 1) 
-                s_userLevelScoreStatus.m_nextTimer = s_currentLevel.TwoStarScore;
+                s_userLevelScoreStatus.m_nextTimer = CasualMode ? s_currentLevel.m_casualTwoStarScore : s_currentLevel.TwoStarScore;
             else if (score == 2) 
-                s_userLevelScoreStatus.m_nextTimer = s_currentLevel.ThreeStarScore;
+                s_userLevelScoreStatus.m_nextTimer = CasualMode ? s_currentLevel.m_casualThreeStarScore : s_currentLevel.ThreeStarScore;
             else if (thisTimer >= lastTimer)
                 s_userLevelScoreStatus.m_nextTimer = lastTimer - 1;
 
@@ -755,9 +755,9 @@ public static class BrainsssGlobals
             s_userLevelScoreStatus.m_lastCounterScore = lastSaved;
             s_userLevelScoreStatus.m_thisCounterScore = thisSaved;
             if (score == 1) 
-                s_userLevelScoreStatus.m_nextCounterScore = (int)s_currentLevel.TwoStarScore;
+                s_userLevelScoreStatus.m_nextCounterScore = (int)(CasualMode ? s_currentLevel.m_casualTwoStarScore : s_currentLevel.TwoStarScore);
             else if (score == 2) 
-                s_userLevelScoreStatus.m_nextCounterScore = (int)s_currentLevel.ThreeStarScore;
+                s_userLevelScoreStatus.m_nextCounterScore = (int)(CasualMode ? s_currentLevel.m_casualThreeStarScore : s_currentLevel.ThreeStarScore);
             else if (thisSaved < lastSaved)
                 s_userLevelScoreStatus.m_nextCounterScore = lastSaved + 1;
 
@@ -775,9 +775,9 @@ public static class BrainsssGlobals
             s_userLevelScoreStatus.m_lastCounterScore = lastEscaped;
             s_userLevelScoreStatus.m_thisCounterScore = thisEscaped;
             if (score == 1) 
-                s_userLevelScoreStatus.m_nextCounterScore = (int)s_currentLevel.TwoStarScore;
+                s_userLevelScoreStatus.m_nextCounterScore = (int)(CasualMode ? s_currentLevel.m_casualTwoStarScore : s_currentLevel.TwoStarScore);
             else if (score == 2) 
-                s_userLevelScoreStatus.m_nextCounterScore = (int)s_currentLevel.ThreeStarScore;
+                s_userLevelScoreStatus.m_nextCounterScore = (int)(CasualMode ? s_currentLevel.m_casualThreeStarScore : s_currentLevel.ThreeStarScore);
             else if (thisEscaped > lastEscaped)
                 s_userLevelScoreStatus.m_nextCounterScore = lastEscaped - 1;
             

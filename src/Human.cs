@@ -158,7 +158,7 @@ public class Human : Character
         if (Killed) return;
         base.Kill();
 
-        BrainsssApplication.Event_HumanKilled(this);
+        if (!m_escaped) BrainsssApplication.Event_HumanKilled(this);
         BrainsssApplication.PlayAudioClipPicker("HumanDeath", m_voiceBox);
         StartCoroutine(DestoryAfterAnimation(5f));
     }

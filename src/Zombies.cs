@@ -185,7 +185,7 @@ public class Zombie : Character
         // alone.
         CheckRage();
 
-        BrainsssApplication.Event_ZombieKilled(this);
+        if (!m_escaped) BrainsssApplication.Event_ZombieKilled(this);
         BrainsssApplication.PlayAudioClipPicker("ZombieDeath", m_voiceBox);
         StartCoroutine(DestoryAfterAnimation(5.0f));
     }

@@ -1,0 +1,659 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Playing a level from the player (jobs A10-A14, G1-G14): the levels of the scene map as the player builds them,
+/// driven through the game's own menus, taps and drags, and the rules they rest on.
+/// </summary>
+public class LevelPlayTests : GameTest
+{
+	public LevelPlayTests()
+	{
+		// a fresh install's save store; the game's statics that outlive a level start clean
+		SaveGameData.LoadData();
+		BrainsssGlobals.GameState = BrainsssGameState.NONE;
+		BrainsssGlobals.CurrentLevel = null;
+		BrainsssFastForward.Reset();
+		UnityEngine.Random.seed = 7;
+	}
+
+	// frames until p_done, bounded in real time: bundles load in the background
+	static void Until(Func<bool> p_done, float p_realSeconds = 10f)
+	{
+		Stopwatch l_clock = Stopwatch.StartNew();
+		while (!p_done() && l_clock.Elapsed.TotalSeconds < p_realSeconds)
+		{
+			EngineHost.Step(Player.c_step);
+		}
+		Assert.True(p_done());
+	}
+
+	void Boot()
+	{
+		Player.Start(m_dataPath);
+		Run(0.5f);
+		Tap("DownloadButton");
+		Until(() => BrainsssGlobals.GameState == BrainsssGameState.MAIN_MENU);
+		Run(0.5f);
+	}
+
+	// the level menu's play button starts a level by its UID
+	void Play(string p_level)
+	{
+		Boot();
+		BrainsssApplication.TriggerMenuOption(BrainsssMenuItem.LEVEL, p_level, string.Empty);
+		Until(LevelIn);
+	}
+
+	static bool LevelIn()
+	{
+		return !BrainsssLevel.IsNullInstance && ObjectRegister.GetObject<GameObject>("GameGUIPauseButton") != null;
+	}
+
+	static List<T> Alive<T>() where T : Character
+	{
+		List<T> l_found = new List<T>();
+		foreach (T l_c in (T[])UnityEngine.Object.FindObjectsOfType(typeof(T)))
+		{
+			if (!l_c.Killed) l_found.Add(l_c);
+		}
+		return l_found;
+	}
+
+	static GameObject Named(string p_name)
+	{
+		foreach (Transform l_t in (Transform[])UnityEngine.Object.FindObjectsOfType(typeof(Transform)))
+		{
+			if (l_t.name == p_name) return l_t.gameObject;
+		}
+		return null;
+	}
+
+	// a finger as the player's commands move it (touch, drag, tap), frames at the player's step without its wall clock
+	static void Finger(Vector2 p_at, TouchPhase p_phase, Vector2 p_delta)
+	{
+		EngineHost.SetTouches(new Touch(0, p_at, p_delta, p_phase));
+		EngineHost.SetMouse(p_at, p_phase != TouchPhase.Ended);
+		EngineHost.Step(Player.c_step);
+	}
+
+	static void Press(Vector2 p_at)
+	{
+		Finger(p_at, TouchPhase.Began, Vector2.zero);
+		Finger(p_at, TouchPhase.Ended, Vector2.zero);
+		EngineHost.Step(Player.c_step);
+	}
+
+	static void Drag(Vector2 p_from, Vector2 p_to)
+	{
+		Finger(p_from, TouchPhase.Began, Vector2.zero);
+		for (int i = 1; i <= 10; i++)
+		{
+			Finger(Vector2.Lerp(p_from, p_to, i / 10f), TouchPhase.Moved, (p_to - p_from) / 10f);
+		}
+		Finger(p_to, TouchPhase.Ended, Vector2.zero);
+		EngineHost.Step(Player.c_step);
+	}
+
+	static bool Tap(string p_name)
+	{
+		foreach (GUITexture l_texture in (GUITexture[])UnityEngine.Object.FindObjectsOfType(typeof(GUITexture)))
+		{
+			Rect l_r = l_texture.GetScreenRect();
+			Vector2 l_at = new Vector2(l_r.x + l_r.width * 0.5f, l_r.y + l_r.height * 0.5f);
+			if (l_texture.enabled && l_texture.name == p_name && l_at.x > 0f && l_at.x < 960f)
+			{
+				Press(l_at);
+				return true;
+			}
+		}
+		return false;
+	}
+
+	static Vector2 OnScreen(Vector3 p_world)
+	{
+		return Camera.main.WorldToScreenPoint(p_world);
+	}
+
+	// a finger painted across every zombie
+	static void PaintZombies()
+	{
+		Vector2 l_min = new Vector2(float.MaxValue, float.MaxValue), l_max = -l_min;
+		foreach (Zombie l_z in Alive<Zombie>())
+		{
+			l_min = Vector2.Min(l_min, OnScreen(l_z.Position));
+			l_max = Vector2.Max(l_max, OnScreen(l_z.Position));
+		}
+		Drag(new Vector2(l_min.x - 30f, l_max.y + 10f), new Vector2(l_max.x + 30f, l_min.y - 10f));
+	}
+
+	static void Send(Vector3 p_world)
+	{
+		Press(OnScreen(p_world));
+		Run(0.3f);
+	}
+
+	// every zombie sent at the humans, until they are all converted (or p_seconds pass)
+	static void ConvertAll(float p_seconds = 40f)
+	{
+		PaintZombies();
+		Send(new Vector3(0f, 0f, 4f));
+		for (float t = 0; t < p_seconds && Alive<Human>().Count > 0; t += 0.5f)
+		{
+			Run(0.5f);
+		}
+	}
+
+	static string Screen()
+	{
+		return Player.ScreenText();
+	}
+
+	[Fact]
+	public void A10_PlayOnTheLevelMenuLoadsTheLevelBehindItsLoadingScreen()
+	{
+		Boot();
+		foreach (string l_button in new[] { "PlayButton", "StrategyButton", "PhaseButton" })
+		{
+			Assert.True(Tap(l_button));
+			Run(0.5f);
+		}
+		Assert.True(Tap("PlayButton"));
+		bool l_loading = false;
+		Until(() => { l_loading |= Screen().Contains("text LevelTitle: LEVEL 1-1") && Screen().Contains("Tip: TIP:"); return LevelIn(); });
+
+		Assert.True(l_loading);
+		Assert.Equal(BrainsssGameState.LEVEL, BrainsssGlobals.GameState);
+		Assert.Equal("Level_1_1", BrainsssGlobals.CurrentLevel.UID);
+		Assert.Contains("button GamePauseButton", Screen());
+		Assert.Equal(4, Alive<Zombie>().Count);
+		Assert.Equal(6, Alive<Human>().Count);
+		Assert.Equal(1, BrainsssUserStats.GetLevelCounter("Level_1_1", 0, BrainsssUserStats.LevelKeys.playCount));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void G1_G2_APaintedSelectionWalksRoundTheBlockToATapAndADoubleTapAddsAWaypoint()
+	{
+		Play("Level_1_1");
+		List<Zombie> l_zombies = Alive<Zombie>();
+		PaintZombies();
+		Assert.All(l_zombies, z => Assert.True(z.ShowSelection));
+		Assert.Equal(4, BrainsssLevel.InterfaceManager.selectedZombies.Count);
+
+		Send(new Vector3(0f, 0f, 2f));
+		Assert.True(BrainsssLevel.ZombieTarget.active);
+		Assert.All(l_zombies, z => Assert.Equal("followingPath", z.StateMachine.CurrentState.Name));
+		Assert.False(BrainsssLevel.Paused);
+		for (int i = 0; i < 40; i++)
+		{
+			Run(0.2f);
+			// the block at x -2..2, z -6..0 has no nav nodes: the path goes round it
+			Assert.DoesNotContain(l_zombies, z => z != null && Mathf.Abs(z.Position.x) < 1.8f && z.Position.z > -5.8f && z.Position.z < -0.2f);
+		}
+		Assert.Contains(l_zombies, z => z != null && z.Position.z > 0f);
+
+		PaintZombies();
+		Vector2 l_at = OnScreen(new Vector3(-6f, 0f, -3f));
+		Press(l_at);
+		Press(l_at);
+		Run(0.3f);
+		Assert.NotNull(Named("targetWaypoint(Clone)"));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void G3_SelectAllSplitAndGroupButtons()
+	{
+		Boot();
+		BrainsssUserStats.SetValue(BrainsssUserStats.GlobalKeys.groupingToolbar, true);
+		BrainsssApplication.TriggerMenuOption(BrainsssMenuItem.LEVEL, "Level_1_1", string.Empty);
+		Until(LevelIn);
+		Run(0.5f);
+		InterfaceManager l_im = BrainsssLevel.InterfaceManager;
+
+		Tap("SelectAllButton");
+		Assert.Equal(4, l_im.selectedZombies.Count);
+		Tap("GroupSet1");
+		Assert.Contains("GroupText1: 04", Screen());
+		Tap("SplitButton");
+		Assert.Equal(2, l_im.selectedZombies.Count);
+		Tap("Group1");
+		Assert.Equal(4, l_im.selectedZombies.Count);
+		foreach (BrainsssUserStats.LevelKeys l_key in new[] { BrainsssUserStats.LevelKeys.selectAllUsed, BrainsssUserStats.LevelKeys.splitUsed,
+			BrainsssUserStats.LevelKeys.groupSetUsed, BrainsssUserStats.LevelKeys.groupSelectUsed })
+		{
+			Assert.Equal(1, BrainsssUserStats.GetLevelCounter("Level_1_1", 0, l_key));
+		}
+	}
+
+	[Fact]
+	public void G4_TwoFingersPanTheCameraWithinItsLimitsAndKeysZoom()
+	{
+		Play("Level_1_1");
+		Transform l_pan = BrainsssLevel.CameraPanTransform;
+		Vector3 l_start = l_pan.position;
+		// two fingers dragged right to left across the screen: the camera follows, then the limits hold it
+		for (int i = 0; i <= 60; i++)
+		{
+			TouchPhase l_phase = i == 0 ? TouchPhase.Began : i == 60 ? TouchPhase.Ended : TouchPhase.Moved;
+			Vector2 l_move = new Vector2(-15f, 0f);
+			EngineHost.SetTouches(new Touch(0, new Vector2(900f - 15f * i, 300f), l_move, l_phase), new Touch(1, new Vector2(930f - 15f * i, 340f), l_move, l_phase));
+			EngineHost.Step(Player.c_step);
+		}
+		Run(0.2f);
+		Assert.InRange(l_pan.position.x, l_start.x + 20f, 45f);
+
+		Player.Key("Minus");
+		Run(1f);
+		Assert.Equal(-24f, BrainsssLevel.CameraZoomTransform.localPosition.z, 2);
+		Player.Key("Plus");
+		Run(1f);
+		Player.Key("Plus");
+		Run(1f);
+		Assert.Equal(-11f, BrainsssLevel.CameraZoomTransform.localPosition.z, 2);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void A11_PauseFreezesTheLevelAndShowsItsGoalAndStarTargetsThenResumes()
+	{
+		Play("Level_1_1");
+		PaintZombies();
+		Send(new Vector3(0f, 0f, -10f));
+		Run(1f);
+		Assert.True(Tap("GamePauseButton"));
+		float l_time = BrainsssLevel.GameTime;
+		bool l_flash = false;
+		for (int i = 0; i < 60; i++)
+		{
+			Run(1f / 30f);
+			l_flash |= Screen().Contains("LevelTimer: --:--");
+		}
+		Assert.Equal(BrainsssGameState.PAUSE_MENU, BrainsssGlobals.GameState);
+		Assert.Equal(l_time, BrainsssLevel.GameTime);
+		Assert.True(l_flash);
+		string l_screen = Screen();
+		Assert.Contains("LevelGoal: Convert every human | before the time runs out.", l_screen);
+		Assert.Contains("ScoreNeeded3: 01:00 OR FASTER TIME", l_screen);
+		Assert.DoesNotContain("button GamePauseButton", l_screen);
+
+		Assert.True(Tap("ResumeButton"));
+		Run(1f);
+		Assert.Equal(BrainsssGameState.LEVEL, BrainsssGlobals.GameState);
+		Assert.True(BrainsssLevel.GameTime > l_time + 0.9f);
+		// the app sent to the background and back comes back paused
+		EngineHost.Pause(true);
+		EngineHost.Pause(false);
+		Run(0.5f);
+		Assert.Equal(BrainsssGameState.PAUSE_MENU, BrainsssGlobals.GameState);
+		Assert.True(BrainsssLevel.Paused);
+	}
+
+	[Fact]
+	public void A12_RestartAndQuitAskFirstThenReloadOrLeave()
+	{
+		Play("Level_1_1");
+		PaintZombies();
+		Send(new Vector3(0f, 0f, 4f));
+		Run(6f);
+		Tap("GamePauseButton");
+		Run(0.5f);
+		Tap("RestartButton");
+		Run(0.5f);
+		Assert.Contains("Title: RESTART THIS LEVEL?", Screen());
+		Tap("ConfirmRestartNoButton");
+		Run(0.5f);
+		Assert.Contains("button ResumeButton", Screen());
+		Tap("RestartButton");
+		Run(0.5f);
+		Tap("ConfirmRestartYesButton");
+		Until(() => LevelIn() && BrainsssLevel.GameTime == 0f && Alive<Human>().Count == 6);
+		Assert.Equal(BrainsssGameState.LEVEL, BrainsssGlobals.GameState);
+
+		Run(0.5f);
+		Tap("GamePauseButton");
+		Run(0.5f);
+		Tap("QuitLevelButton");
+		Run(0.5f);
+		Assert.Contains("Title: QUIT THIS LEVEL?", Screen());
+		Tap("ConfirmQuitYesButton");
+		Until(() => BrainsssGlobals.GameState == BrainsssGameState.LEVEL_MENU);
+		Assert.True(BrainsssLevel.IsNullInstance);
+		foreach (BrainsssUserStats.LevelKeys l_key in new[] { BrainsssUserStats.LevelKeys.retries, BrainsssUserStats.LevelKeys.midLevelRetries,
+			BrainsssUserStats.LevelKeys.quits, BrainsssUserStats.LevelKeys.midLevelQuits })
+		{
+			Assert.Equal(1, BrainsssUserStats.GetLevelCounter("Level_1_1", 0, l_key));
+		}
+		Assert.Equal(2, BrainsssUserStats.GetLevelCounter("Level_1_1", 0, BrainsssUserStats.LevelKeys.playCount));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void G5_G12_ZombiesConvertEveryHumanAndConversionsDropBucks()
+	{
+		Play("Level_1_1");
+		PaintZombies();
+		Send(new Vector3(0f, 0f, 4f));
+		int l_coins = 0;
+		for (float t = 0; t < 40f && Alive<Human>().Count > 0; t += 0.1f)
+		{
+			Run(0.1f);
+			l_coins = Mathf.Max(l_coins, ((BrainsssBucksCoin[])UnityEngine.Object.FindObjectsOfType(typeof(BrainsssBucksCoin))).Length);
+		}
+		Run(1.5f);
+		Assert.Equal(10, Alive<Zombie>().Count);
+		Assert.Equal(6, BrainsssUserStats.TotalHumansConverted);
+		Assert.All(Alive<Zombie>(), z => Assert.StartsWith(z.character == "c_tux" ? "Hero_Tux" : "Zombie", z.name));
+		Assert.InRange(l_coins, 5, 10);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void G6_HumansFleeAndPoliceShootWhileZombiesConvertThem()
+	{
+		Play("Level_1_2");
+		PaintZombies();
+		Send(new Vector3(0f, 0f, 4f));
+		bool l_fled = false, l_shot = false;
+		for (float t = 0; t < 40f && Alive<Human>().Count > 0; t += 0.1f)
+		{
+			Run(0.1f);
+			l_fled |= Alive<Human>().Exists(h => h.StateMachine.CurrentState.Name == "fleeing");
+			l_shot |= Alive<Zombie>().Exists(z => z.GetHealth() < z.Health.Max && z.GetHealth() > 0f);
+		}
+		Assert.True(l_fled);
+		Assert.True(l_shot);
+		Assert.Equal(2, BrainsssUserStats.TotalPoliceConverted);
+	}
+
+	[Fact]
+	public void G6_AMedicsCureTurnsAWoundedZombieBackIntoAHuman()
+	{
+		Play("Level_2_2");
+		Run(0.5f);
+		Tap("SelectAllButton");
+		Tap("SplitButton");
+		Tap("SplitButton");
+		List<Zombie> l_sent = BrainsssLevel.InterfaceManager.selectedZombies;
+		Assert.Single(l_sent);
+		Zombie l_zombie = l_sent[0];
+		l_zombie.Health.Value = 10f;
+		Send(new Vector3(7f, 0f, 3f));
+		Until(() => BrainsssUserStats.TotalZombiesConverted > 0);
+		Run(1.5f);
+		Assert.True(l_zombie == null);
+		Assert.Equal(3, Alive<Zombie>().Count);
+	}
+
+	[Fact]
+	public void G7_G10_ForcedToFleeHumansEscapeATowerDefenseLevelAndFailIt()
+	{
+		Play("Level_2_1");
+		PaintZombies();
+		Send(new Vector3(0f, 0f, -10f));
+		Run(19f);
+		Assert.DoesNotContain(Alive<Human>(), h => h.StateMachine.CurrentState.Name == "fleeing");
+		Assert.Contains("LevelEscape: 00", Screen());
+		Until(() => BrainsssGlobals.GameState == BrainsssGameState.LEVEL_FAILURE && Screen().Contains("Description: Too many humans escaped!"));
+		Assert.Equal(3, BrainsssLevel.EntityManger.m_escapedHumansCount);
+		Assert.Equal(0, BrainsssUserStats.TotalHumansKilled);
+		Assert.Contains("LevelEscape: 03", Screen());
+		Assert.Equal(BrainsssLevelStateResult.FailureMaxHumansEscaped, BrainsssGlobals.LevelStateManager.Result);
+	}
+
+	[Fact]
+	public void A14_LosingEveryZombieShowsTheFailureScreenWithATip()
+	{
+		Play("Level_1_2");
+		PaintZombies();
+		// the pit at the south-west kills the zombies that walk in
+		Send(new Vector3(-6f, 0f, -10f));
+		Until(() => BrainsssGlobals.GameState == BrainsssGameState.LEVEL_FAILURE && Screen().Contains("Heading: 1-2 FAILED!"));
+		Run(0.5f);
+		string l_screen = Screen();
+		Assert.Contains(BrainsssGlobals.CurrentLevel.FailureZombiesDead, d => l_screen.Contains("Description: " + d.Replace("\n", " | ")));
+		Assert.Matches("text Tip: (Paint|Tap|Watch|Shake)", l_screen);
+		Assert.Contains("button FailureRestartButton", l_screen);
+		Assert.Equal(4, BrainsssUserStats.TotalZombiesKilled);
+		Assert.Equal(1, BrainsssUserStats.GetLevelCounter("Level_1_2", 0, BrainsssUserStats.LevelKeys.failure));
+
+		Tap("FailureRestartButton");
+		Until(() => LevelIn() && Alive<Zombie>().Count == 4);
+		Assert.Equal(BrainsssGameState.LEVEL, BrainsssGlobals.GameState);
+		Assert.Equal(0, BrainsssUserStats.GetLevelCounter("Level_1_2", 0, BrainsssUserStats.LevelKeys.midLevelRetries));
+	}
+
+	[Fact]
+	public void A13_ConvertingEveryHumanScoresStarsAndBucksThenLeadsToTheNextLevel()
+	{
+		Play("Level_1_1");
+		ConvertAll();
+		Until(() => Screen().Contains("Heading: 1-1 COMPLETE!"));
+		// the star and bucks counts run up to the new totals
+		Run(3f);
+		string l_screen = Screen();
+		float l_time = Mathf.Floor(BrainsssLevel.GameTime);
+		Assert.Contains("ScoreSlot: " + BrainsssLevelStateManager.TimeToString(l_time), l_screen);
+		Assert.Equal(l_time, BrainsssUserStats.GetLevelCounter("Level_1_1", 0f, BrainsssUserStats.LevelKeys.bestTime));
+		// the level's score for the time; new stars (at most three a level) bring 25 bucks each, the rest are dropped coins
+		int l_score = BrainsssGlobals.CurrentLevel.GetScoreLevel(l_time, true);
+		Assert.Equal(l_score, BrainsssUserStats.GetLevelStarsCollected("Level_1_1", 0));
+		Assert.Equal(Mathf.Min(3, l_score), BrainsssUserStats.TotalStarsCollected);
+		Assert.Contains("BucksCount: " + string.Format("{0, 2:00}", BrainsssUserStats.TotalBrainsssBucks), l_screen);
+		Assert.Equal(0, (BrainsssUserStats.TotalBrainsssBucks - 25 * Mathf.Min(3, l_score)) % 5);
+		Assert.Contains("Stars" + Mathf.Min(3, l_score) + "Text: STARS: " + Mathf.Min(3, l_score), l_screen);
+
+		Tap("NextLevelButton");
+		Until(() => LevelIn() && BrainsssGlobals.CurrentLevel.UID == "Level_1_2" && Alive<Human>().Count == 6);
+		Assert.Equal(BrainsssGameState.LEVEL, BrainsssGlobals.GameState);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void A13_InCasualModeStarsAndTheNextStarTargetFollowTheCasualThresholds()
+	{
+		Boot();
+		BrainsssGlobals.CasualMode = true;
+		BrainsssApplication.TriggerMenuOption(BrainsssMenuItem.LEVEL, "Level_1_1", string.Empty);
+		Until(LevelIn);
+		// casual mode selects every zombie itself; a slow finish, past the normal two-star time
+		Send(new Vector3(0f, 0f, -10f));
+		Run(95f);
+		Send(new Vector3(0f, 0f, 4f));
+		Until(() => Screen().Contains("Heading: 1-1 COMPLETE!"));
+		Run(3f);
+		float l_time = Mathf.Floor(BrainsssLevel.GameTime);
+		LevelDef l_level = BrainsssGlobals.CurrentLevel;
+		int l_score = l_time <= l_level.m_casualThreeStarScore ? 3 : l_time <= l_level.m_casualTwoStarScore ? 2 : 1;
+		Assert.Contains("Stars" + l_score + "Text: STARS: " + l_score, Screen());
+		float l_next = l_score == 1 ? l_level.m_casualTwoStarScore : l_level.m_casualThreeStarScore;
+		Assert.Contains("ScoreNeededLine01: Finish in " + BrainsssLevelStateManager.TimeToString(l_next) + " or less", Screen());
+		BrainsssGlobals.CasualMode = false;
+	}
+
+	[Fact]
+	public void G8_RageFillsFromConversionsAndItsButtonBoostsTheZombiesForItsTime()
+	{
+		Play("Level_1_1");
+		// the level kept going when its humans are gone, so the rage can run out
+		BrainsssGlobals.LevelStateManager.m_successKillAllHumans = false;
+		PaintZombies();
+		Send(new Vector3(0f, 0f, 4f));
+		Until(() => Screen().Contains("button RageButton"));
+		Assert.Equal(5, BrainsssUserStats.TotalHumansConverted);
+		Zombie l_zombie = Alive<Zombie>().Find(z => z.character == "c_zombie");
+		float l_health = l_zombie.Health.Max;
+		Run(0.5f);
+		Tap("RageButton");
+		Run(0.1f);
+		Assert.True(BrainsssGlobals.RageActive);
+		Assert.Contains("RageActiveText: RAGE!", Screen());
+		Assert.Equal(l_health * 2f, l_zombie.Health.Max, 3);
+		Assert.Equal(1, BrainsssUserStats.GetLevelCounter("Level_1_1", 0, BrainsssUserStats.LevelKeys.rageUsed));
+
+		Run(9.5f);
+		Assert.True(BrainsssGlobals.RageActive);
+		Run(0.6f);
+		Assert.False(BrainsssGlobals.RageActive);
+		Assert.Equal(0f, BrainsssApplication.RageValue);
+		Assert.Equal(l_health, l_zombie.Health.Max, 3);
+		Assert.DoesNotContain("RageActiveText", Screen());
+	}
+
+	[Fact]
+	public void Rules_AShakeStartsRageWhichKeepsHealthAsAShareAndOnlyEverFalls()
+	{
+		Play("Level_1_1");
+		PaintZombies();
+		Send(new Vector3(0f, 0f, -10f));
+		BrainsssApplication.RageValue = 4f;
+		BrainsssApplication.TriggerRage();
+		Assert.False(BrainsssGlobals.RageActive);
+		BrainsssApplication.RageValue = 50f;
+		Assert.Equal(5f, BrainsssApplication.RageValue);
+		Zombie l_zombie = Alive<Zombie>().Find(z => z.character == "c_zombie");
+		l_zombie.Health.Value = 50f;
+
+		Player.Shake();
+		Run(0.1f);
+		Assert.True(BrainsssGlobals.RageActive);
+		Assert.Equal(220f, l_zombie.Health.Max, 3);
+		Assert.Equal(100f, l_zombie.GetHealth(), 3);
+		BrainsssApplication.RageValue += 1f;
+		Assert.Equal(5f, BrainsssApplication.RageValue);
+
+		Run(10.5f);
+		Assert.False(BrainsssGlobals.RageActive);
+		Assert.Equal(110f, l_zombie.Health.Max, 3);
+		Assert.Equal(100f, l_zombie.GetHealth(), 3);
+	}
+
+	[Fact]
+	public void G9_FastForwardComesAfterTheLevelsTimeAndDoublesTheGameSpeed()
+	{
+		Play("Level_1_1");
+		PaintZombies();
+		Send(new Vector3(0f, 0f, -10f));
+		Run(18f);
+		Assert.DoesNotContain("FastForwardButton", Screen());
+		Run(2.5f);
+		Assert.True(Tap("FastForwardButton"));
+		Assert.Equal(2f, Time.timeScale);
+		Assert.Contains("button NormalSpeedButton", Screen());
+		Run(0.5f);
+		Tap("NormalSpeedButton");
+		Assert.Equal(1f, Time.timeScale);
+		// the fast game speed option makes both speeds 40% faster
+		BrainsssUserStats.SetValue(BrainsssUserStats.GlobalKeys.gameSpeed, 1);
+		Run(0.5f);
+		Tap("FastForwardButton");
+		Assert.Equal(2.8f, Time.timeScale, 3);
+		// pausing drops it
+		Tap("GamePauseButton");
+		Assert.Equal(1f, Time.timeScale);
+		Run(0.5f);
+		Tap("ResumeButton");
+		Assert.Equal(1.4f, Time.timeScale, 3);
+	}
+
+	[Fact]
+	public void G9_OtherLevelTypesOfferFastForwardOnlyOnceTheyHaveThreeStars()
+	{
+		Play("Level_1_2");
+		PaintZombies();
+		Send(new Vector3(0f, 0f, -10f));
+		Run(35f);
+		Assert.DoesNotContain("FastForwardButton", Screen());
+		BrainsssUserStats.SetLevelStarsCollected("Level_1_2", 3);
+		Run(0.1f);
+		Assert.Contains("button FastForwardButton", Screen());
+	}
+
+	[Fact]
+	public void G11_TheChosenHeroTakesItsSlotAndItsPowerupCounts()
+	{
+		Play("Level_1_1");
+		Zombie l_hero = BrainsssEntityManager.m_hero;
+		Assert.Equal("c_tux", l_hero.character);
+		Assert.Equal(new Vector3(0f, 0f, -9f), l_hero.Position);
+		Assert.DoesNotContain(Alive<Zombie>(), z => z.m_heroSlot);
+		// Tux's powerup: zombie health +10%
+		Assert.Equal(165f, l_hero.Health.Max, 3);
+		Assert.All(Alive<Zombie>().FindAll(z => z != l_hero), z => Assert.Equal(110f, z.Health.Max, 3));
+	}
+
+	[Fact]
+	public void G13_TheRadarMarksCharactersOffScreen()
+	{
+		Play("Level_1_1");
+		Run(0.5f);
+		Assert.Equal(0, RadarIcons());
+		BrainsssLevel.CameraPanTransform.position += new Vector3(30f, 0f, 0f);
+		Run(0.5f);
+		Assert.InRange(RadarIcons(), 1, 10);
+		Assert.Contains("GroupOff", Named("ArrowOff").transform.parent.name);
+	}
+
+	static int RadarIcons()
+	{
+		int l_count = 0;
+		foreach (GUITexture l_t in (GUITexture[])UnityEngine.Object.FindObjectsOfType(typeof(GUITexture)))
+		{
+			if (l_t.enabled && l_t.name.StartsWith("_radarBlitCache")) l_count++;
+		}
+		return l_count;
+	}
+
+	[Fact]
+	public void G14_CharactersSpeakTheirVoiceLinesUnderASpeechBubble()
+	{
+		Play("Level_1_1");
+		PaintZombies();
+		Send(new Vector3(0f, 0f, 4f));
+		SpeechBubble l_bubble = null;
+		Until(() => (l_bubble = (SpeechBubble)UnityEngine.Object.FindObjectOfType(typeof(SpeechBubble))) != null);
+		Character l_speaker = l_bubble.m_target.GetComponent<Character>();
+		Assert.NotNull(l_speaker.m_voiceBox.clip);
+		Assert.True(VoiceBox.HasExpression(l_speaker.m_voiceBoxCharacter, "idle"));
+		Run(0.1f);
+		Assert.Equal(l_speaker.Position + l_bubble.m_offset, l_bubble.transform.position);
+	}
+
+	[Fact]
+	public void Rules_StarsFromTheLevelTableAndTheCasualThresholds()
+	{
+		LevelDef.ParseGameData();
+		LevelDef l_timeTrial = LevelDef.Get("Level_1_1"), l_survival = LevelDef.Get("Level_1_2"), l_towerDefense = LevelDef.Get("Level_2_1");
+		Assert.Equal(new[] { 4, 3, 2, 1 }, new[] { 30f, 60f, 90f, 91f }.Select(t => l_timeTrial.GetScoreLevel(t, true)));
+		Assert.Equal(new[] { 4, 3, 2, 1 }, new[] { 8, 6, 4, 3 }.Select(n => l_survival.GetScoreLevel(n)));
+		Assert.Equal(new[] { 4, 3, 2, 1 }, new[] { 0, 1, 3, 4 }.Select(n => l_towerDefense.GetScoreLevel(n, true)));
+		BrainsssGlobals.CasualMode = true;
+		Assert.Equal(new[] { 3, 3, 2, 1 }, new[] { 30f, 90f, 120f, 121f }.Select(t => l_timeTrial.GetScoreLevel(t, true)));
+		Assert.Equal(new[] { 3, 2, 1 }, new[] { 4, 2, 1 }.Select(n => l_survival.GetScoreLevel(n)));
+		Assert.Equal(new[] { 3, 2, 1 }, new[] { 2, 4, 5 }.Select(n => l_towerDefense.GetScoreLevel(n, true)));
+		BrainsssGlobals.CasualMode = false;
+	}
+
+	[Fact]
+	public void Rules_ATimeTrialFailsAtItsTimerAndTheTimerCountsDown()
+	{
+		Play("Level_1_1");
+		BrainsssLevelStateManager l_rules = BrainsssGlobals.LevelStateManager;
+		PaintZombies();
+		Send(new Vector3(0f, 0f, -10f));
+		Run(2f);
+		Assert.Contains("LevelTimer: 02:27", Screen());
+		Assert.True(l_rules.IsEvaluating);
+		l_rules.m_failureTimer = 5f;
+		Run(3f);
+		Assert.True(l_rules.HasFailed);
+		Assert.Equal(BrainsssLevelStateResult.FailureTimer, l_rules.Result);
+		Until(() => Screen().Contains("Description: " + BrainsssGlobals.CurrentLevel.Failure.Replace("\n", " | ")));
+		Assert.Equal(BrainsssGameState.LEVEL_FAILURE, BrainsssGlobals.GameState);
+	}
+}
