@@ -11,6 +11,7 @@ public static class LevelScenes
 	/// <summary>Registers a scene for each level of the scene map under its load name (after scenes 0 and 1).</summary>
 	public static void Register()
 	{
+		// reads the scene map
 		Scene.Get(string.Empty);
 		foreach (string l_name in Scene.m_sceneNames)
 		{
@@ -85,10 +86,11 @@ public static class LevelScenes
 			Zombie l_zombie = Character<Zombie>("Zombie", l_zombieAt[i]);
 			l_zombie.m_heroSlot = i == 0;
 		}
-		string[] l_cast = l_def.Type == LevelType.Survival ? new[] { "Human", "Police", l_def.Phase > 0 ? "Medic" : "Human", "Human", "Police", "Human" } : new[] { "Human", "Human", "Human", "Human", "Human", "Human" };
+		string[] l_cast = l_def.Type == LevelType.Survival ? new[] { "Human", "Police", l_def.Phase > 0 ? "Medic" : "Human", "Human", "Human", "Police", "Human", "Human" }
+			: new[] { "Human", "Human", "Human", "Human", "Human", "Human", "Human", "Human" };
 		for (int i = 0; i < l_cast.Length; i++)
 		{
-			l_humans.Add(Character<Human>(l_cast[i], new Vector3(-4f + 4f * (i % 3), 0f, 3f + 2f * (i / 3))));
+			l_humans.Add(Character<Human>(l_cast[i], new Vector3(-6f + 4f * (i % 4), 0f, 3f + 2f * (i / 4))));
 		}
 
 		// the rules: every human converted wins; a time trial fails at its timer, a tower defense when humans escape and
@@ -111,7 +113,7 @@ public static class LevelScenes
 			l_rules.m_failureMaxHumanEscaped = 3;
 			l_rules.m_humanFleeTriggerTimer = 20f;
 			l_rules.m_fleeCharacters = l_humans;
-			l_rules.m_fleePosition = new Vector3(7f, 0f, 5f);
+			l_rules.m_fleePosition = new Vector3(8f, 0f, 6f);
 			Transform l_zone = Child("EscapeZone", l_level.transform, l_rules.m_fleePosition);
 			l_zone.localScale = new Vector3(2f, 1f, 2f);
 			l_zone.gameObject.AddComponent<EscapeZone>().m_humans = true;

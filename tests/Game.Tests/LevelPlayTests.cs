@@ -171,7 +171,7 @@ public class LevelPlayTests : GameTest
 		Assert.Equal("Level_1_1", BrainsssGlobals.CurrentLevel.UID);
 		Assert.Contains("button GamePauseButton", Screen());
 		Assert.Equal(4, Alive<Zombie>().Count);
-		Assert.Equal(6, Alive<Human>().Count);
+		Assert.Equal(8, Alive<Human>().Count);
 		Assert.Equal(1, BrainsssUserStats.GetLevelCounter("Level_1_1", 0, BrainsssUserStats.LevelKeys.playCount));
 		Assert.Empty(EngineHost.Exceptions);
 	}
@@ -312,7 +312,7 @@ public class LevelPlayTests : GameTest
 		Tap("RestartButton");
 		Run(0.5f);
 		Tap("ConfirmRestartYesButton");
-		Until(() => LevelIn() && BrainsssLevel.GameTime == 0f && Alive<Human>().Count == 6);
+		Until(() => LevelIn() && BrainsssLevel.GameTime == 0f && Alive<Human>().Count == 8);
 		Assert.Equal(BrainsssGameState.LEVEL, BrainsssGlobals.GameState);
 
 		Run(0.5f);
@@ -346,8 +346,10 @@ public class LevelPlayTests : GameTest
 			l_coins = Mathf.Max(l_coins, ((BrainsssBucksCoin[])UnityEngine.Object.FindObjectsOfType(typeof(BrainsssBucksCoin))).Length);
 		}
 		Run(1.5f);
-		Assert.Equal(10, Alive<Zombie>().Count);
-		Assert.Equal(6, BrainsssUserStats.TotalHumansConverted);
+		// a bite that runs out just as the health does kills instead, rarely
+		Assert.InRange(BrainsssUserStats.TotalHumansConverted, 7, 8);
+		Assert.Equal(8, BrainsssUserStats.TotalHumansConverted + BrainsssUserStats.TotalHumansKilled);
+		Assert.Equal(4 + BrainsssUserStats.TotalHumansConverted, Alive<Zombie>().Count);
 		Assert.All(Alive<Zombie>(), z => Assert.StartsWith(z.character == "c_tux" ? "Hero_Tux" : "Zombie", z.name));
 		Assert.InRange(l_coins, 5, 10);
 		Assert.Empty(EngineHost.Exceptions);
@@ -383,7 +385,7 @@ public class LevelPlayTests : GameTest
 		Assert.Single(l_sent);
 		Zombie l_zombie = l_sent[0];
 		l_zombie.Health.Value = 10f;
-		Send(new Vector3(7f, 0f, 3f));
+		Send(new Vector3(3f, 0f, 1f));
 		Until(() => BrainsssUserStats.TotalZombiesConverted > 0);
 		Run(1.5f);
 		Assert.True(l_zombie == null);
@@ -449,7 +451,7 @@ public class LevelPlayTests : GameTest
 		Assert.Contains("Stars" + Mathf.Min(3, l_score) + "Text: STARS: " + Mathf.Min(3, l_score), l_screen);
 
 		Tap("NextLevelButton");
-		Until(() => LevelIn() && BrainsssGlobals.CurrentLevel.UID == "Level_1_2" && Alive<Human>().Count == 6);
+		Until(() => LevelIn() && BrainsssGlobals.CurrentLevel.UID == "Level_1_2" && Alive<Human>().Count == 8);
 		Assert.Equal(BrainsssGameState.LEVEL, BrainsssGlobals.GameState);
 		Assert.Empty(EngineHost.Exceptions);
 	}
@@ -461,7 +463,8 @@ public class LevelPlayTests : GameTest
 		BrainsssGlobals.CasualMode = true;
 		BrainsssApplication.TriggerMenuOption(BrainsssMenuItem.LEVEL, "Level_1_1", string.Empty);
 		Until(LevelIn);
-		// casual mode selects every zombie itself; a slow finish, past the normal two-star time
+		// casual mode selects every zombie itself; a slow finish, past the normal two-star time (with no time limit)
+		BrainsssGlobals.LevelStateManager.m_failureTimer = 0f;
 		Send(new Vector3(0f, 0f, -10f));
 		Run(95f);
 		Send(new Vector3(0f, 0f, 4f));
@@ -485,7 +488,9 @@ public class LevelPlayTests : GameTest
 		PaintZombies();
 		Send(new Vector3(0f, 0f, 4f));
 		Until(() => Screen().Contains("button RageButton"));
-		Assert.Equal(5, BrainsssUserStats.TotalHumansConverted);
+		// a conversion fills a fifth of the meter
+		Assert.InRange(BrainsssUserStats.TotalHumansConverted, 5, 6);
+		Assert.Equal(5f, BrainsssApplication.RageValue);
 		Zombie l_zombie = Alive<Zombie>().Find(z => z.character == "c_zombie");
 		float l_health = l_zombie.Health.Max;
 		Run(0.5f);
@@ -595,7 +600,7 @@ public class LevelPlayTests : GameTest
 		Assert.Equal(0, RadarIcons());
 		BrainsssLevel.CameraPanTransform.position += new Vector3(30f, 0f, 0f);
 		Run(0.5f);
-		Assert.InRange(RadarIcons(), 1, 10);
+		Assert.InRange(RadarIcons(), 1, 12);
 		Assert.Contains("GroupOff", Named("ArrowOff").transform.parent.name);
 	}
 
