@@ -174,6 +174,9 @@ public static class Player
 	public static string ScreenText()
 	{
 		StringBuilder l_out = new StringBuilder("[screen] state " + BrainsssGlobals.GameState + "\n");
+		int l_zombies = UnityEngine.Object.FindObjectsOfType(typeof(Zombie)).Length;
+		int l_humans = UnityEngine.Object.FindObjectsOfType(typeof(Human)).Length;
+		if (l_zombies + l_humans > 0) { l_out.Append("[screen] zombies " + l_zombies + ", humans " + l_humans + "\n"); }
 		foreach (GUIText l_text in (GUIText[])UnityEngine.Object.FindObjectsOfType(typeof(GUIText)))
 		{
 			if (!l_text.enabled) { continue; }

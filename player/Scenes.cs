@@ -59,6 +59,11 @@ public static class Scenes
 		l_app.m_generalSpeechBubble = Prefab("Prefabs/Effects/SpeechBubble");
 		l_app.m_splashClearObjects = new List<GameObject> { l_splash };
 		l_app.splashDelay = 2f;
+		// seconds between a character's voice lines
+		l_app.m_expressionIdleMin = 6f;
+		l_app.m_expressionIdleMax = 15f;
+		l_app.m_expressionFleeingMin = 3f;
+		l_app.m_expressionAttackingMin = 3f;
 		l_app.m_mainMenuBackdropMorningTime = Prefab("Prefabs/Backdrops/MainMenuBackdropMorning");
 		l_app.m_mainMenuBackdropDayTime = Prefab("Prefabs/Backdrops/MainMenuBackdropDay");
 		l_app.m_mainMenuBackdropSunsetTime = Prefab("Prefabs/Backdrops/MainMenuBackdropSunset");

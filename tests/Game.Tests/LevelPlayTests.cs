@@ -282,6 +282,16 @@ public class LevelPlayTests : GameTest
 		Assert.Contains("ScoreNeeded3: 01:00 OR FASTER TIME", l_screen);
 		Assert.DoesNotContain("button GamePauseButton", l_screen);
 
+		// A9 in a level: the pause menu opens the level's upgrades, and their back button returns to it
+		Assert.True(Tap("PauseUpgradesButton"));
+		Run(0.5f);
+		Assert.Equal(BrainsssGameState.GAME_LEVEL_UPGRAGES, BrainsssGlobals.GameState);
+		Assert.Contains("Slot1Cost: 50 BB", Screen());
+		Assert.Equal(1, BrainsssUserStats.GetLevelCounter("Level_1_1", 0, BrainsssUserStats.LevelKeys.levelPowerupMenus));
+		Assert.True(Tap("BackButton"));
+		Run(0.5f);
+		Assert.Equal(BrainsssGameState.PAUSE_MENU, BrainsssGlobals.GameState);
+
 		Assert.True(Tap("ResumeButton"));
 		Run(1f);
 		Assert.Equal(BrainsssGameState.LEVEL, BrainsssGlobals.GameState);
