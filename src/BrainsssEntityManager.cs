@@ -392,6 +392,10 @@ public class BrainsssEntityManager : IEntityManager
                 resultList.Insert(index, entity);
             }
             count++;
+            if (count >= p_max)
+            {
+                return;
+            }
         }
 	}
 }

@@ -532,9 +532,8 @@ public class BrainsssLevel : MonoBehaviour
 
         int oldZoom = s_zoomCurrent;
 
-		// The old state is deactivated only when its index is above 0, so state 0 is never
-		// deactivated here.
-		if (oldZoom > 0 && oldZoom <= m_zoomStates.Count - 1) m_zoomStates[oldZoom].Deactivate();
+		// The old state is deactivated when there is one (-1 means none yet).
+		if (oldZoom >= 0 && oldZoom <= m_zoomStates.Count - 1) m_zoomStates[oldZoom].Deactivate();
 
         m_zoomStates[p_zoomState].Activate();
 		InterfaceManager.SetCameraLimits();

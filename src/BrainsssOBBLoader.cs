@@ -151,6 +151,7 @@ public class BrainsssOBBLoader : MonoBehaviour
             {
                 mainPath = GooglePlayDownloader.GetMainOBBPath(s_expPath);
                 GlobalDebug.Log("waiting mainPath " + mainPath);
+                if (mainPath == null) yield return null;
             } while(mainPath == null);
             
             string uri = "jar:file://" + mainPath + "!/" + p_levelName + ".unity3d";
@@ -202,6 +203,7 @@ public class BrainsssOBBLoader : MonoBehaviour
             {
                 mainPath = GooglePlayDownloader.GetMainOBBPath(s_expPath);
                 GlobalDebug.Log("waiting mainPath " + mainPath);
+                if (mainPath == null) yield return null;
             } while(mainPath == null);
             
             string uri = "jar:file://" + mainPath + "!/" + p_bundleName + ".unity3d";

@@ -846,8 +846,7 @@ public class Character : Entity
         { return false; }
 
         Entity foundTarget = null;
-        // The first living target with a clear line only decides whether the attack happens. The
-        // effect is always applied to p_primaryTarget.
+        // The effect goes to the first living target with a clear line.
         foreach( Entity target in p_targets )
         {
             if( target == null || target.Killed || !NavManager.LineClear(Position, target.Position, NavManager.Grid*2.0f) )
@@ -861,6 +860,7 @@ public class Character : Entity
 
         if( foundTarget == null )
         { return false; }
+        p_primaryTarget = foundTarget;
         
         List<Entity> hit = new List<Entity>();
         hit.Add(p_primaryTarget);

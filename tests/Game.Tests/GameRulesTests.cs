@@ -1,0 +1,124 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Rules of playing a level checked against slips: awareness limits, the level bundle wait, zoom states and shots.
+/// </summary>
+public class GameRulesTests : GameTest
+{
+	static T Unit<T>(string p_character, Vector3 p_pos) where T : Character
+	{
+		T l_unit = null;
+		EngineHost.Build(() =>
+		{
+			GameObject l_go = new GameObject(p_character);
+			l_go.transform.position = p_pos;
+			l_unit = l_go.AddComponent<T>();
+			l_unit.character = p_character;
+			l_unit.m_stopWander = true;
+		});
+		return l_unit;
+	}
+
+	[Fact]
+	public void AwarenessInAnArcStopsAtItsLimit()
+	{
+		Zombie l_zombie = Unit<Zombie>("c_zombie", Vector3.zero);
+		BrainsssEntityManager l_manager = new BrainsssEntityManager();
+		for (int i = 1; i <= 3; i++)
+		{
+			l_manager.Add(Unit<Human>("c_human", new Vector3(i, 0, 0)), false);
+		}
+		Run(0.1f);
+		List<Entity> l_found;
+		l_manager.GetEntitiesWithin(6f, 360f, 3f, new List<Entity>(), l_zombie, new List<System.Type> { typeof(Human) }, true, out l_found, 2);
+		Assert.Equal(2, l_found.Count);
+	}
+
+	[Fact]
+	public async Task LevelBundleWaitsAFrameAtATimeForAMissingExpansionFile()
+	{
+		IEnumerator l_load = BrainsssOBBLoader.LoadLevelBundle("Level_1_1");
+		Task<bool> l_step = Task.Run(() => l_load.MoveNext());
+		Assert.Same(l_step, await Task.WhenAny(l_step, Task.Delay(3000)));
+		Assert.True(await l_step);
+		Assert.Null(l_load.Current);
+	}
+
+	// a level started as the player starts it: the download button, then the level menu's play
+	void Play(string p_level)
+	{
+		SaveGameData.LoadData();
+		BrainsssGlobals.GameState = BrainsssGameState.NONE;
+		BrainsssGlobals.CurrentLevel = null;
+		BrainsssFastForward.Reset();
+		Player.Start(m_dataPath);
+		Run(0.5f);
+		foreach (GUITexture l_texture in (GUITexture[])Object.FindObjectsOfType(typeof(GUITexture)))
+		{
+			if (l_texture.enabled && l_texture.name == "DownloadButton")
+			{
+				Rect l_r = l_texture.GetScreenRect();
+				Vector2 l_at = new Vector2(l_r.x + l_r.width * 0.5f, l_r.y + l_r.height * 0.5f);
+				EngineHost.SetTouches(new Touch(0, l_at, Vector2.zero, TouchPhase.Began));
+				EngineHost.SetMouse(l_at, true);
+				EngineHost.Step(Player.c_step);
+				EngineHost.SetTouches(new Touch(0, l_at, Vector2.zero, TouchPhase.Ended));
+				EngineHost.SetMouse(l_at, false);
+				Run(0.1f);
+				break;
+			}
+		}
+		Until(() => BrainsssGlobals.GameState == BrainsssGameState.MAIN_MENU);
+		BrainsssApplication.TriggerMenuOption(BrainsssMenuItem.LEVEL, p_level, string.Empty);
+		Until(() => !BrainsssLevel.IsNullInstance && ObjectRegister.GetObject<GameObject>("GameGUIPauseButton") != null);
+	}
+
+	static void Until(System.Func<bool> p_done)
+	{
+		// bounded in real time: bundles load in the background
+		System.Diagnostics.Stopwatch l_clock = System.Diagnostics.Stopwatch.StartNew();
+		while (!p_done() && l_clock.Elapsed.TotalSeconds < 10)
+		{
+			EngineHost.Step(Player.c_step);
+		}
+		Assert.True(p_done());
+	}
+
+	[Fact]
+	public void LeavingEachZoomStateRunsItsDeactivation()
+	{
+		Play("Level_1_1");
+		List<BrainsssGameCameraZoomState> l_states = ((BrainsssLevel)Object.FindObjectOfType(typeof(BrainsssLevel))).m_zoomStates;
+		GameObject l_shown = new GameObject("close-up");
+		l_states[0].m_deactivateOnDisable = new List<GameObject> { l_shown };
+		BrainsssLevel.ZoomIn();
+		Run(1f);
+		Assert.True(l_shown.active);
+		BrainsssLevel.ZoomOut();
+		Run(1f);
+		Assert.False(l_shown.active);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void AShotHitsTheTargetInTheClearNotTheOneBehindAWall()
+	{
+		NavManager.Clear();
+		Human l_police = Unit<Human>("c_police", Vector3.zero);
+		// no nav node between: the line to the first target is blocked, the second is within one step
+		Zombie l_blocked = Unit<Zombie>("c_zombie", new Vector3(3, 0, 0));
+		Zombie l_clear = Unit<Zombie>("c_zombie", new Vector3(0, 0, 1.8f));
+		// past the shot's cool-down
+		Run(1.6f);
+		float l_health = l_clear.GetHealth();
+		l_police.AttackTargets.Add(l_blocked);
+		l_police.AttackTargets.Add(l_clear);
+		Assert.True(l_police.DoAttack());
+		Assert.Equal(l_health, l_blocked.GetHealth());
+		Assert.Equal(l_health - 20f, l_clear.GetHealth());
+	}
+}
