@@ -1,6 +1,7 @@
 // The level scenes of the scene map, made in code as the engine would load them from the scene files: the camera
 // rig, the ground on layers 10 and 31, a nav grid round a block, characters from the prefabs and the level's rules.
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 
 public static class LevelScenes
@@ -81,10 +82,11 @@ public static class LevelScenes
 		// the cast: four zombies (the first the hero's slot) at the south, humans at the north
 		List<Character> l_humans = new List<Character>();
 		Vector3[] l_zombieAt = { new Vector3(0f, 0f, -9f), new Vector3(-1.5f, 0f, -10f), new Vector3(1.5f, 0f, -10f), new Vector3(0f, 0f, -11f) };
+		List<Zombie> l_zombies = new List<Zombie>();
 		for (int i = 0; i < l_zombieAt.Length; i++)
 		{
-			Zombie l_zombie = Character<Zombie>("Zombie", l_zombieAt[i]);
-			l_zombie.m_heroSlot = i == 0;
+			l_zombies.Add(Character<Zombie>("Zombie", l_zombieAt[i]));
+			l_zombies[i].m_heroSlot = i == 0;
 		}
 		string[] l_cast = l_def.Type == LevelType.Survival ? new[] { "Human", "Police", l_def.Phase > 0 ? "Medic" : "Human", "Human", "Human", "Police", "Human", "Human" }
 			: new[] { "Human", "Human", "Human", "Human", "Human", "Human", "Human", "Human" };
@@ -119,11 +121,69 @@ public static class LevelScenes
 			l_zone.gameObject.AddComponent<EscapeZone>().m_humans = true;
 		}
 
+		if (p_name == "Level_2_2")
+		{
+			Mechanics(l_level.transform, l_humans, l_zombies.GetRange(2, 2));
+		}
+
 		// edge-of-screen icons for characters out of view
 		CharacterRadar l_radar = new GameObject("CharacterRadar").AddComponent<CharacterRadar>();
 		l_radar.m_camera = l_camera;
 		l_radar.m_humanRadarPoint = (Texture)Resources.Load("Images/GUI/blank", typeof(Texture2D));
 		l_radar.m_zombieRadarPoint = l_radar.m_humanRadarPoint;
+	}
+
+	// the placed mechanics in one level, away from the east where its medic cures: a human patrolling a user path
+	// down the west corridor into a scare zone, a fear zone at the north-west, a zone that stuns zombies in the west
+	// corridor, a trigger there that makes the two back zombies selectable and selects them, and a zone (south-east)
+	// that pulls zombies to a police man
+	static void Mechanics(Transform p_parent, List<Character> p_humans, List<Zombie> p_targets)
+	{
+		List<Entity> l_humans = p_humans.ConvertAll(h => (Entity)h);
+		NavUserNodeGUI l_start = UserNode(p_parent, new Vector3(-6f, 0f, -1f)), l_end = UserNode(p_parent, new Vector3(-6f, 0f, -5f));
+		Serialized<NavNode>(l_start.GetNode(), "m_userLinks", new List<NavUserLink> { new NavUserLink(l_start.GetNode(), l_end.GetNode(), new List<float> { 0f, 4f }) });
+		Human l_patroller = Character<Human>("Human", l_start.transform.position);
+		l_patroller.name = "Patroller";
+		l_patroller.m_userPathStart = l_start;
+		l_humans.Add(l_patroller);
+		Zone(p_parent, "ScareZone", l_end.transform.position, 1f, null, "e_scare").m_humansOnly = true;
+		Zone(p_parent, "StunZone", new Vector3(-5f, 0f, -3f), 1.5f, l_humans, "e_stun");
+		Zone(p_parent, "PullZone", new Vector3(5f, 0f, -9f), 1.5f, l_humans, "e_pull").m_source = p_humans[1];
+		CharacterFearer l_fear = Child("FearZone", p_parent, new Vector3(-8.5f, 0f, 4f)).gameObject.AddComponent<CharacterFearer>();
+		l_fear.m_size = 3f;
+		l_fear.m_affectZombies = false;
+		TriggerZone l_trigger = Child("TriggerZone", p_parent, Vector3.zero).gameObject.AddComponent<TriggerZone>();
+		Serialized<TriggerZone>(l_trigger, "m_min", new Vector2(-8f, -6f));
+		Serialized<TriggerZone>(l_trigger, "m_max", new Vector2(-2f, 0f));
+		ZombieTrigger l_select = l_trigger.gameObject.AddComponent<ZombieTrigger>();
+		l_select.m_targets = p_targets;
+		l_select.m_select = true;
+		l_select.m_selectable = true;
+		l_trigger.m_zombieTriggerTargets = new List<ZombieTrigger> { l_select };
+	}
+
+	static NavUserNodeGUI UserNode(Transform p_parent, Vector3 p_at)
+	{
+		NavUserNodeGUI l_gui = Child("UserNode", p_parent, p_at).gameObject.AddComponent<NavUserNodeGUI>();
+		NavUserNode l_node = ScriptableObject.CreateInstance<NavUserNode>();
+		l_node.SetPosition(p_at);
+		l_gui.m_navElement = l_node;
+		return l_gui;
+	}
+
+	static EntityEffectZone Zone(Transform p_parent, string p_name, Vector3 p_at, float p_size, List<Entity> p_exclude, string p_effect)
+	{
+		EntityEffectZone l_zone = Child(p_name, p_parent, p_at).gameObject.AddComponent<EntityEffectZone>();
+		l_zone.m_size = p_size;
+		l_zone.m_excludeEntities = p_exclude;
+		l_zone.m_effectsToApply = new List<string> { p_effect };
+		return l_zone;
+	}
+
+	// a private serialized field, set as the scene file would
+	static void Serialized<T>(T p_target, string p_field, object p_value)
+	{
+		typeof(T).GetField(p_field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(p_target, p_value);
 	}
 
 	static Transform Child(string p_name, Transform p_parent, Vector3 p_localPosition)

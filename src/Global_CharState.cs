@@ -58,7 +58,8 @@ public class Global_CharState : CharacterState
 			return DoTransition( "stun" );
 		}
 		
-		if( Character.m_moved )
+		// Not again from "moved" itself: a pull applied every frame (an effect zone) would restart it at its start.
+		if( Character.m_moved && Name != "moved" )
 		{
 			return DoTransition( "move" );
 		}

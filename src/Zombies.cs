@@ -485,7 +485,8 @@ public class ZombieTrigger : MonoBehaviour
                 target.m_unselectable = false;
             }
 
-            if (m_select)
+            // A zombie already selected is not added twice.
+            if (m_select && !target.ShowSelection)
             {
                 // The zombie is both added to the interface selection and flagged as selected, so
                 // the two stay in step.

@@ -41,6 +41,7 @@ public class GameRulesTests : GameTest
 	[Fact]
 	public async Task LevelBundleWaitsAFrameAtATimeForAMissingExpansionFile()
 	{
+		BrainsssOBBLoader.UnloadLevelBundles();
 		IEnumerator l_load = BrainsssOBBLoader.LoadLevelBundle("Level_1_1");
 		Task<bool> l_step = Task.Run(() => l_load.MoveNext());
 		Assert.Same(l_step, await Task.WhenAny(l_step, Task.Delay(3000)));

@@ -419,6 +419,56 @@ public class LevelPlayTests : GameTest
 	}
 
 	[Fact]
+	public void G7_APatrolTheZonesAFearZoneAndATriggerEachDoWhatTheyAreMadeFor()
+	{
+		// Level_2_2 holds them: a user path into a scare zone, a fear zone, stun and pull zones, a trigger
+		Play("Level_2_2");
+		Run(0.5f);
+		Human l_patroller = Named("Patroller").GetComponent<Human>();
+		Entity l_source = Named("PullZone").GetComponent<EntityEffectZone>().m_source;
+		TriggerZone l_trigger = Named("TriggerZone").GetComponent<TriggerZone>();
+		List<Zombie> l_targets = l_trigger.GetComponent<ZombieTrigger>().m_targets;
+		l_targets[1].m_unselectable = true;
+		PaintZombies();
+		List<Zombie> l_selected = BrainsssLevel.InterfaceManager.selectedZombies;
+		Assert.Equal(3, l_selected.Count);
+		Assert.False(l_targets[1].ShowSelection);
+		// the level runs from the first order: the patrol walks its user path, which ends in the scare zone
+		Send(new Vector3(0f, 0f, -10f));
+		Assert.Equal("userPath", l_patroller.StateMachine.CurrentState.Name);
+		float l_z = l_patroller.Position.z;
+		Run(1f);
+		Assert.True(l_patroller.Position.z < l_z - 0.5f);
+		// the humans near the fear zone (north-west) flee, those far from it do not
+		Assert.All(Alive<Human>().FindAll(h => h.Position.x < -5f && h.Position.z > 2f), h => Assert.Contains(h.StateMachine.CurrentState.Name, new[] { "scared", "fleeing" }));
+		Assert.Equal("idle", Alive<Human>().Find(h => h.Position == new Vector3(6f, 0f, 5f)).StateMachine.CurrentState.Name);
+		Until(() => l_patroller.StateMachine.CurrentState.Name is "scared" or "fleeing");
+		Assert.InRange(l_patroller.Position.z, -5.5f, -4.5f);
+
+		// the first zombie in the west corridor fires the trigger once: the unselectable one becomes selected,
+		// the one selected already stays in the selection once
+		Send(new Vector3(-5f, 0f, -3f));
+		Until(() => !l_trigger.enabled);
+		Assert.False(l_targets[1].m_unselectable);
+		Assert.True(l_targets[1].ShowSelection);
+		Assert.Equal(4, l_selected.Count);
+		Assert.Equal(4, l_selected.Distinct().Count());
+		// the zombies that walk into the stun zone are stunned there
+		Until(() => Alive<Zombie>().Count(z => z.StateMachine.CurrentState.Name == "stunned") == 3);
+		Assert.All(Alive<Zombie>().FindAll(z => z.StateMachine.CurrentState.Name == "stunned"), z => Assert.InRange(Vector2.Distance(new Vector2(z.Position.x, z.Position.z), new Vector2(-5f, -3f)), 0f, 1.6f));
+
+		// the zombie sent into the pull zone is pulled, within its second, across the block to (a unit from) the
+		// police man that is its source
+		Send(new Vector3(5f, 0f, -9f));
+		Until(() => l_targets[1].StateMachine.CurrentState.Name == "moved");
+		Assert.True(Vector3.Distance(l_targets[1].Position, l_source.Position) > 10f);
+		Run(0.95f);
+		Assert.Equal("moved", l_targets[1].StateMachine.CurrentState.Name);
+		Assert.InRange(Vector3.Distance(l_targets[1].Position, l_source.Position), 0.8f, 2f);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
 	public void A14_LosingEveryZombieShowsTheFailureScreenWithATip()
 	{
 		Play("Level_1_2");
