@@ -49,46 +49,6 @@ public class GameRulesTests : GameTest
 		Assert.Null(l_load.Current);
 	}
 
-	// a level started as the player starts it: the download button, then the level menu's play
-	void Play(string p_level)
-	{
-		SaveGameData.LoadData();
-		BrainsssGlobals.GameState = BrainsssGameState.NONE;
-		BrainsssGlobals.CurrentLevel = null;
-		BrainsssFastForward.Reset();
-		Player.Start(m_dataPath);
-		Run(0.5f);
-		foreach (GUITexture l_texture in (GUITexture[])Object.FindObjectsOfType(typeof(GUITexture)))
-		{
-			if (l_texture.enabled && l_texture.name == "DownloadButton")
-			{
-				Rect l_r = l_texture.GetScreenRect();
-				Vector2 l_at = new Vector2(l_r.x + l_r.width * 0.5f, l_r.y + l_r.height * 0.5f);
-				EngineHost.SetTouches(new Touch(0, l_at, Vector2.zero, TouchPhase.Began));
-				EngineHost.SetMouse(l_at, true);
-				EngineHost.Step(Player.c_step);
-				EngineHost.SetTouches(new Touch(0, l_at, Vector2.zero, TouchPhase.Ended));
-				EngineHost.SetMouse(l_at, false);
-				Run(0.1f);
-				break;
-			}
-		}
-		Until(() => BrainsssGlobals.GameState == BrainsssGameState.MAIN_MENU);
-		BrainsssApplication.TriggerMenuOption(BrainsssMenuItem.LEVEL, p_level, string.Empty);
-		Until(() => !BrainsssLevel.IsNullInstance && ObjectRegister.GetObject<GameObject>("GameGUIPauseButton") != null);
-	}
-
-	static void Until(System.Func<bool> p_done)
-	{
-		// bounded in real time: bundles load in the background
-		System.Diagnostics.Stopwatch l_clock = System.Diagnostics.Stopwatch.StartNew();
-		while (!p_done() && l_clock.Elapsed.TotalSeconds < 10)
-		{
-			EngineHost.Step(Player.c_step);
-		}
-		Assert.True(p_done());
-	}
-
 	[Fact]
 	public void LeavingEachZoomStateRunsItsDeactivation()
 	{

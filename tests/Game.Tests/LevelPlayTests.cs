@@ -21,34 +21,6 @@ public class LevelPlayTests : GameTest
 		UnityEngine.Random.seed = 7;
 	}
 
-	// frames until p_done, bounded in real time: bundles load in the background
-	static void Until(Func<bool> p_done, float p_realSeconds = 10f)
-	{
-		Stopwatch l_clock = Stopwatch.StartNew();
-		while (!p_done() && l_clock.Elapsed.TotalSeconds < p_realSeconds)
-		{
-			EngineHost.Step(Player.c_step);
-		}
-		Assert.True(p_done());
-	}
-
-	void Boot()
-	{
-		Player.Start(m_dataPath);
-		Run(0.5f);
-		Tap("DownloadButton");
-		Until(() => BrainsssGlobals.GameState == BrainsssGameState.MAIN_MENU);
-		Run(0.5f);
-	}
-
-	// the level menu's play button starts a level by its UID
-	void Play(string p_level)
-	{
-		Boot();
-		BrainsssApplication.TriggerMenuOption(BrainsssMenuItem.LEVEL, p_level, string.Empty);
-		Until(LevelIn);
-	}
-
 	static bool LevelIn()
 	{
 		return !BrainsssLevel.IsNullInstance && ObjectRegister.GetObject<GameObject>("GameGUIPauseButton") != null;

@@ -35,19 +35,10 @@ public class MenuTests : GameTest
 	}
 
 	// Boots to the main menu on a fresh save.
-	void Boot()
+	new void Boot()
 	{
 		FreshStatics();
-		Player.Start(m_dataPath);
-		Run(0.5f);
-		Assert.True(Player.Tap("DownloadButton"));
-		Stopwatch l_clock = Stopwatch.StartNew();
-		while (!Screen().Contains("button PlayButton\n") && l_clock.Elapsed.TotalSeconds < 10)
-		{
-			EngineHost.Step(Player.c_step);
-		}
-		Run(0.5f);
-		Assert.Equal(BrainsssGameState.MAIN_MENU, BrainsssGlobals.GameState);
+		base.Boot();
 	}
 
 	static string Screen()

@@ -73,33 +73,6 @@ public class ServicesTests : GameTest
 	}
 
 	// frames until the condition holds, for at most 10 s of real time (file and network requests run meanwhile)
-	static void Until(Func<bool> p_done)
-	{
-		Stopwatch l_clock = Stopwatch.StartNew();
-		while (!p_done() && l_clock.Elapsed.TotalSeconds < 10)
-		{
-			EngineHost.Step(Player.c_step);
-			Thread.Sleep(1);
-		}
-		Assert.True(p_done(), Player.ScreenText());
-	}
-
-	// a start as the player makes it: DOWNLOAD on a first start, the splash, the main menu with its buttons live
-	void Boot()
-	{
-		// a new run starts with the expansion file unchecked
-		Clear(typeof(BrainsssOBBLoader), "s_cacheMode", "downloadStarted");
-		BrainsssGlobals.GameState = BrainsssGameState.NONE;
-		Player.Start(m_dataPath);
-		Run(0.5f);
-		if (Player.ScreenText().Contains("button DownloadButton\n"))
-		{
-			Player.Tap("DownloadButton");
-		}
-		Until(() => BrainsssGlobals.GameState == BrainsssGameState.MAIN_MENU);
-		Run(0.5f);
-	}
-
 	static void Resume()
 	{
 		EngineHost.Pause(true);
