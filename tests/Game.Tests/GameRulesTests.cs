@@ -9,28 +9,14 @@ using Xunit;
 /// </summary>
 public class GameRulesTests : GameTest
 {
-	static T Unit<T>(string p_character, Vector3 p_pos) where T : Character
-	{
-		T l_unit = null;
-		EngineHost.Build(() =>
-		{
-			GameObject l_go = new GameObject(p_character);
-			l_go.transform.position = p_pos;
-			l_unit = l_go.AddComponent<T>();
-			l_unit.character = p_character;
-			l_unit.m_stopWander = true;
-		});
-		return l_unit;
-	}
-
 	[Fact]
 	public void AwarenessInAnArcStopsAtItsLimit()
 	{
-		Zombie l_zombie = Unit<Zombie>("c_zombie", Vector3.zero);
+		Zombie l_zombie = NavigationTests.Unit<Zombie>("c_zombie", Vector3.zero);
 		BrainsssEntityManager l_manager = new BrainsssEntityManager();
 		for (int i = 1; i <= 3; i++)
 		{
-			l_manager.Add(Unit<Human>("c_human", new Vector3(i, 0, 0)), false);
+			l_manager.Add(NavigationTests.Unit<Human>("c_human", new Vector3(i, 0, 0)), false);
 		}
 		Run(0.1f);
 		List<Entity> l_found;
@@ -69,10 +55,10 @@ public class GameRulesTests : GameTest
 	public void AShotHitsTheTargetInTheClearNotTheOneBehindAWall()
 	{
 		NavManager.Clear();
-		Human l_police = Unit<Human>("c_police", Vector3.zero);
+		Human l_police = NavigationTests.Unit<Human>("c_police", Vector3.zero);
 		// no nav node between: the line to the first target is blocked, the second is within one step
-		Zombie l_blocked = Unit<Zombie>("c_zombie", new Vector3(3, 0, 0));
-		Zombie l_clear = Unit<Zombie>("c_zombie", new Vector3(0, 0, 1.8f));
+		Zombie l_blocked = NavigationTests.Unit<Zombie>("c_zombie", new Vector3(3, 0, 0));
+		Zombie l_clear = NavigationTests.Unit<Zombie>("c_zombie", new Vector3(0, 0, 1.8f));
 		// past the shot's cool-down
 		Run(1.6f);
 		float l_health = l_clear.GetHealth();

@@ -86,7 +86,7 @@ public class NavigationTests : GameTest
 		}
 	}
 
-	static T Unit<T>(string p_character, Vector3 p_pos) where T : Character
+	internal static T Unit<T>(string p_character, Vector3 p_pos) where T : Character
 	{
 		T l_unit = null;
 		EngineHost.Build(() =>
