@@ -121,7 +121,12 @@ public static class LevelScenes
 			l_zone.gameObject.AddComponent<EscapeZone>().m_humans = true;
 		}
 
-		if (p_name == "Level_2_2")
+		if (p_name == "Level_1_2")
+		{
+			// a building beside the zombies' start, for them to wreck
+			Child("HumanStructure", l_level.transform, new Vector3(4f, 0f, -10f)).gameObject.AddComponent<HumanStructure>();
+		}
+		else if (p_name == "Level_2_2")
 		{
 			Mechanics(l_level.transform, l_humans, l_zombies.GetRange(2, 2));
 		}

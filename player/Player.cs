@@ -170,13 +170,18 @@ public static class Player
 		Step();
 	}
 
-	/// <summary>The game state, the enabled GUITexts with their text and the enabled buttons (off: hit check disabled).</summary>
+	/// <summary>The game state, the menu's actors with their materials, the enabled GUITexts with their text and the enabled buttons (off: hit check disabled).</summary>
 	public static string ScreenText()
 	{
 		StringBuilder l_out = new StringBuilder("[screen] state " + BrainsssGlobals.GameState + "\n");
 		int l_zombies = UnityEngine.Object.FindObjectsOfType(typeof(Zombie)).Length;
 		int l_humans = UnityEngine.Object.FindObjectsOfType(typeof(Human)).Length;
 		if (l_zombies + l_humans > 0) { l_out.Append("[screen] zombies " + l_zombies + ", humans " + l_humans + "\n"); }
+		foreach (OutlineMesh l_actor in (OutlineMesh[])UnityEngine.Object.FindObjectsOfType(typeof(OutlineMesh)))
+		{
+			Renderer l_body = l_actor.GetComponent<CharacterVariations>().spawnedVariation.renderer;
+			l_out.Append("[screen] actor " + l_actor.gameObject.name + ": " + l_body.sharedMaterial.name + ", outline " + l_actor.outlineMaterial.name + "\n");
+		}
 		foreach (GUIText l_text in (GUIText[])UnityEngine.Object.FindObjectsOfType(typeof(GUIText)))
 		{
 			if (!l_text.enabled) { continue; }

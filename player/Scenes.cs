@@ -74,6 +74,16 @@ public static class Scenes
 		l_app.m_mainMenuSunsetBackground = l_blank;
 		l_app.m_mainMenuNightBackground = l_blank;
 		l_app.m_mainMenuHalloweenBackground = l_blank;
+		l_app.m_morningCharacter = MenuMaterial("MorningCharacter");
+		l_app.m_dayCharacter = MenuMaterial("DayCharacter");
+		l_app.m_sunsetCharacter = MenuMaterial("SunsetCharacter");
+		l_app.m_nightCharacter = MenuMaterial("NightCharacter");
+		l_app.m_halloweenCharacter = MenuMaterial("HalloweenCharacter");
+		l_app.m_morningCharOutline = MenuMaterial("MorningOutline");
+		l_app.m_dayCharOutline = MenuMaterial("DayOutline");
+		l_app.m_sunsetCharOutline = MenuMaterial("SunsetOutline");
+		l_app.m_nightCharOutline = MenuMaterial("NightOutline");
+		l_app.m_halloweenCharOutline = MenuMaterial("HalloweenOutline");
 	}
 
 	static GameObject Child(string p_name, GameObject p_parent)
@@ -111,6 +121,11 @@ public static class Scenes
 	static GameObject Prefab(string p_path)
 	{
 		return (GameObject)Resources.Load(p_path, typeof(GameObject));
+	}
+
+	static Material MenuMaterial(string p_name)
+	{
+		return (Material)Resources.Load("Materials/MainMenu/" + p_name, typeof(Material));
 	}
 
 	static void Register(GameObject p_go, string p_name, Component p_component)

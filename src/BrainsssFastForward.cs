@@ -114,6 +114,16 @@ public static class BrainsssFastForward
         s_showFastForward = false;
         s_maxMustKill = -1;
         
+        // Neither button stays live after the level, so fast forward can't be turned on between levels.
+        if (s_fastForwardOnButton != null)
+        {
+            s_fastForwardOnButton.gameObject.active = false;
+        }
+        if (s_fastForwardOffButton != null)
+        {
+            s_fastForwardOffButton.gameObject.active = false;
+        }
+        
         // Resets to the plain 1.0 base, without the gameSpeed bonus that ApplySpeedAdjustment
         // adds.
         Time.timeScale = s_offValue;

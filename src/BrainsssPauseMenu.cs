@@ -147,13 +147,13 @@ public static class BrainsssPauseMenu
                 
                 if (CurrentLevel.Type == LevelType.TimeTrial)
                 {
-                    v_scoreNeeded2.text = BrainsssLevelStateManager.TimeToString(CurrentLevel.TwoStarScore) + " OR FASTER TIME";
-                    v_scoreNeeded3.text = BrainsssLevelStateManager.TimeToString(CurrentLevel.ThreeStarScore) + " OR FASTER TIME";
+                    v_scoreNeeded2.text = BrainsssLevelStateManager.TimeToString(BrainsssGlobals.CasualMode ? CurrentLevel.m_casualTwoStarScore : CurrentLevel.TwoStarScore) + " OR FASTER TIME";
+                    v_scoreNeeded3.text = BrainsssLevelStateManager.TimeToString(BrainsssGlobals.CasualMode ? CurrentLevel.m_casualThreeStarScore : CurrentLevel.ThreeStarScore) + " OR FASTER TIME";
                 }
                 else if (CurrentLevel.Type == LevelType.Survival)
                 {
-                    v_scoreNeeded2.text = string.Format("{0, 2:00}", (int)CurrentLevel.TwoStarScore) + " OR MORE SAVED";
-                    v_scoreNeeded3.text = string.Format("{0, 2:00}", (int)CurrentLevel.ThreeStarScore) + " OR MORE SAVED";                
+                    v_scoreNeeded2.text = string.Format("{0, 2:00}", (int)(BrainsssGlobals.CasualMode ? CurrentLevel.m_casualTwoStarScore : CurrentLevel.TwoStarScore)) + " OR MORE SAVED";
+                    v_scoreNeeded3.text = string.Format("{0, 2:00}", (int)(BrainsssGlobals.CasualMode ? CurrentLevel.m_casualThreeStarScore : CurrentLevel.ThreeStarScore)) + " OR MORE SAVED";                
                 }
                 else if (CurrentLevel.Type == LevelType.TowerDefense)
                 {
@@ -161,8 +161,8 @@ public static class BrainsssPauseMenu
                     {
                         v_scoreNeeded1.text = string.Format("{0, 2:00}", LevelStateManager.m_failureMaxHumanEscaped - 1) + " OR FEWER ESCAPED";
                     }
-                    v_scoreNeeded2.text = string.Format("{0, 2:00}", (int)CurrentLevel.TwoStarScore) + " OR FEWER ESCAPED";
-                    int v_threeStarScore = (int)CurrentLevel.ThreeStarScore;
+                    v_scoreNeeded2.text = string.Format("{0, 2:00}", (int)(BrainsssGlobals.CasualMode ? CurrentLevel.m_casualTwoStarScore : CurrentLevel.TwoStarScore)) + " OR FEWER ESCAPED";
+                    int v_threeStarScore = (int)(BrainsssGlobals.CasualMode ? CurrentLevel.m_casualThreeStarScore : CurrentLevel.ThreeStarScore);
                     if (v_threeStarScore == 0)
                     {
                         v_scoreNeeded3.text = "NO ONE ESCAPED";

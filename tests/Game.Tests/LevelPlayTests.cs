@@ -178,13 +178,17 @@ public class LevelPlayTests : GameTest
 	}
 
 	[Fact]
-	public void G3_SelectAllSplitAndGroupButtons()
+	public void G3_A3_SelectAllSplitAndGroupButtonsOnTheLeftHandedSide()
 	{
 		Boot();
 		BrainsssUserStats.SetValue(BrainsssUserStats.GlobalKeys.groupingToolbar, true);
+		BrainsssApplication.TriggerMenuOption(BrainsssMenuItem.TOGGLE_LEFT_HANDED, string.Empty, string.Empty);
 		BrainsssApplication.TriggerMenuOption(BrainsssMenuItem.LEVEL, "Level_1_1", string.Empty);
 		Until(LevelIn);
 		Run(0.5f);
+		// the left-handed option mirrors the side buttons
+		Assert.Equal(0.94f, Named("SelectAllButton").transform.position.x, 3);
+		Assert.Equal(0.95f, Named("GroupText1").transform.position.x, 3);
 		InterfaceManager l_im = BrainsssLevel.InterfaceManager;
 
 		Tap("SelectAllButton");
@@ -263,7 +267,8 @@ public class LevelPlayTests : GameTest
 		Run(0.5f);
 		Assert.Equal(BrainsssGameState.PAUSE_MENU, BrainsssGlobals.GameState);
 
-		Assert.True(Tap("ResumeButton"));
+		// the back key resumes
+		Player.Key("Escape");
 		Run(1f);
 		Assert.Equal(BrainsssGameState.LEVEL, BrainsssGlobals.GameState);
 		Assert.True(BrainsssLevel.GameTime > l_time + 0.9f);
@@ -273,6 +278,22 @@ public class LevelPlayTests : GameTest
 		Run(0.5f);
 		Assert.Equal(BrainsssGameState.PAUSE_MENU, BrainsssGlobals.GameState);
 		Assert.True(BrainsssLevel.Paused);
+	}
+
+	[Fact]
+	public void A11_InCasualModeThePauseMenuShowsTheCasualStarTargets()
+	{
+		Boot();
+		BrainsssGlobals.CasualMode = true;
+		BrainsssApplication.TriggerMenuOption(BrainsssMenuItem.LEVEL, "Level_1_1", string.Empty);
+		Until(LevelIn);
+		Run(0.5f);
+		Tap("GamePauseButton");
+		Run(0.5f);
+		string l_screen = Screen();
+		BrainsssGlobals.CasualMode = false;
+		Assert.Contains("ScoreNeeded2: 02:00 OR FASTER TIME", l_screen);
+		Assert.Contains("ScoreNeeded3: 01:30 OR FASTER TIME", l_screen);
 	}
 
 	[Fact]
@@ -287,7 +308,8 @@ public class LevelPlayTests : GameTest
 		Tap("RestartButton");
 		Run(0.5f);
 		Assert.Contains("Title: RESTART THIS LEVEL?", Screen());
-		Tap("ConfirmRestartNoButton");
+		// the back key answers "No"
+		Player.Key("Escape");
 		Run(0.5f);
 		Assert.Contains("button ResumeButton", Screen());
 		Tap("RestartButton");
@@ -297,7 +319,8 @@ public class LevelPlayTests : GameTest
 		Assert.Equal(BrainsssGameState.LEVEL, BrainsssGlobals.GameState);
 
 		Run(0.5f);
-		Tap("GamePauseButton");
+		// the back key pauses
+		Player.Key("Escape");
 		Run(0.5f);
 		Tap("QuitLevelButton");
 		Run(0.5f);
@@ -321,11 +344,15 @@ public class LevelPlayTests : GameTest
 		PaintZombies();
 		Send(new Vector3(0f, 0f, 4f));
 		int l_coins = 0;
+		bool l_tinted = false;
 		for (float t = 0; t < 40f && Alive<Human>().Count > 0; t += 0.1f)
 		{
 			Run(0.1f);
 			l_coins = Mathf.Max(l_coins, ((BrainsssBucksCoin[])UnityEngine.Object.FindObjectsOfType(typeof(BrainsssBucksCoin))).Length);
+			// a bitten human flashes the damage tint on its own material
+			l_tinted |= Alive<Human>().Exists(h => h.GetComponent<TintCharacter>() != null && h.GetComponent<TintCharacter>().enabled);
 		}
+		Assert.True(l_tinted);
 		Run(1.5f);
 		// a bite that runs out just as the health does kills instead, rarely
 		Assert.InRange(BrainsssUserStats.TotalHumansConverted, 7, 8);
@@ -542,6 +569,19 @@ public class LevelPlayTests : GameTest
 	}
 
 	[Fact]
+	public void G5_G8_A24_ZombiesWreckTheHumanStructureWhichCountsForTheTotalRageAndItsAchievement()
+	{
+		Play("Level_1_2");
+		HumanStructure l_structure = (HumanStructure)UnityEngine.Object.FindObjectOfType(typeof(HumanStructure));
+		PaintZombies();
+		Send(l_structure.Position);
+		Until(() => l_structure.Killed);
+		Assert.Equal(1, BrainsssUserStats.TotalHumanStructuresDestroyed);
+		Assert.Equal(1f, BrainsssApplication.RageValue);
+		Assert.Equal(0.1, Social.ReportedProgress["destroy_1000_random_objects"], 3);
+	}
+
+	[Fact]
 	public void Rules_AShakeStartsRageWhichKeepsHealthAsAShareAndOnlyEverFalls()
 	{
 		Play("Level_1_1");
@@ -595,6 +635,21 @@ public class LevelPlayTests : GameTest
 		Run(0.5f);
 		Tap("ResumeButton");
 		Assert.Equal(1.4f, Time.timeScale, 3);
+	}
+
+	[Fact]
+	public void G9_FastForwardEndsWithTheLevelAndLeavesNoSpeedButtonBehind()
+	{
+		Play("Level_1_1");
+		PaintZombies();
+		Send(new Vector3(0f, 0f, -10f));
+		Run(20.5f);
+		Assert.True(Tap("FastForwardButton"));
+		ConvertAll();
+		Until(() => Screen().Contains("Heading: 1-1 COMPLETE!"));
+		Assert.Equal(1f, Time.timeScale);
+		Assert.DoesNotContain("SpeedButton", Screen());
+		Assert.DoesNotContain("FastForwardButton", Screen());
 	}
 
 	[Fact]

@@ -21,6 +21,10 @@ public class PlayerStartTests : GameTest
 
 		Assert.Equal(BrainsssGameState.MAIN_MENU, BrainsssGlobals.GameState);
 		Assert.Contains("[screen] button OptionsButton\n", Player.ScreenText());
+		// the main menu's actors take the materials of the hour
+		string l_hour = TimeOfDayManager.Get().ToString();
+		l_hour = l_hour.Substring(0, 1) + l_hour.Substring(1).ToLowerInvariant();
+		Assert.Contains("[screen] actor Actor02: " + l_hour + "Character, outline " + l_hour + "Outline\n", Player.ScreenText());
 		Assert.Empty(EngineHost.Exceptions);
 	}
 

@@ -69,6 +69,10 @@ namespace UnityEngine
 			{
 				l_o = new AudioClip();
 			}
+			else if (l_ext == ".mat" && p_type.IsAssignableFrom(typeof(Material)))
+			{
+				l_o = new Material(File.ReadAllText(p_file));
+			}
 			else if (p_type.IsAssignableFrom(typeof(TextAsset)) && (p_type == typeof(TextAsset) || l_ext != ".json"))
 			{
 				l_o = new TextAsset { m_bytes = File.ReadAllBytes(p_file) };
