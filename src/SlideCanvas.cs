@@ -15,9 +15,6 @@ public class SlideCanvas : MonoBehaviour
 	public float totalSlideX;
 	// Speed of the snap and slide animation; the gap closes by this factor per second.
 	public float m_slideSpeed = 10f;
-	// An empty list means snapX is used as it is.
-	public List<ScreenResScaleKey> m_scaleKeys;
-	public Vector2 m_baseRes = new Vector2(960f, 640f);
 	
 	private bool m_dragging;
 	private bool m_sliding;
@@ -27,17 +24,11 @@ public class SlideCanvas : MonoBehaviour
 	private float m_appliedX;
 	
 	/// <summary>
-	/// The snap step as a fraction of screen width, scaled as the fill menus scale their spacing.
+	/// The snap step as a fraction of screen width.
 	/// </summary>
 	public float SnapX()
 	{
-		if (m_scaleKeys == null || m_scaleKeys.Count == 0)
-		{
-			return snapX;
-		}
-		Vector2 l_screenRes = ScreenHelper.Get().GetVec2();
-		float l_scale = ScreenResScaleKey.GetScale(m_scaleKeys, 1f);
-		return snapX * m_baseRes.x * (l_screenRes.y / m_baseRes.y) * l_scale / l_screenRes.x;
+		return snapX;
 	}
 	
 	/// <summary>

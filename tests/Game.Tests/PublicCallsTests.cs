@@ -8,7 +8,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Library calls L1-L5 (shared/jobs.md): tables, collections and numbers, geometry, the scene map and the save store.
+/// Library calls: tables, collections and numbers, geometry, the scene map and the save store.
 /// </summary>
 public class PublicCallsTests : GameTest
 {

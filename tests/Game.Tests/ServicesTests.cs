@@ -41,7 +41,6 @@ public class ServicesTests : GameTest
 		SaveGameData.LoadData();
 		Clear(typeof(BrainsssModalDialog), "s_visible", "s_currentDialog", "s_dialogQueue");
 		Clear(typeof(BrainsssModalSplash), "s_visible", "s_currentDialog", "s_dialogQueue");
-		Clear(typeof(AchievementManager), "s_progress");
 		Clear(typeof(BrainsssApplication), "m_sessionUpdateTimer");
 		Social.ReportedProgress.Clear();
 		BrainsssGlobals.GameState = BrainsssGameState.NONE;

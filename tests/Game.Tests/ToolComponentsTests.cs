@@ -7,7 +7,8 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// Scene components M7-M11 (shared/jobs.md): each placed on a GameObject of a running scene, checked by the value it changes.
+/// Tool components (captures, camera helpers, timers, registries, loaders, testers, editor tools): each placed on a
+/// GameObject of a running scene, checked by the value it changes.
 /// </summary>
 public class ToolComponentsTests : GameTest
 {

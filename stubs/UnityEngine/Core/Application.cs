@@ -20,7 +20,6 @@ namespace UnityEngine
 
 		public static void LoadLevel(int p_index) { EngineHost.QueueLoad(p_index, false); }
 		public static void LoadLevel(string p_name) { EngineHost.QueueLoad(Index(p_name), false); }
-		public static void LoadLevelAdditive(int p_index) { EngineHost.QueueLoad(p_index, true); }
 		public static void LoadLevelAdditive(string p_name) { EngineHost.QueueLoad(Index(p_name), true); }
 		public static AsyncOperation LoadLevelAsync(int p_index) { return EngineHost.QueueLoad(p_index, false); }
 		public static AsyncOperation LoadLevelAsync(string p_name) { return EngineHost.QueueLoad(Index(p_name), false); }

@@ -20,11 +20,9 @@ namespace UnityEngine
 		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 
 		public Component GetComponent(Type p_type) { return m_gameObject.GetComponent(p_type); }
-		public Component GetComponent(string p_type) { return m_gameObject.GetComponent(p_type); }
 		public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
 		public T GetComponentInChildren<T>() { return m_gameObject.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() { return m_gameObject.GetComponentsInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>(bool p_includeInactive) { return m_gameObject.GetComponentsInChildren<T>(p_includeInactive); }
 	}
 
 	public class Behaviour : Component

@@ -37,7 +37,6 @@ namespace UnityEngine
 		/// <summary>Exceptions thrown by game code inside messages and coroutines (also logged).</summary>
 		public static readonly List<Exception> Exceptions = new List<Exception>();
 
-		public static int LoadedLevel { get; private set; } = -1;
 		public static string LoadedLevelName { get; private set; } = "";
 
 		public static void SetPersistentDataPath(string p_path)
@@ -130,7 +129,6 @@ namespace UnityEngine
 			s_buildingAsset = false;
 			s_fixedTime = 0f;
 			QuitRequested = false;
-			LoadedLevel = -1;
 			LoadedLevelName = "";
 			Time.time = Time.deltaTime = Time.smoothDeltaTime = Time.realtimeSinceStartup = 0f;
 			Time.frameCount = 0;
@@ -447,7 +445,6 @@ namespace UnityEngine
 					}
 					DestroyNow(l_go);
 				}
-				LoadedLevel = p_index;
 				LoadedLevelName = s_scenes[p_index].Key;
 			}
 			Build(s_scenes[p_index].Value);

@@ -38,7 +38,6 @@ namespace UnityEngine
 		public Camera camera { get { return GetComponent<Camera>(); } }
 		public GUITexture guiTexture { get { return GetComponent<GUITexture>(); } }
 		public GUIText guiText { get { return GetComponent<GUIText>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 
 		#region Active
 

@@ -11,11 +11,6 @@ namespace UnityEngine
 		static readonly string[] s_images = { ".png", ".jpg", ".jpeg", ".tga", ".psd", ".tif", ".bmp", ".gif", ".exr" };
 		static readonly string[] s_sounds = { ".wav", ".ogg", ".mp3", ".aif", ".aiff" };
 
-		public static Object Load(string p_path)
-		{
-			return Load(p_path, typeof(Object));
-		}
-
 		public static Object Load(string p_path, Type p_type)
 		{
 			if (string.IsNullOrEmpty(p_path)) return null;

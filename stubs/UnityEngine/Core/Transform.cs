@@ -57,8 +57,6 @@ namespace UnityEngine
 			get { Transform l_t = this; while (l_t.m_parent != null) l_t = l_t.m_parent; return l_t; }
 		}
 
-		public int childCount { get { return m_children.Count; } }
-
 		public IEnumerator GetEnumerator()
 		{
 			return m_children.ToArray().GetEnumerator();
@@ -96,7 +94,6 @@ namespace UnityEngine
 
 		public Vector3 forward { get { return Rotate(rotation, new Vector3(0f, 0f, 1f)); } }
 		public Vector3 right { get { return Rotate(rotation, new Vector3(1f, 0f, 0f)); } }
-		public Vector3 up { get { return Rotate(rotation, new Vector3(0f, 1f, 0f)); } }
 
 		public Vector3 TransformPoint(Vector3 p_point)
 		{

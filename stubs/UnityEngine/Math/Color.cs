@@ -66,9 +66,6 @@ namespace UnityEngine
 		public static Color operator +(Color p_a, Color p_b) { return new Color(p_a.r + p_b.r, p_a.g + p_b.g, p_a.b + p_b.b, p_a.a + p_b.a); }
 		public static Color operator -(Color p_a, Color p_b) { return new Color(p_a.r - p_b.r, p_a.g - p_b.g, p_a.b - p_b.b, p_a.a - p_b.a); }
 		public static Color operator *(Color p_a, Color p_b) { return new Color(p_a.r * p_b.r, p_a.g * p_b.g, p_a.b * p_b.b, p_a.a * p_b.a); }
-		public static Color operator *(Color p_a, float p_f) { return new Color(p_a.r * p_f, p_a.g * p_f, p_a.b * p_f, p_a.a * p_f); }
-		public static Color operator *(float p_f, Color p_a) { return new Color(p_a.r * p_f, p_a.g * p_f, p_a.b * p_f, p_a.a * p_f); }
-		public static Color operator /(Color p_a, float p_f) { return new Color(p_a.r / p_f, p_a.g / p_f, p_a.b / p_f, p_a.a / p_f); }
 
 		public static bool operator ==(Color p_a, Color p_b)
 		{

@@ -33,12 +33,5 @@ namespace UnityEngine
 				m10 * p_v.x + m11 * p_v.y + m12 * p_v.z + m13,
 				m20 * p_v.x + m21 * p_v.y + m22 * p_v.z + m23);
 		}
-
-		public Vector3 MultiplyPoint(Vector3 p_v)
-		{
-			Vector3 l_p = MultiplyPoint3x4(p_v);
-			float l_w = m30 * p_v.x + m31 * p_v.y + m32 * p_v.z + m33;
-			return l_w != 0f ? l_p / l_w : l_p;
-		}
 	}
 }

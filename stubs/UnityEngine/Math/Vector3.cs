@@ -96,7 +96,6 @@ namespace UnityEngine
 		}
 
 		public static float Magnitude(Vector3 p_v) { return p_v.magnitude; }
-		public static float SqrMagnitude(Vector3 p_v) { return p_v.sqrMagnitude; }
 		public static float Distance(Vector3 p_a, Vector3 p_b) { return (p_a - p_b).magnitude; }
 
 		public static Vector3 Lerp(Vector3 p_a, Vector3 p_b, float p_t)

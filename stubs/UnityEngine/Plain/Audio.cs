@@ -46,11 +46,6 @@ namespace UnityEngine
 			m_start = Time.realtimeSinceStartup;
 		}
 
-		public void Stop()
-		{
-			m_playing = false;
-		}
-
 		public void PlayOneShot(AudioClip p_clip)
 		{
 		}

@@ -20,23 +20,11 @@ namespace UnityEngine
 			Write("Error: ", p_message);
 		}
 
-		public static void DrawLine(Vector3 p_start, Vector3 p_end)
-		{
-		}
-
 		public static void DrawLine(Vector3 p_start, Vector3 p_end, Color p_color)
 		{
 		}
 
 		public static void DrawLine(Vector3 p_start, Vector3 p_end, Color p_color, float p_duration)
-		{
-		}
-
-		public static void DrawRay(Vector3 p_start, Vector3 p_dir)
-		{
-		}
-
-		public static void DrawRay(Vector3 p_start, Vector3 p_dir, Color p_color)
 		{
 		}
 

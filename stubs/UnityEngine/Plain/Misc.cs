@@ -19,10 +19,7 @@ namespace UnityEngine
 
 		public static void ReportProgress(string p_achievementID, double p_progress, Action<bool> p_callback)
 		{
-			lock (ReportedProgress)
-			{
-				ReportedProgress[p_achievementID] = p_progress;
-			}
+			ReportedProgress[p_achievementID] = p_progress;
 			Debug.Log("[Social] ReportProgress " + p_achievementID + " " + p_progress);
 			if (p_callback != null)
 			{
@@ -33,12 +30,9 @@ namespace UnityEngine
 		public static void ShowAchievementsUI()
 		{
 			List<string> l_items = new List<string>();
-			lock (ReportedProgress)
+			foreach (KeyValuePair<string, double> l_pair in ReportedProgress)
 			{
-				foreach (KeyValuePair<string, double> l_pair in ReportedProgress)
-				{
-					l_items.Add(l_pair.Key + "=" + l_pair.Value);
-				}
+				l_items.Add(l_pair.Key + "=" + l_pair.Value);
 			}
 			Debug.Log("[Social] Achievements: " + (l_items.Count == 0 ? "none" : string.Join(", ", l_items)));
 		}

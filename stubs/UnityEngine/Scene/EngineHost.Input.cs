@@ -33,20 +33,9 @@ namespace UnityEngine
 			if (!p_down && Input.s_keysHeld.Remove(p_key)) Input.s_keysUp.Add(p_key);
 		}
 
-		/// <summary>Sets what Input.GetAxis returns for the name until set again.</summary>
-		public static void SetAxis(string p_axisName, float p_value)
-		{
-			Input.s_axes[p_axisName] = p_value;
-		}
-
 		public static void SetAcceleration(Vector3 p_acceleration)
 		{
 			Input.s_acceleration = p_acceleration;
-		}
-
-		public static void SetDeviceOrientation(DeviceOrientation p_orientation)
-		{
-			Input.s_deviceOrientation = p_orientation;
 		}
 
 		// end of a frame: one-frame flags clear, ended touches go, the others hold still

@@ -88,9 +88,7 @@ namespace UnityEngine
 		internal static readonly HashSet<KeyCode> s_keysHeld = new HashSet<KeyCode>();
 		internal static readonly HashSet<KeyCode> s_keysDown = new HashSet<KeyCode>();
 		internal static readonly HashSet<KeyCode> s_keysUp = new HashSet<KeyCode>();
-		internal static readonly Dictionary<string, float> s_axes = new Dictionary<string, float>();
 		internal static Vector3 s_acceleration;
-		internal static DeviceOrientation s_deviceOrientation;
 
 		public static int touchCount { get { return s_touches.Count; } }
 		public static Touch[] touches { get { return s_touches.ToArray(); } }
@@ -111,15 +109,14 @@ namespace UnityEngine
 		public static bool GetKeyDown(KeyCode p_key) { return s_keysDown.Contains(p_key); }
 		public static bool GetKeyUp(KeyCode p_key) { return s_keysUp.Contains(p_key); }
 
-		// 0 unless the host set the axis
+		// no axis is fed: 0
 		public static float GetAxis(string p_axisName)
 		{
-			float l_value;
-			return s_axes.TryGetValue(p_axisName, out l_value) ? l_value : 0f;
+			return 0f;
 		}
 
 		public static Vector3 acceleration { get { return s_acceleration; } }
-		public static DeviceOrientation deviceOrientation { get { return s_deviceOrientation; } }
+		public static DeviceOrientation deviceOrientation { get { return DeviceOrientation.Unknown; } }
 	}
 
 	public static class Screen

@@ -35,12 +35,6 @@ namespace UnityEngine
 
 	public struct LayerMask
 	{
-		int m_mask;
-
-		public int value { get { return m_mask; } set { m_mask = value; } }
-
-		public static implicit operator int(LayerMask p_mask) { return p_mask.m_mask; }
-		public static implicit operator LayerMask(int p_value) { LayerMask l_m = new LayerMask(); l_m.m_mask = p_value; return l_m; }
 	}
 
 	public static class Physics
@@ -70,11 +64,6 @@ namespace UnityEngine
 				}
 			}
 			return l_found;
-		}
-
-		public static bool Raycast(Vector3 p_origin, Vector3 p_direction, out RaycastHit p_hit, float p_distance = Mathf.Infinity, int p_layerMask = DefaultRaycastLayers)
-		{
-			return Raycast(new Ray(p_origin, p_direction), out p_hit, p_distance, p_layerMask);
 		}
 
 		// every collider the swept sphere touches, in no particular order
