@@ -144,16 +144,19 @@ public static class BrainsssPauseMenu
                 GUIText v_scoreNeeded1 = ObjectRegister.GetComponent<GUIText>("PauseGUI.ScoreNeededText01");
                 GUIText v_scoreNeeded2 = ObjectRegister.GetComponent<GUIText>("PauseGUI.ScoreNeededText02");
                 GUIText v_scoreNeeded3 = ObjectRegister.GetComponent<GUIText>("PauseGUI.ScoreNeededText03");
+                // casual mode scores stars against its own thresholds
+                float v_twoStarTarget = BrainsssGlobals.CasualMode ? CurrentLevel.m_casualTwoStarScore : CurrentLevel.TwoStarScore;
+                float v_threeStarTarget = BrainsssGlobals.CasualMode ? CurrentLevel.m_casualThreeStarScore : CurrentLevel.ThreeStarScore;
                 
                 if (CurrentLevel.Type == LevelType.TimeTrial)
                 {
-                    v_scoreNeeded2.text = BrainsssLevelStateManager.TimeToString(BrainsssGlobals.CasualMode ? CurrentLevel.m_casualTwoStarScore : CurrentLevel.TwoStarScore) + " OR FASTER TIME";
-                    v_scoreNeeded3.text = BrainsssLevelStateManager.TimeToString(BrainsssGlobals.CasualMode ? CurrentLevel.m_casualThreeStarScore : CurrentLevel.ThreeStarScore) + " OR FASTER TIME";
+                    v_scoreNeeded2.text = BrainsssLevelStateManager.TimeToString(v_twoStarTarget) + " OR FASTER TIME";
+                    v_scoreNeeded3.text = BrainsssLevelStateManager.TimeToString(v_threeStarTarget) + " OR FASTER TIME";
                 }
                 else if (CurrentLevel.Type == LevelType.Survival)
                 {
-                    v_scoreNeeded2.text = string.Format("{0, 2:00}", (int)(BrainsssGlobals.CasualMode ? CurrentLevel.m_casualTwoStarScore : CurrentLevel.TwoStarScore)) + " OR MORE SAVED";
-                    v_scoreNeeded3.text = string.Format("{0, 2:00}", (int)(BrainsssGlobals.CasualMode ? CurrentLevel.m_casualThreeStarScore : CurrentLevel.ThreeStarScore)) + " OR MORE SAVED";                
+                    v_scoreNeeded2.text = string.Format("{0, 2:00}", (int)v_twoStarTarget) + " OR MORE SAVED";
+                    v_scoreNeeded3.text = string.Format("{0, 2:00}", (int)v_threeStarTarget) + " OR MORE SAVED";                
                 }
                 else if (CurrentLevel.Type == LevelType.TowerDefense)
                 {
@@ -161,8 +164,8 @@ public static class BrainsssPauseMenu
                     {
                         v_scoreNeeded1.text = string.Format("{0, 2:00}", LevelStateManager.m_failureMaxHumanEscaped - 1) + " OR FEWER ESCAPED";
                     }
-                    v_scoreNeeded2.text = string.Format("{0, 2:00}", (int)(BrainsssGlobals.CasualMode ? CurrentLevel.m_casualTwoStarScore : CurrentLevel.TwoStarScore)) + " OR FEWER ESCAPED";
-                    int v_threeStarScore = (int)(BrainsssGlobals.CasualMode ? CurrentLevel.m_casualThreeStarScore : CurrentLevel.ThreeStarScore);
+                    v_scoreNeeded2.text = string.Format("{0, 2:00}", (int)v_twoStarTarget) + " OR FEWER ESCAPED";
+                    int v_threeStarScore = (int)v_threeStarTarget;
                     if (v_threeStarScore == 0)
                     {
                         v_scoreNeeded3.text = "NO ONE ESCAPED";

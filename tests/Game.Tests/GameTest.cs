@@ -70,11 +70,15 @@ public abstract class GameTest : IDisposable
 	}
 
 	/// <summary>
-	/// Starts a level by its UID as the level menu's play button does.
+	/// Starts a level by its UID as the level menu's play button does, in casual mode if asked.
 	/// </summary>
-	protected void Play(string p_level)
+	protected void Play(string p_level, bool p_casual = false)
 	{
 		Boot();
+		if (p_casual)
+		{
+			BrainsssGlobals.CasualMode = true;
+		}
 		BrainsssApplication.TriggerMenuOption(BrainsssMenuItem.LEVEL, p_level, string.Empty);
 		Until(() => !BrainsssLevel.IsNullInstance && ObjectRegister.GetObject<GameObject>("GameGUIPauseButton") != null);
 	}

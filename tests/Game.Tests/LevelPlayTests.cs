@@ -283,10 +283,7 @@ public class LevelPlayTests : GameTest
 	[Fact]
 	public void A11_InCasualModeThePauseMenuShowsTheCasualStarTargets()
 	{
-		Boot();
-		BrainsssGlobals.CasualMode = true;
-		BrainsssApplication.TriggerMenuOption(BrainsssMenuItem.LEVEL, "Level_1_1", string.Empty);
-		Until(LevelIn);
+		Play("Level_1_1", true);
 		Run(0.5f);
 		Tap("GamePauseButton");
 		Run(0.5f);
@@ -517,10 +514,7 @@ public class LevelPlayTests : GameTest
 	[Fact]
 	public void A13_InCasualModeStarsAndTheNextStarTargetFollowTheCasualThresholds()
 	{
-		Boot();
-		BrainsssGlobals.CasualMode = true;
-		BrainsssApplication.TriggerMenuOption(BrainsssMenuItem.LEVEL, "Level_1_1", string.Empty);
-		Until(LevelIn);
+		Play("Level_1_1", true);
 		// casual mode selects every zombie itself; a slow finish, past the normal two-star time (with no time limit)
 		BrainsssGlobals.LevelStateManager.m_failureTimer = 0f;
 		Send(new Vector3(0f, 0f, -10f));
