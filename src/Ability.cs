@@ -383,7 +383,7 @@ public class Ability
 	/// <param name="inString">In string.</param>
 	public static StateFilter ParseStateFilter(string inString)
 	{
-		inString = inString.Trim();
+		inString = inString.Trim().Trim('"');
 		
 		bool inclusion = false;
 		if(inString != string.Empty)

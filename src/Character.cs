@@ -1008,11 +1008,11 @@ public class Character : Entity
             // Unless the ability describes itself as Simultaneous, the execution ends here.
             if( ability.Type == AbilityType.TargetAttack )
             {
-                success = DoTargetAttack(ability, primaryTarget, primDist, filteredTargets, filteredDistances);
+                success = DoTargetAttack(ability, primaryTarget, primDist, filteredTargets, filteredDistances) || success;
             }
             else if( ability.Type == AbilityType.AreaAttack )
             {
-                success = DoAreaAttack(ability, primaryTarget, primDist, filteredTargets, filteredDistances);
+                success = DoAreaAttack(ability, primaryTarget, primDist, filteredTargets, filteredDistances) || success;
             }
         }
 

@@ -348,7 +348,7 @@ public class EffectDef : DataDef
 		if ( p_data == null || p_data.Count < (int)CSVIndex.ENUM_SIZE ) 
 			IsValid = false;
 		
-		UID = p_data [ (int)CSVIndex.UID ];
+		UID = IsValid ? p_data [ (int)CSVIndex.UID ] : string.Empty;
 		if ( UID.Trim() == string.Empty )
 			IsValid = false;
 	

@@ -207,7 +207,7 @@ public class EffectSpawner
 	/// </summary>
 	public static StateFilter ParseStateFilter( string inString )
 	{
-		inString = inString.Trim();
+		inString = inString.Trim().Trim( '"' );
 		
 		bool inclusive = false;
 		if( inString != string.Empty )

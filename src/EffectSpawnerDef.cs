@@ -52,7 +52,7 @@ public class EffectSpawnerDef
 		if ( inData == null || inData.Count < (int)CSVIndex.ENUM_SIZE ) 
 			valid = false;
 		
-		_UID = inData [ (int)CSVIndex.UID ];
+		_UID = valid ? inData [ (int)CSVIndex.UID ] : string.Empty;
 		if ( _UID.Trim() == string.Empty )
 			valid = false;
 		

@@ -64,6 +64,8 @@ public class GameRulesTests : GameTest
 		float l_health = l_clear.GetHealth();
 		l_police.AttackTargets.Add(l_blocked);
 		l_police.AttackTargets.Add(l_clear);
+		// a later simultaneous ability out of range does not undo the shot
+		l_police.Abilities.Add(new Ability(new AbilityDef(new List<string> { "a_reach", "0", "0", "TargetAttack", "", "0", "1", "1", "", "", "TRUE", "", "", "" })));
 		Assert.True(l_police.DoAttack());
 		Assert.Equal(l_health, l_blocked.GetHealth());
 		Assert.Equal(l_health - 20f, l_clear.GetHealth());

@@ -119,6 +119,8 @@ public class PublicCallsTests : GameTest
 		Assert.True(l_states.IsExclude);
 		Assert.Equal(new List<string> { "Dead", "Stunned" }, l_states.States);
 		Assert.False(Ability.ParseStateFilter("").IsInclude);
+		Assert.True(Ability.ParseStateFilter(" \"!Dead;Stunned\"").IsExclude);
+		Assert.True(EffectSpawner.ParseStateFilter("\"!Dead\"").IsExclude);
 		string l_rest = null;
 		List<Point2DInt> l_names = Ability.GetIndicies("a{bc}d{e}", "{", "}", ref l_rest);
 		Assert.Equal(new[] { 2, 2, 7, 1 }, new[] { l_names[0].x, l_names[0].y, l_names[1].x, l_names[1].y });
@@ -178,6 +180,15 @@ public class PublicCallsTests : GameTest
 		Assert.True(l_blood.DelaySourceDist);
 		Assert.Equal(LookatType.Continious, l_blood.DestLookatSource);
 		Assert.Equal(new[] { "es_dust", "es_blood" }, EffectSpawnerDef.Get("es_dust;es_blood").ConvertAll(e => e.UID).ToArray());
+		// a missing or empty row gives an invalid def with inert values
+		Assert.False(new EffectSpawnerDef(null).IsValid);
+		Assert.Equal(string.Empty, new EffectSpawnerDef(new List<string>()).UID);
+		EffectDef l_none = new EffectDef();
+		l_none.Set(new List<string>());
+		Assert.False(l_none.IsValid);
+		Assert.True(l_none.m_skipEvaluation);
+		l_none.Set(null);
+		Assert.False(l_none.IsValid);
 
 		// the casual table is read when casual mode is on at the first look-up
 		BrainsssGlobals.CasualMode = true;
