@@ -205,7 +205,8 @@ public class BrainsssServerQuery : MonoBehaviour
             GlobalDebug.LogWarning("[ProcessData] skipping file " + filename);
         }
         
-        s_updateData = s_updateData.Substring(dataStart + remainingData + 1);
+        // The last file's data may end the reply without its newline.
+        s_updateData = s_updateData.Substring(Mathf.Min(dataStart + remainingData + 1, s_updateData.Length));
         
         // And repeat
         ProcessData();

@@ -15,11 +15,14 @@ public class DeactivateOnSpawn : MonoBehaviour
 	public bool m_applyInEditor = true;
 	
 	/// <summary>
-	/// Runs on every enable, in edit mode too, so the object is switched off again each time it is
-	/// activated.
+	/// Runs on every enable, in edit mode too unless m_applyInEditor is off, so the object is switched
+	/// off again each time it is activated.
 	/// </summary>
 	void OnEnable()
 	{
+		if( !m_applyInEditor && !Application.isPlaying )
+			return;
+		
 		if( m_recursive )
             gameObject.SetActiveRecursively( false );
         else

@@ -53,8 +53,8 @@ public class GameObjectRegister : MonoBehaviour
 		if(name == string.Empty || name == null)
 			return;
 
-		// Removal goes by name only, so it drops whichever object is registered under that name.
-		if(m_items.ContainsKey(name) == false)
+		// Only this object's entry goes, not a later registration that overrode it.
+		if(m_items.ContainsKey(name) == false || m_items[name] != pGameObject.m_gameObject)
 			return;
 		
 		m_items.Remove(name);

@@ -87,22 +87,21 @@ public static class NullHelper
 	{
 		// A null array always logs a warning and counts as empty, whatever showError says.
 		if (IsNullHalt<T[]>(inArray)) return true;
-		// An empty array returns true only when showError is set; with showError false an empty
-		// array returns false, same as a filled one.
-		if (inArray.Length == 0 && showError)
+		// An empty array returns true; showError only decides the warning.
+		if (inArray.Length == 0)
 		{
-			Assert("Zero length Array");
+			if (showError) Assert("Zero length Array");
 			return true;
 		}
 		return false;
 	}
 
 	/// <summary>
-	/// These list overloads call ToArray on the list, so a null list throws before any check runs.
+	/// These list overloads pass a null list on as a null array.
 	/// </summary>
-	public static bool ZeroArray<T>(List<T> inArray) { return ZeroArray<T>(inArray.ToArray(), false); }
+	public static bool ZeroArray<T>(List<T> inArray) { return ZeroArray<T>(inArray == null ? null : inArray.ToArray(), false); }
 	public static bool ZeroArrayHalt<T>(T[] inArray) { return ZeroArray<T>(inArray, true); }
-	public static bool ZeroArrayHalt<T>(List<T> inArray) { return ZeroArray<T>(inArray.ToArray(), true); }
+	public static bool ZeroArrayHalt<T>(List<T> inArray) { return ZeroArray<T>(inArray == null ? null : inArray.ToArray(), true); }
 	#endregion
 
 

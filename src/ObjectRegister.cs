@@ -72,13 +72,14 @@ public class ObjectRegister : MonoBehaviour
             return;
         }
 
+        // Only this entry goes: one that a later registration of the name overrode leaves the newer
+        // entry in place; OnDestroy keeps an entry that ReplaceObject handed on.
         int index = GetIndex(name);
-        if (index == -1)
+        if (index == -1 || m_items[index] != pObject)
         {
             return;
         }
 
-        // Removes by name, not by instance; OnDestroy keeps an entry that ReplaceObject handed on.
         m_items.RemoveAt(index);
     }
 

@@ -10,7 +10,7 @@ public class PassUserData : MonoBehaviour
 		string data = m_source.text;
 		// Expects CSV rows whose second field is the user and third field is 1 for a pass. Rows
 		// with fewer than three fields are skipped.
-		string[] dataSplit = data.Split("\n".ToCharArray());
+		string[] dataSplit = data.Split("\r\n".ToCharArray());
 		
 		List<string> inputs = new List<string>();
 		Dictionary<string, int> pass = new Dictionary<string, int>();
@@ -31,8 +31,8 @@ public class PassUserData : MonoBehaviour
 			if (!fail.ContainsKey(user))
 				fail.Add(user, 0);
 			
-			// Any value but exactly "1" counts as a fail, including "1" followed by a stray
-			// carriage return.
+			// Any value but exactly "1" counts as a fail; rows split on carriage returns too, so a
+			// Windows line ending leaves no stray one on the flag.
 			if (isPass == "1")
 				pass[user]++;
 			else

@@ -43,12 +43,15 @@ public static class SaveGameData
     // ==========================================================
 	public static void DeleteAll ()
 	{
-        // Empty lists rather than null, so the SaveData call after them writes an empty file
-        // instead of reloading the old one.
+        // Empty lists marked loaded, so the SaveData call after them writes an empty file instead
+        // of reloading the old one; the backup it makes of the old file goes too, or the next load
+        // would restore it.
         s_dataValues = new List<string> ();
         s_dataKeys = new List<string> ();
+        s_loadedData = true;
         
         SaveData ();
+        DeleteFile(s_dataBackupFilename);
 	}
 
     private static void ParseData(string p_rawData)
@@ -133,6 +136,10 @@ public static class SaveGameData
     {
         // Patch pairs are merged over the loaded ones, so patched keys win. The patch file is
         // deleted before saving so it is applied only once.
+        if (!s_loadedData)
+        {
+            LoadData();
+        }
         ParseData(GetLoadDataPatch());
 
         DeleteLoadDataPatch();

@@ -318,6 +318,10 @@ public class Scene
 		}
 		
 		string result = string.Empty;
+		if (m_scenes == null)
+		{
+			return result;
+		}
 		
 		for (int i = 0; i < m_scenes.Count; i++)
 		{

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using MitaRa;
@@ -112,6 +113,22 @@ public class PublicCallsTests : GameTest
 		Assert.Equal(LevelType.NONE, CSVHelper.StringToEnum("race", true, LevelType.NONE));
 		Assert.Equal(new List<string> { "a", "b" }, CSVHelper.CleanAndSplitString(" \"a;b\"\r\n"));
 		Assert.Equal(new List<float> { 1.5f, 2f }, CSVHelper.SplitFloat("1.5;x;2"));
+
+		// the tables' decimal point on a machine whose culture writes a decimal comma
+		CultureInfo l_culture = CultureInfo.CurrentCulture;
+		CultureInfo l_comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+		l_comma.NumberFormat.NumberDecimalSeparator = ",";
+		l_comma.NumberFormat.NumberGroupSeparator = ".";
+		CultureInfo.CurrentCulture = l_comma;
+		try
+		{
+			Assert.Equal(2.5f, CSVHelper.ParseFloat("2.5"));
+			Assert.Equal(new List<float> { 1.5f, 0.25f }, CSVHelper.SplitFloat("1.5;0.25"));
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = l_culture;
+		}
 
 		// cells of the ability table: quoted type lists, '!' for an excluding state list, {names} cut out of a text
 		Assert.Equal(new List<string> { "human", "medic" }, Ability.ParseTypeFilter(" \"human;;medic\""));
@@ -330,7 +347,10 @@ public class PublicCallsTests : GameTest
 		Assert.False(NullHelper.ValidIndex(new[] { 1, 2, 3 }, 3));
 		Assert.False(NullHelper.ValidIndex<int>((int[])null, 0));
 		Assert.True(NullHelper.ZeroArrayHalt(new int[0]));
-		Assert.False(NullHelper.ZeroArray(new List<int>()));
+		Assert.True(NullHelper.ZeroArray(new List<int>()));
+		Assert.True(NullHelper.ZeroArray(new int[0], false));
+		Assert.True(NullHelper.ZeroArray((List<int>)null));
+		Assert.False(NullHelper.ZeroArray(new List<int> { 1 }));
 
 		List<Vector3> l_square = new List<Vector3> { new Vector3(1f, 0f, 1f), Vector3.zero, new Vector3(-1f, 0f, 1f), new Vector3(1f, 0f, 0f), new Vector3(-1f, 0f, -1f), new Vector3(1f, 0f, -1f) };
 		Assert.Equal(new Vector3(1f / 6f, 0f, 0f), l_square.GetAverage());
@@ -478,6 +498,12 @@ public class PublicCallsTests : GameTest
 		SaveGameData.LoadPatch();
 		Assert.Equal(9, SaveGameData.GetInt("i", 0));
 		Assert.False(SaveGameData.FileExists("brainsssUpdated.dat"));
+		// ...also when merged before the store's first load
+		ForgetTables();
+		File.WriteAllText(Path.Combine(m_dataPath, "brainsssUpdated.dat"), "1!i8");
+		SaveGameData.LoadDataPatch();
+		Assert.Equal(8, SaveGameData.GetInt("i", 0));
+		Assert.Contains("1!i8", File.ReadAllText(l_main));
 
 		// a delayed save waits its real time; many in a row make one write
 		SaveGameData.SetInt("late", 1);
@@ -499,8 +525,14 @@ public class PublicCallsTests : GameTest
 		Assert.Equal(string.Empty, SaveGameData.ReadFileData("copy.dat", "none"));
 		SaveGameData.DeleteFile("copy.dat");
 		Assert.Equal("none", SaveGameData.ReadFileData("copy.dat", "none"));
+		// deleting everything before the store's first load, and the next load finds nothing
+		SaveGameData.SetInt("i", 4);
+		SaveGameData.ForceSave();
+		ForgetTables();
 		SaveGameData.DeleteAll();
 		Assert.Equal(string.Empty, File.ReadAllText(l_main));
+		SaveGameData.LoadData();
+		Assert.Equal(-1, SaveGameData.GetInt("i", -1));
 	}
 
 	[Fact]

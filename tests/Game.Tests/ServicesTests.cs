@@ -341,6 +341,11 @@ public class ServicesTests : GameTest
 			Resume();
 			// the saves sent, and updates asked for again
 			Until(() => Count(Log, "query.php -> ") >= l_queries + 2);
+
+			// a reply whose last file ends without its newline: "<size> <name>\n<data>", size counting the space, name and data
+			typeof(BrainsssServerQuery).GetField("s_updateData", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, "8 a.txt\nxy");
+			typeof(BrainsssServerQuery).GetMethod("ProcessData", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+			Assert.Equal("xy", File.ReadAllText(Path.Combine(m_dataPath, "a.txt")));
 		}
 		finally
 		{

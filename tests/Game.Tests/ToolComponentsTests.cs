@@ -351,6 +351,12 @@ public class ToolComponentsTests : GameTest
 		Object.Destroy(l_own.gameObject);
 		Run(0.01f);
 		Assert.Null(ObjectRegister.Get("Own"));
+
+		// a later registration of the name overrides; the earlier object's end leaves it registered
+		ObjectRegister l_first = Place<ObjectRegister>("First", r => r.m_registration = new RegObject { m_name = "Twice", m_object = r.gameObject });
+		ObjectRegister l_second = Place<ObjectRegister>("Second", r => r.m_registration = new RegObject { m_name = "Twice", m_object = r.gameObject });
+		Object.DestroyImmediate(l_first.gameObject);
+		Assert.Same(l_second.gameObject, ObjectRegister.GetObject<GameObject>("Twice"));
 	}
 
 	[Fact]
@@ -425,7 +431,7 @@ public class ToolComponentsTests : GameTest
 	[Fact]
 	public void DebugReadoutsReportScreenCloudComponentsAndPasses()
 	{
-		OwnResources("users.txt", "1,alice,1\n2,alice,0\n3,bob,1\nno row\n");
+		OwnResources("users.txt", "1,alice,1\r\n2,alice,0\n3,bob,1\r\nno row\r\n");
 		TextAsset l_users = (TextAsset)Resources.Load("users", typeof(TextAsset));
 		ReadOutScreenSize l_readout = null;
 		ICloudTester l_cloud = null;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace MitaRa.IO
 {
@@ -46,9 +47,8 @@ namespace MitaRa.IO
 
             float result;
 
-            // float.TryParse uses the current culture, so a decimal comma or point depends on the
-            // machine's settings.
-            if (!float.TryParse(inString, out result))
+            // The tables write a decimal point whatever the machine's culture.
+            if (!float.TryParse(inString, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result))
             {
                 result = defValue;
             }
@@ -233,7 +233,7 @@ namespace MitaRa.IO
             foreach (string strFloat in strFloats)
             {
                 float f;
-                if (!float.TryParse(strFloat, out f))
+                if (!float.TryParse(strFloat, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out f))
                 {
                     continue;
                 }
