@@ -53,7 +53,9 @@ public class GUIQuadTest : MonoBehaviour
             float xPos = Mathf.Round(minScreenX);
             float yPos = Mathf.Round(minScreenY);
 
-            Vector3 newWorldPos = m_camera.ScreenToWorldPoint(new Vector3(xPos, yPos, 0.0f));
+            // The object moves by the corner's shift, so a pivot anywhere in the quad stays put
+            // relative to it.
+            Vector3 newWorldPos = transform.position + m_camera.ScreenToWorldPoint(new Vector3(xPos, yPos, 0.0f)) - m_camera.ScreenToWorldPoint(new Vector3(minScreenX, minScreenY, 0.0f));
 
             transform.position = new Vector3(newWorldPos.x, newWorldPos.y, transform.position.z);
         }

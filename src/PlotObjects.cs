@@ -81,10 +81,11 @@ public class PlotObjects : MonoBehaviour
 		double d4343 = p43.x * (double)p43.x + p43.y * (double)p43.y + p43.z * (double)p43.z;
 		double d2121 = p21.x * (double)p21.x + p21.y * (double)p21.y + p21.z * (double)p21.z;
 		
-		// Zero denominator means the lines are parallel; there is no single closest pair, so false
-		// is returned with both outputs at zero.
+		// The denominator is |p21|^2 |p43|^2 sin^2 of the angle between the lines; parallel or nearly
+		// parallel lines (within rounding) have no reliable closest pair, so false is returned with
+		// both outputs at zero.
 		double denom = d2121 * d4343 - d4321 * d4321;
-		if (Mathf.Abs((float)denom) < float.Epsilon)
+		if (denom <= d2121 * d4343 * 1e-6)
 		{
 			return false;
 		}
@@ -227,9 +228,10 @@ public class PlotObjects : MonoBehaviour
 
 			Vector3 result00;
 			Vector3 result01;
-			// The return value is ignored: for parallel neighbouring edges both results stay at
-			// zero, so the corner collapses to the origin.
-			CalculateLineLineIntersection(v00, v10, ov00, ov10, out result00, out result01);
+			// Parallel neighbouring edges (collinear points, or a loop of two) have no mitre point,
+			// so their unmitred ends are kept.
+			if (!CalculateLineLineIntersection(v00, v10, ov00, ov10, out result00, out result01))
+				continue;
 			Vector3 result0 = (result00 + result01) / 2.0f;
 			
 			// The same point is written to this edge's end and the next edge's start, keeping the
@@ -239,7 +241,8 @@ public class PlotObjects : MonoBehaviour
 			
 			Vector3 result10;
 			Vector3 result11;
-			CalculateLineLineIntersection(v01, v11, ov01, ov11, out result10, out result11);
+			if (!CalculateLineLineIntersection(v01, v11, ov01, ov11, out result10, out result11))
+				continue;
 			Vector3 result1 = (result10 + result11) / 2.0f;
 			
 			verts[(i * 4) + 3] = result1;

@@ -26,7 +26,7 @@ public class SampleBackground : MonoBehaviour {
 		
 		Camera.mainCamera.targetTexture = null;
 		RenderTexture.active = null;
-		Destroy( renderTexture );
+		RenderTexture.ReleaseTemporary( renderTexture );
 
 		// The mask's alpha is copied per pixel only when both textures have the same pixel count;
 		// otherwise the capture keeps its own alpha.

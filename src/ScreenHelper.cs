@@ -87,8 +87,8 @@ public static class ScreenHelper
 		int height = Screen.height;
 		// grab screen into texture
 		Texture2D screenShot = new Texture2D(width, height, TextureFormat.RGB24, false);
-		// Reads starting from (1,1) while keeping the full screen width and height.
-		screenShot.ReadPixels(new Rect(1f, 1f, width, height), 0, 0); // need to subtract 1 pixel off the corner cause it grabbed outside the application area and screwed up the colours
+		// Reads the whole screen, from (0,0) to the width and height.
+		screenShot.ReadPixels(new Rect(0f, 0f, width, height), 0, 0);
 		screenShot.Apply();
 		
 		

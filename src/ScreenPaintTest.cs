@@ -209,11 +209,13 @@ public class ScreenPaintTest : MonoBehaviour {
 			Vector3 newTangent = (lastTangent + tangent).normalized;
 			m_tangents[m_tangents.Count-2] = newTangent;;
 		}
-		// Caps the trail at 300 points by dropping the oldest along with its tangent.
+		// Caps the trail at 300 points by dropping the oldest along with its tangent; the points
+		// already appended to the mesh shift down by one with it.
 		if (m_points.Count > 300)
 		{
 			m_points.RemoveAt( 0 );
 			m_tangents.RemoveAt( 0 );
+			lastAppendedIndex--;
 		}
 	}
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using UnityEngine;
 
 public class StaticScreenBlur : MonoBehaviour 
@@ -261,12 +262,22 @@ public class StaticScreenBlur : MonoBehaviour
 
 	void Awake () 
 	{	
+		StartCoroutine( BlurScreenAtEndOfFrame() );
+	}
+
+	/// <summary>
+	/// ReadPixels only sees a finished frame, so the screen is read at the end of the frame.
+	/// </summary>
+	private IEnumerator BlurScreenAtEndOfFrame()
+	{
+		yield return new WaitForEndOfFrame();
 		BlurScreen();
 	}
 	
 	void Update () 
 	{
-		if (alpha < 0.5f)
+		// The blurred screen is only made at the end of the first frame.
+		if (blurTexture != null && alpha < 0.5f)
 		{
 			// Alpha grows by 0.1 per second, reaching 0.5 after about five seconds; the mip bias
 			// grows with it and blurs the image further.

@@ -245,7 +245,8 @@ public class StreakRenderer : MonoBehaviour
 			renderMeshRenderer = (MeshRenderer)gameObject.AddComponent(typeof(MeshRenderer));
 		}
 
-		Mesh mesh = new Mesh();
+		// The first step creates the mesh, so an empty one is only made when there are no steps.
+		Mesh mesh = steps.Count == 0 ? new Mesh() : null;
 		for (int i = 0; i < steps.Count; i++)
 		{
 			if (i == 0)
@@ -258,6 +259,8 @@ public class StreakRenderer : MonoBehaviour
 			}
 		}
 
+		// The previous call's mesh is replaced, so it is destroyed rather than left in memory.
+		Destroy( renderMeshFilter.sharedMesh );
 		renderMeshFilter.mesh = mesh;
 		renderMeshRenderer.material = material;
 	}

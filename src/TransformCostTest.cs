@@ -69,9 +69,10 @@ public class TransformCostTest : MonoBehaviour
 		  Quaternion rot = UnityEngine.Random.rotation;
 
 
-		  // Uses the same index in both groups, so the custom group needs at least as many
-		  // children as the standard one.
-		  SetTransformCustom(transformsCustom[i], pos, rot);
+		  // Uses the same index in both groups; a custom group with fewer children moves only
+		  // those it has.
+		  if (i < transformsCustom.Length)
+			 SetTransformCustom(transformsCustom[i], pos, rot);
 		  SetTransformStandard(transformsStandard[i], pos, rot);
 	   }
     }

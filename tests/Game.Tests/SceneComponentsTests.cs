@@ -618,7 +618,7 @@ public class SceneComponentsTests : GameTest
 	public void StreakAndPlotBuildMeshes()
 	{
 		StreakRenderer l_streak = null;
-		PlotObjects l_plot = null;
+		PlotObjects l_plot = null, l_straight = null;
 		List<GameObject> l_points = new List<GameObject>();
 		EngineHost.Build(() =>
 		{
@@ -637,6 +637,18 @@ public class SceneComponentsTests : GameTest
 			l_plot.m_points = l_points;
 			l_plot.m_thickness = 0.1f;
 			l_plot.m_doIt = true;
+			// the same square with a point halfway along its bottom edge: two edges in line
+			l_straight = new GameObject("Straight").AddComponent<PlotObjects>();
+			l_straight.gameObject.AddComponent<MeshFilter>();
+			l_straight.m_points = new List<GameObject>();
+			foreach (Vector2 l_c in new[] { new Vector2(-1, -1), new Vector2(0, -1), new Vector2(1, -1), new Vector2(1, 1), new Vector2(-1, 1) })
+			{
+				GameObject l_p = new GameObject("Point");
+				l_p.transform.position = l_c;
+				l_straight.m_points.Add(l_p);
+			}
+			l_straight.m_thickness = 0.1f;
+			l_straight.m_doIt = true;
 		});
 		l_streak.AddStep(Vector3.zero, 0f, Quaternion.identity, 1f);
 		l_streak.AddStep(Vector3.zero, 2f, Quaternion.identity, 1f);
@@ -651,6 +663,12 @@ public class SceneComponentsTests : GameTest
 		Near(new Vector3(0f, 0f, 1f), l_verts[2]);
 		Near(new Vector3(-0.5f, 0f, 2f), l_verts[4]);
 		Near(new Vector3(2f, 0f, 1.5f), l_verts[6]);
+		// drawn again as it grows: the new mesh replaces the old one, which is destroyed
+		l_streak.AddStep(Vector3.zero, 1f, Quaternion.identity, 1f);
+		l_streak.Draw();
+		Frames(1);
+		Assert.Equal(11, l_streak.GetComponent<MeshFilter>().sharedMesh.vertexCount);
+		Assert.False(l_mesh);
 
 		// a closed ribbon 0.2 wide around the square, mitred at the corners
 		Mesh l_plotMesh = l_plot.GetComponent<MeshFilter>().sharedMesh;
@@ -662,6 +680,15 @@ public class SceneComponentsTests : GameTest
 			Assert.Equal(Mathf.Abs(l_v.x), Mathf.Abs(l_v.y), 3);
 			Assert.Equal(1f, Mathf.Abs(l_v.x), 0.101f);
 		}
+		// the in-line edges meet unmitred on the ribbon, not at the origin
+		Vector3[] l_straightVerts = l_straight.GetComponent<MeshFilter>().sharedMesh.vertices;
+		Assert.Equal(20, l_straightVerts.Length);
+		foreach (Vector3 l_v in l_straightVerts)
+		{
+			Assert.Equal(1f, Mathf.Max(Mathf.Abs(l_v.x), Mathf.Abs(l_v.y)), 0.101f);
+		}
+		Near(new Vector3(0f, -1.1f, 0f), l_straightVerts[2]);
+		Near(new Vector3(0f, -0.9f, 0f), l_straightVerts[3]);
 	}
 
 	[Fact]
@@ -687,6 +714,9 @@ public class SceneComponentsTests : GameTest
 		Vector3[] l_v = l_hit.GetComponent<MeshFilter>().sharedMesh.vertices;
 		Assert.Equal(8, l_v.Length);
 		for (int i = 0; i < 4; i++) Assert.Equal((100 + i * 50) * 1.5f / 960f, (l_v[i * 2].x + l_v[i * 2 + 1].x) / 2f, 4);
+		// a stroke past the 300-point cap keeps adding a pair per point
+		for (int i = 0; i < 305; i++) Touch(100 + (i % 100) * 8, 320 + (i / 100) * 20, TouchPhase.Moved);
+		Assert.Equal(2 * 309, l_hit.GetComponent<MeshFilter>().sharedMesh.vertexCount);
 		Assert.Equal(new[] { Color.clear, Color.clear, Color.clear }, l_colored.sharedMesh.colors);
 		Assert.Empty(EngineHost.Exceptions);
 	}

@@ -98,6 +98,9 @@ public class ToolComponentsTests : GameTest
 	{
 		MainCamera();
 		StaticScreenBlur l_blur = Place<StaticScreenBlur>("Blur", b => b.gameObject.AddComponent<GUITexture>().enabled = false);
+		// the screen is read at the end of the frame, once it is drawn, not at Awake
+		Assert.Null(Find<GUITexture>("loading_ss"));
+		Run(0.01f);
 		GUITexture l_shown = Find<GUITexture>("loading_ss");
 
 		Assert.True(l_blur.guiTexture.enabled);
@@ -204,9 +207,10 @@ public class ToolComponentsTests : GameTest
 		l_quad.snap = true;
 		Run(0.01f);
 		Assert.Equal(50f, l_match.camera.fov);
-		// the lower left corner (screen 470.4, 315) goes to the whole pixel (470, 315)
+		// the lower left corner (screen 470.4, 315) goes to the whole pixel (470, 315): the centred
+		// quad moves by the same 0.4 pixel
 		Assert.False(l_quad.snap);
-		Assert.True(new Vector3(-10f, -5f, 0f) == l_quad.transform.position);
+		Assert.True(l_quad.transform.position.magnitude < 0.001f);
 		Assert.Equal(20f, l_quad.transform.localScale.x, 3);
 	}
 

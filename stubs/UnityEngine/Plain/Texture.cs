@@ -32,6 +32,10 @@ namespace UnityEngine
 		{
 			return new RenderTexture(p_width, p_height, 0);
 		}
+
+		public static void ReleaseTemporary(RenderTexture p_temp)
+		{
+		}
 	}
 
 	public sealed class Texture2D : Texture
