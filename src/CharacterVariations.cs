@@ -179,6 +179,10 @@ public class CharacterVariations : MonoBehaviour
 			
 			EntityPart part = oldParts[o].GetComponent<EntityPart>();
 
+			// A part with no EntityPart has no LOD definitions, like a part missing this LOD.
+			if (part == null)
+				continue;
+
 			NameGameObject LOD = part.GetLODDef(LODName);
 
 			if (LOD == null)
@@ -201,10 +205,13 @@ public class CharacterVariations : MonoBehaviour
 			m_spawnedParts[o].transform.parent = m_spawnedParts[0].transform;
 		}
 
-		// Check our new parts
+		// Check our new parts. With none, the old parts stay spawned.
 		if (m_spawnedParts == null || m_spawnedParts.Count == 0)
+		{
 			GlobalDebug.LogWarning("Character problem!");
-		
+			m_spawnedParts.AddRange(oldParts);
+			return;
+		}
 
 		m_spawnedParts[0].transform.parent = this.gameObject.transform;
 		m_spawnedParts[0].transform.localPosition = Vector3.zero;
@@ -340,9 +347,18 @@ public class CharacterVariations : MonoBehaviour
 		if (spawnedVariation != null)
 			UnityEngine.Object.DestroyImmediate(spawnedVariation);
 
-		// The first part of the variation becomes the root, and the rest are parented under it.
-		spawnedVariation = SpawnPart(allParts[variationIndex][0])[0];
-		m_spawnedParts.Add(spawnedVariation);
+		// The variation respawns in its base form, so Update swaps to high-res and zombie again.
+		isZombie = false;
+		isHighRes = false;
+
+		// The first part of the variation becomes the root, and the rest, its own sub-objects too,
+		// are parented under it.
+		List<GameObject> rootParts = SpawnPart(allParts[variationIndex][0]);
+		spawnedVariation = rootParts[0];
+		m_spawnedParts.AddRange(rootParts);
+
+		for (int o = 1; o < rootParts.Count; o++)
+			rootParts[o].transform.parent = spawnedVariation.transform;
 
 		for (int i = 1; i < allParts[variationIndex].Count; i++)
 		{

@@ -553,10 +553,22 @@ public class SceneComponentsTests : GameTest
 			GameObject l_zombie = Rendered("ZombieBody");
 			l_zombie.AddComponent<EntityPart>().partType = "zombieBody";
 			l_zombie.active = false;
+			GameObject l_zombieEyes = Rendered("ZombieEyes");
+			l_zombieEyes.AddComponent<EntityPart>().partType = "zombieEyes";
+			l_zombieEyes.active = false;
+			GameObject l_eyes = Rendered("HumanEyes");
+			EntityPart l_eyesPart = l_eyes.AddComponent<EntityPart>();
+			l_eyesPart.partType = "eyes";
+			l_eyesPart.AddLODDef("zombieVersion", l_zombieEyes);
+			l_eyes.active = false;
+			// a hat of a variation set is a plain object, with no EntityPart
+			GameObject l_hat = Rendered("Hat");
+			l_hat.active = false;
 			GameObject l_body = Rendered("HumanBody");
 			EntityPart l_part = l_body.AddComponent<EntityPart>();
 			l_part.partType = "body";
-			l_part.subVariationSets = new List<NameGameObjects>();
+			l_part.subObjects = new List<GameObject> { l_eyes };
+			l_part.AddSubVariationSet("hats", new List<GameObject> { l_hat });
 			l_part.AddLODDef("zombieVersion", l_zombie);
 			l_body.active = false;
 			l_character = new GameObject("Character");
@@ -571,6 +583,10 @@ public class SceneComponentsTests : GameTest
 		Frames(3);
 		Assert.Equal("body", l_var.spawnedVariation.name);
 		Assert.Equal(l_character.transform, l_var.spawnedVariation.transform.parent);
+		// the body's own sub-object is one of its parts, under it
+		Assert.Equal(3, l_var.m_spawnedParts.Count);
+		Assert.Equal("eyes", l_var.m_spawnedParts[1].name);
+		Assert.Equal(l_var.spawnedVariation.transform, l_var.m_spawnedParts[1].transform.parent);
 		Assert.Same(l_var.instanceMaterial, l_var.spawnedVariation.renderer.sharedMaterial);
 		Frames(12);
 		Color l_c = l_var.instanceMaterial.color;
@@ -583,6 +599,22 @@ public class SceneComponentsTests : GameTest
 		Frames(1);
 		Assert.True(l_human == null);
 		Assert.Equal("zombieBody", l_var.spawnedVariation.name);
+		// the eyes swap with the body; the hat has no zombie version and goes
+		Assert.Equal(new[] { "zombieBody", "zombieEyes" }, l_var.m_spawnedParts.ConvertAll(p => p.name));
+		Assert.Equal(l_var.spawnedVariation.transform, l_var.m_spawnedParts[1].transform.parent);
+
+		// a new random pick (here the only variation) is shown as a zombie again
+		l_var.randomize = true;
+		Frames(1);
+		Assert.Equal(new[] { "zombieBody", "zombieEyes" }, l_var.m_spawnedParts.ConvertAll(p => p.name));
+
+		// no part has a high-res version: the parts shown stay
+		GameObject l_shown = l_var.spawnedVariation;
+		l_var.showHighRes = true;
+		Frames(1);
+		Assert.Same(l_shown, l_var.spawnedVariation);
+		Assert.Equal(new[] { "zombieBody", "zombieEyes" }, l_var.m_spawnedParts.ConvertAll(p => p.name));
+		Assert.Empty(EngineHost.Exceptions);
 	}
 
 	[Fact]
