@@ -175,6 +175,8 @@ public class FollowingPath_CharState : Global_CharState
 		// stop.
 		if( toStateKey != Name )
 		{	
+			// A staggered start still waiting does not set its path in the next state.
+			m_delaySet = false;
 			m_agent = null;
 		
 			Character.InPathState = false;

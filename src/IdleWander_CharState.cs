@@ -109,11 +109,12 @@ public class IdleWander_CharState : Idle_CharState
 	/// </summary>
 	public override void RunState()
 	{
-		base.RunState();
-
-		if (stateAnim == null)
-			stateAnim = Character.GetClip("walk");
+		// The base run sets and starts the idle clip, so the walk is fetched each run and started
+		// before it.
+		stateAnim = Character.GetClip("walk");
 
 		Character.PlayAnimation(stateAnim, false, WrapMode.Once, true, false);
+
+		base.RunState();
 	}
 }

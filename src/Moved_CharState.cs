@@ -42,8 +42,7 @@ public class Moved_CharState : Global_CharState
 		Character.m_moved = false;
 		// The target is only checked at entry. If it is later cleared or killed, the state relaxes
 		// rather than lerping toward it.
-		if (Character.m_movedTarget != null)
-			m_hadTarget = true;
+		m_hadTarget = Character.m_movedTarget != null;
 	}
 
 	/// <summary>

@@ -131,7 +131,18 @@ public class NavigationTests : GameTest
 	public void ZombieFollowsPathToTheGoalAndRelaxes()
 	{
 		LShape();
-		Zombie l_zombie = Unit<Zombie>("c_zombie", new Vector3(2.3f, 0, 1.8f));
+		Zombie l_zombie = null;
+		Animation l_anim = null;
+		EngineHost.Build(() =>
+		{
+			l_zombie = Unit<Zombie>("c_zombie", new Vector3(2.3f, 0, 1.8f));
+			// a body on screen with an idle and a walk clip
+			l_anim = l_zombie.gameObject.AddComponent<Animation>();
+			l_zombie.m_rendererCheck = l_zombie.gameObject.AddComponent<MeshRenderer>();
+			l_zombie.m_animClipPicker = new AnimationClipPicker();
+			foreach (string l_name in new[] { "idle", "walk" })
+				l_zombie.m_animClipPicker.m_clips.Add(new AnimationClip { name = l_name, length = 0.2f });
+		});
 		Run(0.1f);
 		Assert.Equal("idle", l_zombie.StateMachine.CurrentState.Name);
 
@@ -151,6 +162,25 @@ public class NavigationTests : GameTest
 		Assert.True(l_agent.m_complete);
 		Assert.Same(l_agent.m_nodeSteps[l_agent.m_nodeSteps.Count - 1], l_agent.m_lastNode);
 		Assert.True((l_zombie.Position - l_goal).magnitude < 0.05f, "stopped at " + l_zombie.Position);
+
+		// orders on one frame stagger their starts; one left for idle before its start stays idle
+		for (int i = 0; i < 3; i++)
+			l_zombie.FollowPath(0);
+		Assert.True(Private<bool>(l_zombie.StateMachine.CurrentState, "m_delaySet"));
+		l_zombie.StateMachine.ForceState("idle");
+		Run(0.2f);
+		Assert.Equal("idle", l_zombie.StateMachine.CurrentState.Name);
+		Assert.False(l_zombie.InPathState);
+		Assert.Equal(1f, l_zombie.m_speedMulti);
+
+		// a wander walks, past the end of each walk clip
+		l_zombie.StateMachine.ForceState("idleWander");
+		for (int f = 0; f < 12; f++)
+		{
+			EngineHost.Step(1f / 30f);
+			Assert.Equal("idleWander", l_zombie.StateMachine.CurrentState.Name);
+			Assert.True(l_anim.IsPlaying("walk") && !l_anim.IsPlaying("idle"), "frame " + f);
+		}
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
@@ -217,6 +247,21 @@ public class NavigationTests : GameTest
 		l_zombie.StateMachine.ForceState("idle");
 		Assert.False(l_zombie.InStunState);
 		Assert.Equal("idle", l_zombie.StateMachine.CurrentState.Name);
+
+		// a pull toward a character, then a push to a point with no character: the push runs its time
+		Human l_puller = Unit<Human>("c_human", new Vector3(5, 0, 0));
+		l_zombie.m_movedTarget = l_puller;
+		l_zombie.m_movedDuration = 1f;
+		l_zombie.m_moved = true;
+		Run(0.1f);
+		Assert.Equal("moved", l_zombie.StateMachine.CurrentState.Name);
+		l_zombie.StateMachine.ForceState("idle");
+		l_zombie.m_movedTarget = null;
+		l_zombie.m_movedTargetOffset = new Vector3(-3, 0, 0);
+		l_zombie.m_moved = true;
+		Run(0.3f);
+		Assert.Equal("moved", l_zombie.StateMachine.CurrentState.Name);
+		Assert.Empty(EngineHost.Exceptions);
 	}
 
 	[Fact]
