@@ -176,10 +176,10 @@ public class CharacterDef : DataDef
 
         float minAmount = 0.0f;
         // Turns the weights into a running total that ends at 1. Weights 1, 1, 2 become 0.25, 0.5,
-        // 1.0. If all the weights add up to 0, this divides by zero.
+        // 1.0. Weights that add up to 0 count as equal: 0, 0 become 0.5, 1.0.
         for(int counter = 0; counter < m_voiceBoxCharacterWeights.Count; ++counter)
         {
-            m_voiceBoxCharacterWeights[counter] = minAmount + ( m_voiceBoxCharacterWeights[ counter ]/totalVoiceBoxWeights );
+            m_voiceBoxCharacterWeights[counter] = minAmount + ( totalVoiceBoxWeights > 0.0f ? m_voiceBoxCharacterWeights[ counter ]/totalVoiceBoxWeights : 1.0f/m_voiceBoxCharacterWeights.Count );
             minAmount = m_voiceBoxCharacterWeights[ counter ];
         }
     }

@@ -41,7 +41,7 @@ public class VoiceBox
     public static bool HasExpression(string p_UID, string p_expression)
     {
 	   // The dictionary exists only after the first successful Add.
-	   if (!m_instances.ContainsKey(p_UID)) { return false; }
+	   if (m_instances == null || !m_instances.ContainsKey(p_UID)) { return false; }
 	   if (!m_instances[p_UID].HasExpression(p_expression)) { return false; }
 	   return true;
     }
@@ -86,10 +86,10 @@ public class VoiceBox
 		  {
 			 thisInst.m_expressions.Add(expression);
 		  }
-		  if (!m_allExpressions.Contains(expression))
-		  {
-			 m_allExpressions.Add(expression);
-		  }
+	   }
+	   if (!m_allExpressions.Contains(expression))
+	   {
+		  m_allExpressions.Add(expression);
 	   }
     }
 }

@@ -697,6 +697,13 @@ public class LevelPlayTests : GameTest
 	[Fact]
 	public void G14_CharactersSpeakTheirVoiceLinesUnderASpeechBubble()
 	{
+		// before the voice table is read no character has an expression
+		System.Reflection.FieldInfo l_voices = typeof(VoiceBox).GetField("m_instances", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+		object l_read = l_voices.GetValue(null);
+		l_voices.SetValue(null, null);
+		Assert.False(VoiceBox.HasExpression("zombie", "idle"));
+		l_voices.SetValue(null, l_read);
+
 		Play("Level_1_1");
 		PaintZombies();
 		Send(new Vector3(0f, 0f, 4f));
