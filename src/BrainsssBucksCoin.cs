@@ -68,12 +68,11 @@ public class BrainsssBucksCoin : MonoBehaviour
 		
 		float curTime = GetTime();
 		
-		// The random pause of up to 0.3 s staggers coins collected on the same frame, but the
-		// timing below still counts from before it.
+		// The random pause of up to 0.3 s staggers coins collected on the same frame; the flight
+		// is timed from its end.
 		yield return new WaitForSeconds(Random.Range(0, 0.3f));
 		
-		// Because curTime was taken before the pause, the first loop steps can start partway along
-		// the flight, up to 0.3 of its length.
+		curTime = GetTime();
 		float flyUpStartTime = curTime;
 		
 		Vector3 startPos = transform.localPosition;

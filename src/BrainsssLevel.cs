@@ -624,11 +624,12 @@ public class BrainsssLevel : MonoBehaviour
             // eases out and reaches the target exactly on the final pass, where factor is 1.
             float factor = timeDif / p_time;
             
-            // Clamping to p_time makes the next factor 1 and ends the loop. Example: with 0.6 s
+            // Clamping to p_time makes this factor 1 and ends the loop. Example: with 0.6 s
             // and 0.0333 s steps, a step at 0.58 s is clamped to 0.6.
             if (timeDif + timeStep > p_time)
             {
                 timeDif = p_time;
+                factor = 1.0f;
             }
             
             cameraXRotator.localRotation = Quaternion.Lerp(cameraXRotator.localRotation, xRot, factor);

@@ -345,12 +345,8 @@ public class BrainsssLevelStateManager : LevelStateManager
 				}
 			}
 
-            if(zombieCount == 0)
-            {
-                TriggerFailure(BrainsssLevelStateResult.FailureZombiesDead);
-                return;
-            }
-            else if(zombies.Count == 0 && m_successMinZombiesEscaped >= 0)
+            // With every zombie gone, the escape rule decides before zombie loss does.
+            if(zombies.Count == 0 && m_successMinZombiesEscaped >= 0)
             {
                 if(BrainsssLevel.EntityManger.m_escapedZombiesCount >= m_successMinZombiesEscaped)
                 {
@@ -362,6 +358,11 @@ public class BrainsssLevelStateManager : LevelStateManager
                     TriggerFailure(BrainsssLevelStateResult.FailureMinZombiesEscaped);
                     return;
                 }
+            }
+            else if(zombieCount == 0)
+            {
+                TriggerFailure(BrainsssLevelStateResult.FailureZombiesDead);
+                return;
             }
 
             if(m_humanFleeTriggerTimer > 0 && BrainsssLevel.GameTime >= m_humanFleeTriggerTimer &&

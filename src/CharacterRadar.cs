@@ -205,10 +205,10 @@ public class CharacterRadar : MonoBehaviour
 			Vector3 pos3d = m_camera.WorldToScreenPoint( character.Position );
 			Vector2 point = new Vector2( pos3d.x, pos3d.y);
 
-			//if on opposite side from screen, reverse
+			//if on opposite side from screen, reverse around the screen centre
 			if( pos3d.z < 0.0f ) 
 			{
-				point *= -1;
+				point = new Vector2( ScreenHelper.Get().m_width, ScreenHelper.Get().m_height ) - point;
 			}
 			
 			m_showIcon[pos] = false;
@@ -250,13 +250,16 @@ public class CharacterRadar : MonoBehaviour
 			m_positions[pos] = point;
 		}
 		
+		// Resets the count for every entry before merging, so merges never build up across
+		// frames.
+		for( int e1 = 0; e1 < m_characters.Count; e1++ )
+		{
+			m_overlapCounts[e1] = m_mergeScale;
+		}
+		
 		//merge tigether the icons
 		for( int e1 = 0; e1 < m_characters.Count; e1++ )
 		{
-			// Resets the count for every entry before merging, so merges never build up across
-			// frames.
-			m_overlapCounts[e1] = m_mergeScale;
-			
 			if( m_valid[e1] == false || m_showIcon[e1] == false )
 			{
 				continue;
@@ -274,8 +277,6 @@ public class CharacterRadar : MonoBehaviour
 				{
 					continue;
 				}
-				
-				m_overlapCounts[e2] = m_mergeScale;
 				
 				float xDelta = m_positions[e1].x - m_positions[e2].x;
 				float yDelta = m_positions[e1].y - m_positions[e2].y;

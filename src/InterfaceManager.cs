@@ -1089,7 +1089,7 @@ public class InterfaceManager {
 			angle = -angle;
 		}
 
-		s_curCameraOBB2D = new OBB2D(center, vMinor.magnitude, vMinor.magnitude, Mathf.Deg2Rad * angle);
+		s_curCameraOBB2D = new OBB2D(center, hMajor.magnitude, vMinor.magnitude, Mathf.Deg2Rad * angle);
 		s_curCameraOBB2D.Draw(Color.red);
 	}
 
@@ -1461,7 +1461,7 @@ public class InterfaceManager {
 
 		// Units get settle indexes in reverse list order; the hero is moved to 0 and its old index
 		// goes to the last unit, so the indexes stay a permutation.
-		int settle = -1;
+		int settle = 0;
 		
 		int p = selectedZombies.Count - 1;
 		for (int i = 0; i < selectedZombies.Count; i++)
@@ -1475,7 +1475,7 @@ public class InterfaceManager {
 			z.m_settleIndex = 0;
 		}
 
-		// If the hero is not selected, settle stays -1 and the last unit gets -1.
+		// If the hero is not selected, settle stays 0 and the last unit keeps its index 0.
 		selectedZombies[selectedZombies.Count-1].m_settleIndex = settle;
 
 		// Waypoints are only placed when extending from an earlier target; m_lastPathSetPos starts

@@ -104,7 +104,7 @@ public class NavFillNode : NavNode
         if(s_cachedFillNodes == null || s_cachedFillNodes.Count == 0)
             CacheNodes();
         
-		return NavElement.ExistsInCache(ref s_cachedFillNodes, p_x, p_y); 
+		return GetNodeAtPoint(p_x, p_y, p_includeNotPathable) != null;
     }
     
     public static NavFillNode GetNodeAtPoint(int p_x, int p_y, bool p_includeNotPathable)
@@ -146,7 +146,7 @@ public class NavFillNode : NavNode
 			if(!p_includeNotPathable && node.m_notPathable)
 				continue;
 			
-			float tempDist = node.SqrDistance(p_point);
+			float tempDist = node.SqrDistance(point);
 			
 			// Strict less-than keeps the first node on a tie.
 			if(tempDist >= dist)

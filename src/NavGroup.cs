@@ -176,6 +176,8 @@ public class NavGroup : NavElement
             return;
         }
         p_obj.RemGroup(this);
+        // The recorded position goes too, or OnEnable would rebuild the node after a reload.
+        m_fillNodePos.Remove(p_obj.Position);
     }
     private void AddFillNode(NavFillNode p_obj)
     {

@@ -425,9 +425,10 @@ public class NavManager : ScriptableObject
         Vector3 dir = p_end - p_start;
         Vector3 norm = dir.normalized;
         float distance = dir.magnitude;
-        // Points closer than one step are always clear, with p_lastSafe left unchanged.
+        // Points closer than one step are always clear, and the end is the last safe point.
         if (distance <= p_stepSize)
         {
+            p_lastSafe = p_end;
             return true;
         }
 
@@ -546,7 +547,7 @@ public class NavManager : ScriptableObject
     }
     private void OnEnable()
     {
-        if (s_instance != null)
+        if (s_instance != null && s_instance != this)
         {
             DestroyImmediate(s_instance);
         }

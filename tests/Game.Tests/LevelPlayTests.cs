@@ -221,7 +221,8 @@ public class LevelPlayTests : GameTest
 			EngineHost.Step(Player.c_step);
 		}
 		Run(0.2f);
-		Assert.InRange(l_pan.position.x, l_start.x + 20f, 45f);
+		// the limit east (inner edge at x 60) holds the camera box's right side
+		Assert.InRange(l_pan.position.x, l_start.x + 20f, 60f - InterfaceManager.s_curCameraOBB2D.Width / 2f + 0.5f);
 
 		Player.Key("Minus");
 		Run(1f);
@@ -231,6 +232,11 @@ public class LevelPlayTests : GameTest
 		Player.Key("Plus");
 		Run(1f);
 		Assert.Equal(-11f, BrainsssLevel.CameraZoomTransform.localPosition.z, 2);
+		// the camera box that the limits hold is as wide as the view's near edge on the ground
+		RaycastHit l_left, l_right;
+		Assert.True(Physics.Raycast(Camera.main.ViewportPointToRay(Vector3.zero), out l_left, 1000, 1 << 31));
+		Assert.True(Physics.Raycast(Camera.main.ViewportPointToRay(Vector3.right), out l_right, 1000, 1 << 31));
+		Assert.Equal((l_right.point - l_left.point).magnitude, InterfaceManager.s_curCameraOBB2D.Width, 2);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
@@ -411,6 +417,26 @@ public class LevelPlayTests : GameTest
 		Assert.Equal(0, BrainsssUserStats.TotalHumansKilled);
 		Assert.Contains("LevelEscape: 03", Screen());
 		Assert.Equal(BrainsssLevelStateResult.FailureMaxHumansEscaped, BrainsssGlobals.LevelStateManager.Result);
+	}
+
+	[Fact]
+	public void G10_EveryZombieEscapingWithTheEscapeTargetMetWinsTheLevel()
+	{
+		Play("Level_1_1");
+		BrainsssLevelStateManager l_rules = BrainsssGlobals.LevelStateManager;
+		l_rules.m_successKillAllHumans = false;
+		l_rules.m_successMinZombiesEscaped = 4;
+		PaintZombies();
+		Send(new Vector3(0f, 0f, -10f));
+		Assert.True(l_rules.IsEvaluating);
+		foreach (Zombie l_zombie in Alive<Zombie>())
+		{
+			l_zombie.Escape();
+		}
+		Run(0.5f);
+		Assert.Equal(4, BrainsssLevel.EntityManger.m_escapedZombiesCount);
+		Assert.True(l_rules.HasSucceeded);
+		Assert.Equal(BrainsssLevelStateResult.SuccessMinZombiesEscaped, l_rules.Result);
 	}
 
 	[Fact]

@@ -125,6 +125,11 @@ public class NavigationTests : GameTest
 			AssertAvoidsGap(l_path);
 		}
 		Assert.True(l_smooth.Count < l_pre.Count - 2, l_smooth.Count + " vs " + l_pre.Count);
+
+		// a settle offset whose scattered and pushed ends share one cell: the path ends there, not back at the base end
+		Assert.Equal(new Vector3(3, 0, 3), NavManager.GetPreSmoothPath(new Vector3(1, 0, 1), Vector3.right, new Vector3(2, 0, 3), 1f, 1.2f)[2].Position);
+		List<NavNode> l_settled = NavManager.GetSmoothPath(l_a, Vector3.right, l_d, 1f, 1.2f);
+		Assert.Equal(new Vector3(3, 0, 10), l_settled[l_settled.Count - 1].Position);
 	}
 
 	[Fact]
@@ -238,6 +243,11 @@ public class NavigationTests : GameTest
 		Assert.Null(NavManager.GetNodeAtPoint(0, 0, true, false));
 		Assert.Null(NavManager.GetNodeAtPoint(1, 0, false, false));
 		Assert.Same(l_fill, NavManager.GetNodeAtPoint(1, 0, true, false));
+		// a not-pathable fill node is there only when not-pathable nodes are asked for
+		l_fill.m_notPathable = true;
+		Assert.False(NavManager.HasNodeAtPoint(1, 0, true, false));
+		Assert.True(NavManager.HasNodeAtPoint(1, 0, true, true));
+		l_fill.m_notPathable = false;
 
 		// off the grid cache but registered, so still the closest; the fill node only when fills are asked for
 		Assert.Same(l_offGrid, NavManager.ClosestNode(new Vector3(5.2f, 0, 0.3f), false));
@@ -246,6 +256,12 @@ public class NavigationTests : GameTest
 		l_node.m_notPathable = true;
 		Assert.Same(l_offGrid, NavManager.ClosestNode(new Vector3(1.4f, 0, 0.2f), false));
 		Assert.Same(l_node, NavManager.ClosestNode(new Vector3(1.4f, 0, 0.2f), false, true));
+
+		// the manager enabled again, as a reload does, stays the instance
+		NavManager l_manager = NavManager.GetInstance();
+		typeof(NavManager).GetMethod("OnEnable", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(l_manager, null);
+		Assert.True(NavManager.HasInstance);
+		Assert.Same(l_manager, NavManager.GetInstance());
 	}
 
 	[Fact]
@@ -337,6 +353,14 @@ public class NavigationTests : GameTest
 		Assert.Same(l_node, NavManager.GetNodeAtPoint(NavManager.GridAlign(new Vector3(-3.4f, 0, 2.4f)), false));
 		Assert.Same(l_node, NavManager.GetNodeAtPoint(NavManager.GridAlign(new Vector3(-2.6f, 0, 1.6f)), false));
 		Assert.Null(NavManager.GetNodeAtPoint(NavManager.GridAlign(new Vector3(-3.6f, 0, 2f)), false));
+
+		// a fill node taken out of a group stays out when the group is loaded again
+		NavGroup l_filled = Group(10, 0, 12, 2);
+		l_filled.RemNode(m_fills[new Vector3(11, 0, 1)]);
+		NavGroup l_loaded = (NavGroup)Object.Instantiate(l_filled);
+		List<Vector3> l_fillPositions = l_loaded.GetFillNodes().ConvertAll(n => n.Position);
+		Assert.Equal(4, l_fillPositions.Count);
+		Assert.DoesNotContain(new Vector3(11, 0, 1), l_fillPositions);
 	}
 
 	#endregion
