@@ -96,15 +96,14 @@ public class BrainsssFillPhaseMenu : MonoBehaviour
 		if (m_unlockedGroup==null) return;
 		
 		if (created==null) created = new List<GameObject>();
-		// Destroys earlier tiles, but the list is not cleared, so destroyed entries stay in it and
-		// are destroyed again on the next reset.
 		for (int i = 0; i < created.Count; ++i)
 		{
 			DestroyImmediate(created[i]);
 		}
-		// Tiles are added to this list and it is never cleared here, so repeated resets keep
-		// earlier, now destroyed, entries in it.
+		created.Clear();
 		if (slideCanvas.m_attachedGUIs==null) slideCanvas.m_attachedGUIs = new List<GameObject>();
+		// The destroyed tiles leave the canvas too.
+		slideCanvas.m_attachedGUIs.RemoveAll(go => go == null);
 		
 		// Get the list of phases
 		List<PhaseDef> phases = PhaseDef.s_phaseDefs;
@@ -259,13 +258,15 @@ public class BrainsssFillPhaseMenu : MonoBehaviour
 			
 			toAddObj.GetComponent<LinkEnable>().enabled = true;
 			
-			curPhase++;
+			// Tiles sit by phase index, so skipped phases leave their slots and count towards the pages.
+			curPhase = i+1;
 		}
 		
-		// Counts only tiles actually created; for example 9 tiles give 3 pages.
+		// Counts up to the last tile created; for example a last tile at i = 8 gives 3 pages.
 		pages = Mathf.CeilToInt((float)curPhase/4.0f);
-		// Uses the unscaled pageSpacing, unlike the scaled value used to place tiles.
-		slideCanvas.minX = -pageSpacing*(pages-1)-slideCanvas.maxX;
+		// Range and step follow the scaled page spacing the tiles are placed with.
+		slideCanvas.minX = -actualPageSpacing*(pages-1)-slideCanvas.maxX;
+		slideCanvas.snapX = actualPageSpacing;
 		
 		// The template groups are hidden after cloning so only the clones are visible.
 		m_unlockedGroup.SetActiveRecursively(false);

@@ -65,10 +65,13 @@ public class FillLevelMenu : MonoBehaviour
 		// Remove all created items.
 		for ( int i = 0; i < created.Count; i++ )
 			DestroyImmediate(created[i]);
+		created.Clear();
 		
 		// Set up a canvas if necessary.
 		if ( slideCanvas.m_attachedGUIs == null )
 			slideCanvas.m_attachedGUIs = new List<GameObject>();
+		// The destroyed items leave the canvas too.
+		slideCanvas.m_attachedGUIs.RemoveAll( go => go == null );
 		
 		List<LevelDef> levels = PhaseDef.Get(phaseMask).m_levels;
 		
@@ -162,8 +165,9 @@ public class FillLevelMenu : MonoBehaviour
 				wobble.m_randomDelay = 0.0f;
 			}
 		}
-		// Readjust canvas range.
-		slideCanvas.minX = -spacing*(levels.Count-1) - slideCanvas.maxX;
+		// Readjust canvas range and step to the scaled spacing the items are placed with.
+		slideCanvas.minX = -Spacing()*(levels.Count-1) - slideCanvas.maxX;
+		slideCanvas.snapX = Spacing();
 		
 		// De-activate the base group and all children.
 		baseGroup.SetActiveRecursively(false);

@@ -418,19 +418,22 @@ public class GUIResManager : MonoBehaviour
 			return true;
 		}
 		
-		if(m_destroy_android)
+		bool isAndroid = Application.platform == RuntimePlatform.Android;
+		bool isIPhone = Application.platform == RuntimePlatform.IPhonePlayer;
+		
+		if((m_destroy_android && isAndroid) || (m_destroy_iphone && isIPhone))
 		{
 			Destroy(gameObject);
 			return false;
 		}
 		
-		if(m_disable_android)
+		if((m_disable_android && isAndroid) || (m_disable_iphone && isIPhone))
 		{
 			gameObject.SetActiveRecursively(false);
 			return false;
 		}
 		
-		if(m_android_backButton)
+		if(m_android_backButton && isAndroid)
 		{
 			// we handle the Android backbutton shape
 			// differently than other rollovers

@@ -119,7 +119,7 @@ public class GUIWireframe : MonoBehaviour
 			
 			if((mouse_in && onUp && released )
 				|| (mouse_in && onDown && firstDown)
-				|| (released && hitfirst && mouse_in))
+				|| (!onDown && released && hitfirst && mouse_in))
 			{
 				DoIt();
 			}

@@ -123,7 +123,9 @@ public class ScreenDraggable : MonoBehaviour
 		m_max = m_min + wdth - (m_marginRight + m_marginLeft) * scale;
 
 		m_GUIHitCheck = GetComponent<GUIHitCheck>();
-		m_lastPos = 0f;
+		// A position set in the inspector is where the attached objects already are.
+		m_lastPos = m_canvasPos;
+		m_afterDrag = m_canvasPos;
 	}
 
 	private void Start()

@@ -31,6 +31,9 @@ public class MenuTests : GameTest
 		System.IO.Directory.CreateDirectory(m_dataPath);
 		FreshStatics();
 		GUIResManager.s_leftHanded = false;
+		EngineHost.SetScreen(960, 640, 326f);
+		// the empty phases a test added
+		PhaseDef.s_phaseDefs.RemoveAll(p => p.m_levels.Count == 0);
 		base.Dispose();
 	}
 
@@ -240,6 +243,45 @@ public class MenuTests : GameTest
 		// the icons load a moment later, each from its level's picture
 		Assert.NotEqual("blank", l_first.icon.texture.name);
 		Assert.Contains("text Number: 1-1\n", Screen());
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void LevelAndPhaseMenusRebuildCleanlyAndPageByTheirScaledSpacing()
+	{
+		Boot();
+		EngineHost.SetScreen(1024, 768, 326f);
+		ToLevelMenu(1);
+		Tap("BackButton");
+		Press(Array.Find(All<BrainsssPhaseMenuGroup>(), g => g.number.text == "1").button);
+		// the second visit holds only this visit's tiles
+		FillLevelMenu l_fill = All<FillLevelMenu>()[0];
+		Assert.Equal(2, l_fill.created.Count);
+		Assert.Equal(2, l_fill.slideCanvas.m_attachedGUIs.Count);
+		// a drag to the end brings the second tile where the first one was
+		float l_firstX = l_fill.created[0].transform.position.x;
+		Player.Drag(new Vector2(1000, 320), new Vector2(100, 320));
+		Run(1f);
+		Assert.Equal(l_firstX, l_fill.created[1].transform.position.x, 3);
+
+		// more phases than a page holds, the menu rebuilt twice by its reset flag
+		Tap("BackButton");
+		BrainsssFillPhaseMenu l_phases = All<BrainsssFillPhaseMenu>()[0];
+		while (PhaseDef.s_phaseDefs.Count < 6)
+		{
+			PhaseDef.s_phaseDefs.Add(new PhaseDef(PhaseDef.s_phaseDefs.Count));
+		}
+		l_phases.reset = true;
+		Run(0.1f);
+		l_phases.reset = true;
+		Run(0.1f);
+		Assert.Equal(6, l_phases.created.Count);
+		Assert.Equal(6, l_phases.slideCanvas.m_attachedGUIs.Count);
+		// the second page's top right tile (phase 6) comes where phase 2's was
+		l_firstX = l_phases.created[1].transform.position.x;
+		Player.Drag(new Vector2(1000, 320), new Vector2(100, 320));
+		Run(1f);
+		Assert.Equal(l_firstX, l_phases.created[5].transform.position.x, 3);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 

@@ -28,6 +28,7 @@ public class SceneComponentsTests : GameTest
 		EngineHost.SetAcceleration(Vector3.zero);
 		GlobalGameManager.Clear();
 		GUIResManager.s_leftHanded = false;
+		EngineHost.SetPlatform(RuntimePlatform.Android);
 	}
 
 	static void Frames(int p_count)
@@ -239,10 +240,10 @@ public class SceneComponentsTests : GameTest
 	[Fact]
 	public void WidgetsToggleRollOverAndDrag()
 	{
-		GameObject l_shown = null, l_hidden = null, l_hiddenChild = null, l_flag = null, l_knob = null;
+		GameObject l_shown = null, l_hidden = null, l_hiddenChild = null, l_flag = null, l_knob = null, l_setKnob = null;
 		GUITexture l_rollTarget = null;
 		Texture l_up = new Texture2D(1, 1), l_down = new Texture2D(1, 1);
-		ScreenDraggable l_slider = null;
+		ScreenDraggable l_slider = null, l_setSlider = null;
 		EngineHost.Build(() =>
 		{
 			l_shown = new GameObject("Shown");
@@ -256,7 +257,7 @@ public class SceneComponentsTests : GameTest
 			l_flag = new GameObject("Flag");
 			l_flag.active = false;
 			l_w = Wire(0.9f, 0.1f, l_flag);
-			l_w.onDown = l_w.skipChildren = true;
+			l_w.onDown = l_w.skipChildren = l_w.isToggle = true;
 
 			GUIRollover l_r = Button("Roll", 0.1f, 0.1f, 40, 40).gameObject.AddComponent<GUIRollover>();
 			l_rollTarget = l_r.guiTexture;
@@ -270,6 +271,18 @@ public class SceneComponentsTests : GameTest
 			l_slider.m_baseRes = new Vector2(960, 640);
 			l_knob = new GameObject("Knob");
 			l_slider.m_attachedObjects = new List<GameObject> { l_knob };
+
+			// a slider left half way in the inspector, its knob where that puts it
+			l_hit = Button("SetSlider", 0.25f, 0.8f, 200, 20);
+			l_hit.guiTexture.pixelInset = new Rect(0, -10, 200, 20);
+			l_hit.m_useViewpointCoords = false;
+			l_hit.m_maintainDown = true;
+			l_setSlider = l_hit.gameObject.AddComponent<ScreenDraggable>();
+			l_setSlider.m_baseRes = new Vector2(960, 640);
+			l_setSlider.m_canvasPos = 0.5f;
+			l_setKnob = new GameObject("SetKnob");
+			l_setKnob.transform.position = new Vector3(100f / 960f, 0f, 0f);
+			l_setSlider.m_attachedObjects = new List<GameObject> { l_setKnob };
 		});
 		Frames(1);
 		Touch(480, 320, TouchPhase.Began);
@@ -297,17 +310,30 @@ public class SceneComponentsTests : GameTest
 		l_slider.SetCanvasValue(0.25f);
 		Assert.Equal(50f / 960f, l_knob.transform.position.x, 3);
 
-		// an on-down wireframe ignores the presses elsewhere
+		// a drag from the inspector's position moves the knob by the change only
+		Assert.Equal(0.5f, l_setSlider.GetXScaled(true), 3);
+		Touch(340, 512, TouchPhase.Began);
+		Assert.Equal(100f / 960f, l_setKnob.transform.position.x, 3);
+		Touch(390, 512, TouchPhase.Moved);
+		Touch(390, 512, TouchPhase.Ended);
+		Assert.Equal(150f / 960f, l_setKnob.transform.position.x, 3);
+
+		// an on-down wireframe ignores the presses elsewhere, and acts once on a press and its release
 		Assert.False(l_flag.active);
 		Touch(864, 64, TouchPhase.Began);
 		Assert.True(l_flag.active);
+		Touch(864, 64, TouchPhase.Ended);
+		Assert.True(l_flag.active);
+		Touch(864, 64, TouchPhase.Began);
+		Touch(864, 64, TouchPhase.Ended);
+		Assert.False(l_flag.active);
 	}
 
 	[Fact]
 	public void ResManagerMirrorsForLeftHandAndAppliesPlatformFlags()
 	{
 		GUIResManager.s_leftHanded = true;
-		GameObject l_mirrored = null, l_plain = null, l_disabled = null, l_child = null, l_destroyed = null;
+		GameObject l_mirrored = null, l_plain = null, l_disabled = null, l_child = null, l_destroyed = null, l_iphoneOnly = null;
 		GUIHitCheck l_back = null;
 		EngineHost.Build(() =>
 		{
@@ -329,8 +355,11 @@ public class SceneComponentsTests : GameTest
 			l_destroyed.AddComponent<GUIResManager>().m_destroy_android = true;
 			l_back = Button("Back", 0.5f, 0.5f, 10, 10);
 			l_back.gameObject.AddComponent<GUIResManager>().m_android_backButton = true;
+			l_iphoneOnly = new GameObject("IPhoneOnly");
+			l_iphoneOnly.AddComponent<GUIResManager>().m_destroy_iphone = true;
 		});
 		Frames(1);
+		Assert.True(l_iphoneOnly != null && l_iphoneOnly.active);
 		Near(new Vector3(0.9f, 0.8f, 0f), l_mirrored.transform.localPosition);
 		Near(new Vector3(-2f, 1f, 0f), l_plain.transform.localPosition);
 		Assert.False(l_child.active);
@@ -342,6 +371,26 @@ public class SceneComponentsTests : GameTest
 		EngineHost.SetKey(KeyCode.Escape, false);
 		Frames(1);
 		Assert.True(l_back.m_wasHit);
+
+		// on an iPhone the iPhone flags apply and the Android ones do not
+		EngineHost.SetPlatform(RuntimePlatform.IPhonePlayer);
+		EngineHost.Build(() =>
+		{
+			l_disabled = new GameObject("IPhoneDisabled");
+			l_disabled.AddComponent<GUIResManager>().m_disable_iphone = true;
+			l_iphoneOnly = new GameObject("IPhoneDestroyed");
+			l_iphoneOnly.AddComponent<GUIResManager>().m_destroy_iphone = true;
+			l_destroyed = new GameObject("AndroidOnly");
+			GUIResManager l_m = l_destroyed.AddComponent<GUIResManager>();
+			l_m.m_destroy_android = l_m.m_disable_android = true;
+			l_back = Button("IPhoneBack", 0.5f, 0.5f, 10, 10);
+			l_back.gameObject.AddComponent<GUIResManager>().m_android_backButton = true;
+		});
+		Frames(1);
+		Assert.False(l_disabled.active);
+		Assert.True(l_iphoneOnly == null);
+		Assert.True(l_destroyed != null && l_destroyed.active);
+		Assert.True(l_back.guiTexture.enabled);
 	}
 
 	[Fact]

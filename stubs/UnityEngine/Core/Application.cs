@@ -7,9 +7,12 @@ namespace UnityEngine
 	public static class Application
 	{
 		internal static string s_persistentDataPath = "";
+		internal static RuntimePlatform s_platform = RuntimePlatform.Android;
 
 		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
+		// The player is an Android phone unless a test says otherwise.
+		public static RuntimePlatform platform { get { return s_platform; } }
 		public static bool isLoadingLevel { get { return EngineHost.IsLoading; } }
 		public static string persistentDataPath { get { return s_persistentDataPath; } }
 

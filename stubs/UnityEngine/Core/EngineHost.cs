@@ -44,6 +44,11 @@ namespace UnityEngine
 			Application.s_persistentDataPath = p_path;
 		}
 
+		public static void SetPlatform(RuntimePlatform p_platform)
+		{
+			Application.s_platform = p_platform;
+		}
+
 		/// <summary>Adds a scene; its index is the order of registration. The build runs with Awake/OnEnable held until it ends.</summary>
 		public static int RegisterScene(string p_name, Action p_build)
 		{

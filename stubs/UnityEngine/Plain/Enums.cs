@@ -72,4 +72,10 @@ namespace UnityEngine
 		Console = 2,
 		Desktop = 3
 	}
+
+	public enum RuntimePlatform
+	{
+		IPhonePlayer = 8,
+		Android = 11
+	}
 }
