@@ -532,7 +532,7 @@ public class BrainsssApplication : MonoBehaviour, IApplicationGlobals
 	private static IEnumerator PlayAudioClipPickerDelayed(string p_UID, float p_delay, float p_volumeScale)
 	{
 		yield return new WaitForSeconds(p_delay);
-		PlayAudioClipPicker(p_UID.ToLower());
+		PlayAudioClipPicker(p_UID.ToLower(), p_volumeScale);
 	}
 	
 	public static void PlayAudioClipPickerDelay(string p_UID, float p_delay)
@@ -660,19 +660,20 @@ public class BrainsssApplication : MonoBehaviour, IApplicationGlobals
 		// Any expression besides idle, flee, attack and patrol is never voiced.
 		if(!l_voiceExpressionOk) { return; }
 		
-		if(!_instance.m_dontUseSpeechBubble)
+		AudioClip l_expressionClip = VoiceBox.Get(l_voiceBoxChar, p_expression);
+		if(l_expressionClip != null)
 		{
-			AudioClip l_expressionClip = VoiceBox.Get(l_voiceBoxChar, p_expression);
-			if(l_expressionClip != null)
+			p_char.m_voiceBox.clip = l_expressionClip;
+			p_char.m_voiceBox.enabled = true;
+			PlayExpressionAudioClip(l_expressionClip, p_char.m_voiceBox);
+			// The option drops only the bubble; the line is still voiced.
+			if(!_instance.m_dontUseSpeechBubble)
 			{
-				p_char.m_voiceBox.clip = l_expressionClip;
-				p_char.m_voiceBox.enabled = true;
-				PlayExpressionAudioClip(l_expressionClip, p_char.m_voiceBox);
 				GameObject l_speechBubble = (GameObject)Object.Instantiate(
 					_instance.m_generalSpeechBubble, Vector3.zero, Quaternion.identity);
 				l_speechBubble.GetComponent<SpeechBubble>().m_target = p_char.gameObject;
 				l_speechBubble.transform.parent = p_char.transform;
-			}	
+			}
 		}
 	}
 	

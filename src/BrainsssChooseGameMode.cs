@@ -17,6 +17,12 @@ public static class BrainsssChooseGameMode
     /// </summary>
     public static void ShowDialog()
     {
+        // Shown again while up, it keeps the state saved before and its own buttons live.
+        if (s_dialog != null && s_dialog.enabled)
+        {
+            return;
+        }
+
         //Store state on all GUIHitChecks; disable all
         s_GUIHitCheckState = GUIHitCheck.StoreState();
         GUIHitCheck.DisableAll();

@@ -23,12 +23,18 @@ public static class BrainsssHelpDialog
         if (helpDialogPrefab == null)
             return;
 
-        //Store state on all GUIHitChecks; disable all
-        s_GUIHitCheckState = GUIHitCheck.StoreState();
+        //Store state on all GUIHitChecks; disable all. A dialog still open is replaced, and the
+        //state saved before it is kept.
+        if (s_prefabInstance != null)
+        {
+            Object.DestroyImmediate(s_prefabInstance);
+        }
+        else
+        {
+            s_GUIHitCheckState = GUIHitCheck.StoreState();
+        }
         GUIHitCheck.DisableAll();
 
-        // A second Show replaces the stored instance and saved state without destroying the first
-        // dialog.
         s_prefabInstance = Object.Instantiate(helpDialogPrefab) as GameObject;
     }
 

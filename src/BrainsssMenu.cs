@@ -126,7 +126,7 @@ public class BrainsssMenu : MonoBehaviour
                     // released.
                     m_ignore = true;
 
-                    if(m_disableHoldMenuItem != null && m_disableHoldMenuItem != null)
+                    if(m_disableHoldMenuItem != null && m_disableHoldMenuItem.enabled)
                     {
                         m_disableHoldMenuItem.enabled = false;
                         m_disabledHoldTrigger = true;

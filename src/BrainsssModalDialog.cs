@@ -418,6 +418,9 @@ public static class BrainsssModalDialog
             if( null == s_mono )
             {
                 GameObject theObj = new GameObject( "_dialogWorker_" );
+                // Kept through the empty scene that a level start, restart or quit clears, so a
+                // waiting request is not lost with it.
+                theObj.tag   = "DontDestroy";
                 s_mono       = theObj.AddComponent<BlankMono>();
             }
 

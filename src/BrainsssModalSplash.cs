@@ -150,6 +150,13 @@ public static class BrainsssModalSplash
 
         yield return www;
 
+        // A splash still open keeps its texture; this one waits its turn and downloads again then.
+        if( s_visible )
+        {
+            ShowDialog( p_data );
+            yield break;
+        }
+
         // Cleanup old texture
 
         if( s_splashTexture != null )
@@ -161,18 +168,17 @@ public static class BrainsssModalSplash
 
         s_splashTexture     = new Texture2D( 512, 512, TextureFormat.PVRTC_RGBA4, false );
 
-        // A texture is created whether or not the download worked.
+        // A texture is created whether or not the download worked; a failed one is released, so the
+        // next show downloads again.
         if( www.error != null )
         {
-            s_visible = false;
+            UnityEngine.Object.Destroy( s_splashTexture );
+            s_splashTexture = null;
         }
         else
         {
             www.LoadImageIntoTexture( s_splashTexture );
 
-            // s_visible is cleared first so that ShowDialog does not treat this splash as already
-            // open and queue it.
-            s_visible = false;
             ShowDialog( p_data );
         }
     }
@@ -231,6 +237,9 @@ public static class BrainsssModalSplash
             if( null == s_mono )
             {
                 GameObject theObj = new GameObject( "_dialogWorker_" );
+                // Kept through the empty scene that a level start, restart or quit clears, so a
+                // waiting request is not lost with it.
+                theObj.tag   = "DontDestroy";
                 s_mono       = theObj.AddComponent<BlankMono>();
             }
             
@@ -247,6 +256,9 @@ public static class BrainsssModalSplash
             if( null == s_mono )
             {
                 GameObject theObj = new GameObject( "_splashTextureDownloader_" );
+                // Kept through the empty scene that a level start, restart or quit clears, so a
+                // waiting request is not lost with it.
+                theObj.tag   = "DontDestroy";
                 s_mono       = theObj.AddComponent<BlankMono>();
             }
             
@@ -315,13 +327,15 @@ public static class BrainsssModalSplash
     }
 
     /// <summary>
-    /// The texture is destroyed here before anything else, even when no splash object exists.
+    /// The texture is destroyed here before anything else, even when no splash object exists. The
+    /// reference goes at once, so a splash shown later in this frame downloads its own.
     /// </summary>
     public static void HideDialog()
     {
         if( s_splashTexture != null )
         {
             UnityEngine.Object.Destroy( s_splashTexture );
+            s_splashTexture = null;
         }
 
         if( null == s_existingDialog )

@@ -170,6 +170,11 @@ public class MenuTests : GameTest
 		Boot();
 		Tap("PlayButton");
 		Assert.Contains("button PlayButton (off)", Screen());
+		// shown again while up, it still closes back to a live main menu
+		BrainsssApplication.TriggerMenuOption(BrainsssMenuItem.SHOW_CHOOSE_GAMEMODE, string.Empty, string.Empty);
+		Tap("CloseButton");
+		Assert.Contains("button PlayButton\n", Screen());
+		Tap("PlayButton");
 		Tap("CasualHelpButton");
 		string l_help = Screen();
 		Assert.Contains("text Title: CASUAL", l_help);

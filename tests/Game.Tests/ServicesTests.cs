@@ -92,7 +92,9 @@ public class ServicesTests : GameTest
 		string l_splash = Path.Combine(m_dataPath, "sale.spl");
 		string l_banner = "file://" + Path.Combine(AppContext.BaseDirectory, "Resources", "Images", "GUI", "blank.png");
 		File.WriteAllText(l_dialog, c_dialogHead + "news\tNEWS\tNew levels;next week!\t\tOK\t\tTRUE\t\t\t\tNONE\tNONE\tNONE\t\t\t\n");
-		File.WriteAllText(l_splash, "Label\tURL\tMO\tButtonParams\tSplashURL\nsale\thttp://www.game-host.example/sale\tBANNER_SPLASH_CLOSE\t\t" + l_banner + "\n");
+		// two splash rows: their downloads run together once the dialog closes
+		File.WriteAllText(l_splash, "Label\tURL\tMO\tButtonParams\tSplashURL\nsale\thttp://www.game-host.example/sale\tBANNER_SPLASH_CLOSE\t\t" + l_banner + "\n"
+			+ "promo\thttp://www.game-host.example/promo\tBANNER_SPLASH_CLOSE\t\t" + l_banner + "\n");
 		Resume();
 		Run(0.4f);
 
@@ -106,11 +108,33 @@ public class ServicesTests : GameTest
 		Assert.DoesNotContain("NEWS", Shown());
 		Assert.Contains("button PlayButton (off)\n", Shown());
 		Run(0.4f);
+		// one splash at a time, and the open one keeps its picture
+		Assert.Equal(1, Count(Shown(), "button SplashButton"));
+		Assert.NotNull(Splash().texture);
+		Player.Tap("SplashButton");
+		Until(() => Log.Contains("OpenURL: http://www.game-host.example/sale\n") && Shown().Contains("button SplashButton\n"));
+		Run(0.4f);
+		Assert.NotNull(Splash().texture);
 		Player.Tap("SplashButton");
 		Run(0.4f);
-		Assert.Contains("OpenURL: http://www.game-host.example/sale\n", Log);
+		Assert.Contains("OpenURL: http://www.game-host.example/promo\n", Log);
 		Assert.DoesNotContain("SplashButton", Shown());
 		Assert.Contains("button PlayButton\n", Shown());
+
+		// a banner that fails to download shows nothing, and the next splash shows its own picture
+		File.WriteAllText(l_splash, "Label\tURL\tMO\tButtonParams\tSplashURL\nlost\thttp://www.game-host.example/lost\tBANNER_SPLASH_CLOSE\t\t" + l_banner + ".missing\n");
+		Resume();
+		Run(1f);
+		Assert.DoesNotContain("SplashButton", Shown());
+		File.WriteAllText(l_splash, "Label\tURL\tMO\tButtonParams\tSplashURL\nsale\thttp://www.game-host.example/sale2\tBANNER_SPLASH_CLOSE\t\t" + l_banner + "\n");
+		Resume();
+		Until(() => Shown().Contains("button SplashButton\n"));
+		Assert.Equal(1, Splash().texture.width);
+	}
+
+	static GUITexture Splash()
+	{
+		return ObjectRegister.GetComponent<GUITexture>("BannerSplashGUI.image");
 	}
 
 	// A16, the rules: one dialog at a time, a repeat while waiting is dropped, only a modal one blocks the menu
@@ -134,6 +158,14 @@ public class ServicesTests : GameTest
 		Run(1.5f);
 		Assert.DoesNotContain("text Title:", Shown());
 		Assert.Contains("button PlayButton\n", Shown());
+
+		// one waiting behind a dialog whose button starts a level shows in the level
+		BrainsssModalDialog.ShowDialog("PLAY", "new level", string.Empty, "PLAY", string.Empty, true,
+			BrainsssMenuItem.NONE, BrainsssMenuItem.LEVEL, BrainsssMenuItem.NONE, string.Empty, "Level_1_1", string.Empty);
+		BrainsssModalDialog.ShowDialog("LATER", "welcome", "OK", true);
+		Run(0.4f);
+		Player.Tap("ButtonCenter");
+		Until(() => !BrainsssLevel.IsNullInstance && Shown().Contains("text Title: LATER\n"));
 	}
 
 	// A17
@@ -146,6 +178,10 @@ public class ServicesTests : GameTest
 		Run(0.4f);
 		Assert.Contains("text HelpTitle: UPGRADES\n", Shown());
 		Assert.Contains("button PlayButton (off)\n", Shown());
+		// asked again while open: the open one is replaced
+		BrainsssApplication.TriggerMenuOption(BrainsssMenuItem.GENERAL_HELP, "upgrades", "MenuForward");
+		Run(0.4f);
+		Assert.Equal(1, Count(Shown(), "text HelpTitle"));
 
 		Player.Tap("HelpCloseButton");
 		Run(0.4f);
