@@ -110,11 +110,11 @@ public class ServicesTests : GameTest
 		Run(0.4f);
 		// one splash at a time, and the open one keeps its picture
 		Assert.Equal(1, Count(Shown(), "button SplashButton"));
-		Assert.NotNull(Splash().texture);
+		Assert.True(Splash().texture != null);
 		Player.Tap("SplashButton");
 		Until(() => Log.Contains("OpenURL: http://www.game-host.example/sale\n") && Shown().Contains("button SplashButton\n"));
 		Run(0.4f);
-		Assert.NotNull(Splash().texture);
+		Assert.True(Splash().texture != null);
 		Player.Tap("SplashButton");
 		Run(0.4f);
 		Assert.Contains("OpenURL: http://www.game-host.example/promo\n", Log);
@@ -124,12 +124,18 @@ public class ServicesTests : GameTest
 		// a banner that fails to download shows nothing, and the next splash shows its own picture
 		File.WriteAllText(l_splash, "Label\tURL\tMO\tButtonParams\tSplashURL\nlost\thttp://www.game-host.example/lost\tBANNER_SPLASH_CLOSE\t\t" + l_banner + ".missing\n");
 		Resume();
-		Run(1f);
+		// the file read fails in the background
+		Stopwatch l_failing = Stopwatch.StartNew();
+		Until(() => l_failing.Elapsed.TotalSeconds > 1);
 		Assert.DoesNotContain("SplashButton", Shown());
 		File.WriteAllText(l_splash, "Label\tURL\tMO\tButtonParams\tSplashURL\nsale\thttp://www.game-host.example/sale2\tBANNER_SPLASH_CLOSE\t\t" + l_banner + "\n");
 		Resume();
 		Until(() => Shown().Contains("button SplashButton\n"));
 		Assert.Equal(1, Splash().texture.width);
+		Run(0.4f);
+		Player.Tap("SplashButton");
+		Run(0.4f);
+		Assert.DoesNotContain("SplashButton", Shown());
 	}
 
 	static GUITexture Splash()
@@ -159,13 +165,22 @@ public class ServicesTests : GameTest
 		Assert.DoesNotContain("text Title:", Shown());
 		Assert.Contains("button PlayButton\n", Shown());
 
-		// one waiting behind a dialog whose button starts a level shows in the level
+		// a dialog and a splash waiting behind a dialog whose button starts a level show in the level
 		BrainsssModalDialog.ShowDialog("PLAY", "new level", string.Empty, "PLAY", string.Empty, true,
 			BrainsssMenuItem.NONE, BrainsssMenuItem.LEVEL, BrainsssMenuItem.NONE, string.Empty, "Level_1_1", string.Empty);
 		BrainsssModalDialog.ShowDialog("LATER", "welcome", "OK", true);
+		BrainsssModalSplash.ShowDialog(BrainsssMenuItem.BANNER_SPLASH_CLOSE, string.Empty, "http://www.game-host.example/sale",
+			"file://" + Path.Combine(AppContext.BaseDirectory, "Resources", "Images", "GUI", "blank.png"));
 		Run(0.4f);
 		Player.Tap("ButtonCenter");
 		Until(() => !BrainsssLevel.IsNullInstance && Shown().Contains("text Title: LATER\n"));
+		Run(0.4f);
+		Player.Tap("ButtonCenter");
+		Until(() => Shown().Contains("button SplashButton\n"));
+		Run(0.4f);
+		Player.Tap("SplashButton");
+		Run(0.4f);
+		Assert.DoesNotContain("SplashButton", Shown());
 	}
 
 	// A17
