@@ -443,7 +443,7 @@ public class AbilityDef
 	{
 		// A row needs all 14 columns. A null or short row is marked invalid before any column is
 		// read.
-		if(inData == null || inData.Count < 14)
+		if(inData == null || inData.Count < (int)CSV_AbilityDef.ENUM_SIZE)
 		{
 			valid = false;
 		}
@@ -451,7 +451,7 @@ public class AbilityDef
 		//				0		1			2			3			4			5			6				7				8			9				10				11				12			13
 		// AbilityDef	UID,	CoolDown,	StaminaCost,type,		m_TargetFilter, MinDistance,MaxDistance,	MaxEffectDistance,m_StateFilter,Effects,	Simultaneous,	Effect_Spawners,audio_clips,animation
 		
-		_UID = valid ? inData[0] : string.Empty;
+		_UID = valid ? inData[(int)CSV_AbilityDef.UID] : string.Empty;
 		// A blank UID also makes the row invalid. Invalid defs get neutral defaults and are
 		// skipped by ParseGameData.
 		if(_UID.Trim() == string.Empty)
@@ -479,23 +479,23 @@ public class AbilityDef
 			return;
 		}
 
-		coolDown = CSVHelper.ParseFloat(inData[1]);
-		staminaCost = CSVHelper.ParseFloat(inData[2]);
-		type = CSVHelper.StringToEnum<AbilityType>(inData[3], true, AbilityType.NONE);
-		m_targetFilter = Ability.ParseTypeFilter(inData[4]);
+		coolDown = CSVHelper.ParseFloat(inData[(int)CSV_AbilityDef.CoolDown]);
+		staminaCost = CSVHelper.ParseFloat(inData[(int)CSV_AbilityDef.StaminaCost]);
+		type = CSVHelper.StringToEnum<AbilityType>(inData[(int)CSV_AbilityDef.Type], true, AbilityType.NONE);
+		m_targetFilter = Ability.ParseTypeFilter(inData[(int)CSV_AbilityDef.TargetFilter]);
 		
-		minDistance = CSVHelper.ParseFloat(inData[5]);
-		maxDistance = CSVHelper.ParseFloat(inData[6]);
-		maxEffectDistance = CSVHelper.ParseFloat(inData[7]);
-		simultaneous = CSVHelper.ParseBool(inData[10]);
+		minDistance = CSVHelper.ParseFloat(inData[(int)CSV_AbilityDef.MinDistance]);
+		maxDistance = CSVHelper.ParseFloat(inData[(int)CSV_AbilityDef.MaxDistance]);
+		maxEffectDistance = CSVHelper.ParseFloat(inData[(int)CSV_AbilityDef.MaxEffectDistance]);
+		simultaneous = CSVHelper.ParseBool(inData[(int)CSV_AbilityDef.Simultaneous]);
 
-		audioClips = CSVHelper.ParseString(inData[12]);
-		animationName = CSVHelper.ParseString(inData[13]);
+		audioClips = CSVHelper.ParseString(inData[(int)CSV_AbilityDef.AudioClips]);
+		animationName = CSVHelper.ParseString(inData[(int)CSV_AbilityDef.AnimationName]);
 
-		stateFilter = Ability.ParseStateFilter(inData[8]);
-		effects = EffectDef.Get(inData[9]);
+		stateFilter = Ability.ParseStateFilter(inData[(int)CSV_AbilityDef.StateFilter]);
+		effects = EffectDef.Get(inData[(int)CSV_AbilityDef.Effects]);
 
-		effectSpawners = EffectSpawnerDef.Get( inData[11] );
+		effectSpawners = EffectSpawnerDef.Get( inData[(int)CSV_AbilityDef.EffectSpawners] );
 	}
 	
 	public bool IsValid { get { return valid; } }
