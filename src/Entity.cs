@@ -485,8 +485,8 @@ public class Entity : MonoBehaviour, IUnityCache
 
         allStateModifiers = new List<StateModifiers>();
 
-        // Grows the flag list to 13 false entries before AddType indexes into it.
-        ArrayFunc.Extend(ref typeFlags, 13, false);
+        // Grows the flag list to one false entry per EntityType before AddType indexes into it.
+        ArrayFunc.Extend(ref typeFlags, (int)EntityType.ENUM_SIZE, false);
 
         AddType(EntityType.Entity);
         AddTypes(customTypes);
