@@ -272,8 +272,7 @@ public class BrainsssEntityManager : IEntityManager
 			System.Collections.Generic.List<Entity> set = new System.Collections.Generic.List<Entity>();
             for (int i = 0; i < entities.Count; i++)
             {
-				bool isMatch = p_type.IsInstanceOfType(entities[i]);
-				if (!isMatch)
+				if (!p_type.IsInstanceOfType(entities[i]))
 				{
 					continue;
 				}

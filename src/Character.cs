@@ -564,13 +564,6 @@ public class Character : Entity
     
     public string GetAnimationPlaying()
     {
-        //  Store all animations
-        List<AnimationState> animsToSearch = new List<AnimationState>();
-        foreach (AnimationState animationToSearch in gameObject.animation)
-        {
-            animsToSearch.Add(animationToSearch);
-        }
-        
         //  Check if an animation is playing
         foreach (AnimationState animationstate in gameObject.animation)
         {

@@ -112,8 +112,7 @@ public class Effect
 	
 	public static Effect GetInstance ( EffectDef inDef )
 	{
-		Effect returnEffect = new Effect ( Effect.GetBase ( inDef ) );
-		return returnEffect;
+		return new Effect ( Effect.GetBase ( inDef ) );
 	}
 	
 	/// <summary>

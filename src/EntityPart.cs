@@ -142,9 +142,6 @@ public class EntityPart : MonoBehaviour {
 			data.Add(this.subVariationSets[i].gameObjects);	
 		}
 		// get all combinations
-		List<List<GameObject>> varData = ArrayFunc.GetAllCombinations(data);
-		
-		// return our data
-		return varData;
+		return ArrayFunc.GetAllCombinations(data);
 	}
 }

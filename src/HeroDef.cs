@@ -40,8 +40,7 @@ public class HeroDef : MitaRa.DataDef
             return;
 
         s_parsedData = true;
-        string name = "heroes";
-        ParseGameData<HeroDef>(name, out s_instancedDefs);
+        ParseGameData<HeroDef>("heroes", out s_instancedDefs);
 
         // This loop only looks up each prefab; the name it reads is never stored.
         foreach (HeroDef def in s_instancedDefs)

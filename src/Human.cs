@@ -32,8 +32,7 @@ public class Human : Character
         bool shouldDrop = BrainsssGlobals.QueryDrop();
         if (shouldDrop)
         {
-            int newBucks = BrainsssBucksValue;
-            StartCoroutine(BrainsssBucksCoin.Emit(newBucks, Position));
+            StartCoroutine(BrainsssBucksCoin.Emit(BrainsssBucksValue, Position));
         }
 
         //感染前の情報を保存しておく
@@ -212,11 +211,8 @@ public class Human : Character
         // Returns null when the prefab failed to load; callers must handle that.
         if (s_conversionEffectPrefab == null) return null;
 
-        GameObject newConversionGO =
-            Instantiate(s_conversionEffectPrefab, this.Position, s_conversionEffectPrefab.transform.rotation)
+        return Instantiate(s_conversionEffectPrefab, this.Position, s_conversionEffectPrefab.transform.rotation)
             as GameObject;
-
-        return newConversionGO;
     }
 
     public override void SimulationUpdate()
@@ -255,7 +251,7 @@ public class Human : Character
                 continue;
 
             //条件を満たしていれば，攻撃対象として登録
-            AttackTargets.Add((Character)EnemiesInAwareness[i]);
+            AttackTargets.Add(EnemiesInAwareness[i]);
         }
     }
 }

@@ -151,8 +151,7 @@ public class StateModifiersDef
                 // The cache key uses the raw entry text, spaces included, so the same modifier
                 // written with different spacing gets a separate definition.
                 string defUID = "__stateMOD__" + uid;
-                List<EffectDef> existingChecker = new List<EffectDef>();
-                existingChecker = EffectDef.Get(defUID);
+                List<EffectDef> existingChecker = EffectDef.Get(defUID);
 
                 EffectDef effectDef = null;
                 if (existingChecker.Count != 0)

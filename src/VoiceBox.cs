@@ -55,8 +55,7 @@ public class VoiceBox
 	   AudioClipPicker acp = AudioClipPicker.Get(p_UID + "." + p_expression);
 	   if (acp == null) { return null; }
 	   // The clip choice is left to the picker's GetNext.
-	   AudioClip retval = acp.GetNext();
-	   return retval;
+	   return acp.GetNext();
     }
 
 
