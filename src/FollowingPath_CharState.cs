@@ -56,20 +56,18 @@ public class FollowingPath_CharState : Global_CharState
 			InstantSetPath();
 		}
 
-		Vector3 m_ogindex;
+		Vector3 settlePoint;
 		if(BrainsssGlobals.m_bakedSettlePoints != null && BrainsssGlobals.m_bakedSettlePoints.Length > 0)
 		{
 			int index = Character.m_settleIndex % BrainsssGlobals.m_bakedSettlePoints.Length;
 			index = Mathf.Clamp(index, 0, BrainsssGlobals.m_bakedSettlePoints.Length-1);
 			
-			m_ogindex = new Vector3(BrainsssGlobals.m_bakedSettlePoints[index].x, 0.0f, BrainsssGlobals.m_bakedSettlePoints[index].y);
+			settlePoint = new Vector3(BrainsssGlobals.m_bakedSettlePoints[index].x, 0.0f, BrainsssGlobals.m_bakedSettlePoints[index].y);
 		}
 		else
 		{
-			m_ogindex = Vector3.zero;
+			settlePoint = Vector3.zero;
 		}
-		
-		Vector3 settlePoint = m_ogindex;
 		
 		Vector3 overlapNode = Vector3.zero;
 		
