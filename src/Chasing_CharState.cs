@@ -5,7 +5,7 @@ public class Chasing_CharState : Global_CharState
 	NavAgent m_agent;
 
 	Entity chaseTarget;
-	float totalChaseDistance;
+	float targetDistance;
 	
 	public Chasing_CharState(GameObject inGameObject) : this(inGameObject, "chasing")
 	{
@@ -45,7 +45,7 @@ public class Chasing_CharState : Global_CharState
 	public override void OnEnter (string fromStateKey)
 	{
 		Character.InPathState = true;
-		totalChaseDistance = 0.0f;
+		targetDistance = 0.0f;
 		
 		m_agent = new NavAgent(Character);
 	
@@ -74,9 +74,9 @@ public class Chasing_CharState : Global_CharState
 		UpdatePath();
 		m_agent.Update();
 		
-		// Holds the current straight-line distance to the target, not the distance travelled. The
-		// name aside, relax fires once the target is at least MaxChaseDistance away.
-		totalChaseDistance = Vector3.Distance(Character.Position,chaseTarget.Position);
+		// Holds the current straight-line distance to the target; relax fires once the target is at
+		// least MaxChaseDistance away.
+		targetDistance = Vector3.Distance(Character.Position,chaseTarget.Position);
 	}
 	
 	public override bool CheckStateTransition ()
@@ -97,7 +97,7 @@ public class Chasing_CharState : Global_CharState
 		}
 
 		//too far awway	
-		if( chaseTarget == null || totalChaseDistance >= Character.MaxChaseDistance )
+		if( chaseTarget == null || targetDistance >= Character.MaxChaseDistance )
 		{
 			return DoTransition("relax");	
 		}
