@@ -383,38 +383,38 @@ public class Character : Entity
     /// </summary>
     public void UpdateScaredAndFleeValue(List<Entity> p_inEnts)
     {
-        float minDist = 0.0f;
+        float closeness = 0.0f;
         
         foreach( Entity ent in p_inEnts )
         {
             float dist = 0.0f;
             GetDistance(ent, out dist);
             // A zero Awareness.Value gives an infinite or NaN ratio here.
-            minDist += Mathf.Max( 0.0f, 1.0f - (dist/Awareness.Value) );
+            closeness += Mathf.Max( 0.0f, 1.0f - (dist/Awareness.Value) );
         }
         
-        Flee.OffsetMin += minDist;
-        Scared.OffsetMin += minDist;
+        Flee.OffsetMin += closeness;
+        Scared.OffsetMin += closeness;
     }
 
     public void UpdateScaredAndFleeValue(Entity p_ent)
     {
         float dist = 0.0f;
         GetDistance(p_ent, out dist);
-        float minDist = Mathf.Max( 0.0f, 1.0f - (dist/Awareness.Value) );
+        float closeness = Mathf.Max( 0.0f, 1.0f - (dist/Awareness.Value) );
         
-        Flee.OffsetMin   += minDist;
-        Scared.OffsetMin += minDist;
+        Flee.OffsetMin   += closeness;
+        Scared.OffsetMin += closeness;
     }
 
     public void UpdateScaredAndFleeValue(float p_dist, float p_multiply)
     {
         // p_multiply scales the closeness share. With distance 2, awareness 8 and a multiplier of
         // 2, the value is (1 - 0.25) * 2 = 1.5.
-        float minDist = Mathf.Max( 0.0f, 1.0f - (p_dist/Awareness.Value) ) * p_multiply;
+        float closeness = Mathf.Max( 0.0f, 1.0f - (p_dist/Awareness.Value) ) * p_multiply;
 
-        Flee.OffsetMin   += minDist;
-        Scared.OffsetMin += minDist;
+        Flee.OffsetMin   += closeness;
+        Scared.OffsetMin += closeness;
     }
 
     public virtual void Convert()
@@ -791,8 +791,8 @@ public class Character : Entity
                     else if (effectSpawner.SourceLookatDest == LookatType.Continious)
                     {
                         // Continuous tracking needs a LookAtConstraint component on the prefab.
-                        LookAtConstraint ula = doNotDeleteSpawner.GetComponent<LookAtConstraint>();
-                        ula.target = target.gameObject;
+                        LookAtConstraint constraint = doNotDeleteSpawner.GetComponent<LookAtConstraint>();
+                        constraint.target = target.gameObject;
                     }
                     
                     if (effectSpawner.LifetimeSourceDist)
