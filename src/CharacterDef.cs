@@ -174,13 +174,13 @@ public class CharacterDef : DataDef
             }
         }
 
-        float minAmount = 0.0f;
+        float runningTotal = 0.0f;
         // Turns the weights into a running total that ends at 1. Weights 1, 1, 2 become 0.25, 0.5,
         // 1.0. Weights that add up to 0 count as equal: 0, 0 become 0.5, 1.0.
         for(int counter = 0; counter < m_voiceBoxCharacterWeights.Count; ++counter)
         {
-            m_voiceBoxCharacterWeights[counter] = minAmount + ( totalVoiceBoxWeights > 0.0f ? m_voiceBoxCharacterWeights[ counter ]/totalVoiceBoxWeights : 1.0f/m_voiceBoxCharacterWeights.Count );
-            minAmount = m_voiceBoxCharacterWeights[ counter ];
+            m_voiceBoxCharacterWeights[counter] = runningTotal + ( totalVoiceBoxWeights > 0.0f ? m_voiceBoxCharacterWeights[ counter ]/totalVoiceBoxWeights : 1.0f/m_voiceBoxCharacterWeights.Count );
+            runningTotal = m_voiceBoxCharacterWeights[ counter ];
         }
     }
 }
