@@ -249,14 +249,14 @@ public class EntityEffectZone : MonoBehaviour
 			if ( m_effects == null ) 
 			{
 				m_effects = new List<Effect> ( );
-				foreach ( string eachSpawnerString in m_effectsToApply )
+				foreach ( string eachEffectName in m_effectsToApply )
 				{
-					List<EffectDef> location = EffectDef.Get ( eachSpawnerString );
+					List<EffectDef> defs = EffectDef.Get ( eachEffectName );
 					
-					if ( location == null || location.Count == 0 || !location[0].IsValid ) 
+					if ( defs == null || defs.Count == 0 || !defs[0].IsValid ) 
 						continue;
 					
-					Effect newEffect = Effect.GetBase ( location[0] );
+					Effect newEffect = Effect.GetBase ( defs[0] );
 					if ( newEffect == null ) continue;
 					m_effects.Add ( newEffect );
 				}
@@ -329,15 +329,15 @@ public class NameGameObject
 		// Walks back to front so RemoveAt does not shift entries not yet visited.
 		for( int i = inList.Count-1; i >= 0 ; --i )
 		{
-			NameGameObject eachLayer = inList[i];
+			NameGameObject eachEntry = inList[i];
 			
-			if ( eachLayer == null ) 
+			if ( eachEntry == null ) 
 			{
 				inList.RemoveAt ( i );
 				continue;
 			}
 			
-			eachLayer.name = eachLayer.name.Trim();
+			eachEntry.name = eachEntry.name.Trim();
 		}
 	}
 }
