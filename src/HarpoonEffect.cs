@@ -90,13 +90,13 @@ public class HarpoonEffect : MonoBehaviour
             }
             else
             {
-                Vector3 pos = Vector3.Lerp(m_startScale, endScale, factor);
-                transform.localScale = pos;
+                Vector3 scale = Vector3.Lerp(m_startScale, endScale, factor);
+                transform.localScale = scale;
 
                 if (renderer != null)
                 {
                     Vector2 textureScale = renderer.material.mainTextureScale;
-                    textureScale.x = pos.z;
+                    textureScale.x = scale.z;
 
                     renderer.material.mainTextureScale = textureScale;
                 }
