@@ -30,11 +30,11 @@ public class StateModifiers
     /// </summary>
     public static List<StateModifiers> GetInstance(List<StateModifiersDef> inDefs)
     {
-        List<StateModifiers> gear = new List<StateModifiers>();
+        List<StateModifiers> modifiers = new List<StateModifiers>();
         for (int i = 0; i < inDefs.Count; i++)
         {
-            gear.Add(new StateModifiers(inDefs[i]));
+            modifiers.Add(new StateModifiers(inDefs[i]));
         }
-        return gear;
+        return modifiers;
     }
 }
