@@ -342,17 +342,17 @@ public class Zombie : Character
                 continue;
             }
 
-            float Distance;
-            GetDistance(EnemiesInAwareness[i], out Distance);
+            float distance;
+            GetDistance(EnemiesInAwareness[i], out distance);
 
             // Targets must lie within the closed range from MinAttackDistance to
             // MaxAttackDistance; those exactly on either bound are kept.
-            if (Distance > MaxAttackDistance)
+            if (distance > MaxAttackDistance)
             {
                 continue;
             }
 
-            if (Distance < MinAttackDistance)
+            if (distance < MinAttackDistance)
             {
                 continue;
             }
