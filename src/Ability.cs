@@ -285,8 +285,8 @@ public class Ability
 	/// <param name="close">The close string delimiter ie: "}"</param>
 	public static List<Point2DInt> GetIndicies(string source, string open, string close)
 	{
-		string ref_void = string.Empty;
-		return GetIndicies(source, open, close, false, ref ref_void);
+		string objectValues = string.Empty;
+		return GetIndicies(source, open, close, false, ref objectValues);
 	}
 
 	/// <summary>

@@ -53,12 +53,12 @@ public class BrainsssEntityManager : IEntityManager
 		{
 			return;
 		}
-		System.Collections.IList temp = (System.Collections.IList)entitySets[p_key];
-		if (temp.Contains(p_ent))
+		System.Collections.IList set = (System.Collections.IList)entitySets[p_key];
+		if (set.Contains(p_ent))
 		{
 			return;
 		}
-		temp.Add(p_ent);
+		set.Add(p_ent);
 	}
 	
 	private void RemoveFromExistingSet(Entity p_ent, System.Type p_key)
@@ -67,12 +67,12 @@ public class BrainsssEntityManager : IEntityManager
 		{
 			return;
 		}
-		System.Collections.IList temp = (System.Collections.IList)entitySets[p_key];
-		if (temp == null || temp.Count == 0)
+		System.Collections.IList set = (System.Collections.IList)entitySets[p_key];
+		if (set == null || set.Count == 0)
 		{
 			return;
 		}
-		temp.Remove(p_ent);
+		set.Remove(p_ent);
 	}
 	
 	public void AddToExistingSets(Entity in_ent)

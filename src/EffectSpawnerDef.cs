@@ -197,7 +197,7 @@ public class EffectSpawnerDef
 		
 		
 		s_effectSpawnerDefs = new List<EffectSpawnerDef>();
-		List<string> scratchList = new List<string>();
+		List<string> uids = new List<string>();
 		
 		for ( int i = 0; i < s_gameData.Count; i++ )
 		{
@@ -206,14 +206,14 @@ public class EffectSpawnerDef
 			if ( !newDef.IsValid )
 				continue;
 			
-			// scratchList holds UIDs at the same indices as s_effectSpawnerDefs, so a duplicate
+			// uids holds UIDs at the same indices as s_effectSpawnerDefs, so a duplicate
 			// overwrites the earlier entry in place and keeps its position.
-			int locatedIndex = scratchList.IndexOf ( newDef.UID );
+			int locatedIndex = uids.IndexOf ( newDef.UID );
 			
 			if ( locatedIndex == -1 )
 			{
 				s_effectSpawnerDefs.Add ( newDef );
-				scratchList.Add( newDef.UID );
+				uids.Add( newDef.UID );
 			}
 			else
 			{
