@@ -774,24 +774,24 @@ public class Character : Entity
 
                 if (sourceSpawner != null)
                 {
-                    GameObject doNotDeleteSpawner = (GameObject)GameObject.Instantiate(sourceSpawner, Position, Rotation);
-                    doNotDeleteSpawner.transform.parent = this.transform;
+                    GameObject spawnedEffect = (GameObject)GameObject.Instantiate(sourceSpawner, Position, Rotation);
+                    spawnedEffect.transform.parent = this.transform;
                     // The prefab's world position and rotation are used as the offset and rotation
                     // relative to this character.
-                    doNotDeleteSpawner.transform.localPosition = sourceSpawner.transform.position;
-                    doNotDeleteSpawner.transform.localRotation = sourceSpawner.transform.rotation;
-                    m_addedEffects.Add(doNotDeleteSpawner);
+                    spawnedEffect.transform.localPosition = sourceSpawner.transform.position;
+                    spawnedEffect.transform.localRotation = sourceSpawner.transform.rotation;
+                    m_addedEffects.Add(spawnedEffect);
                     
-                    ParticleSystem ps = doNotDeleteSpawner.GetComponent< ParticleSystem > ();
+                    ParticleSystem ps = spawnedEffect.GetComponent< ParticleSystem > ();
                     
                     if (effectSpawner.SourceLookatDest == LookatType.Initial)
                     {
-                        doNotDeleteSpawner.transform.LookAt(target.transform);
+                        spawnedEffect.transform.LookAt(target.transform);
                     }
                     else if (effectSpawner.SourceLookatDest == LookatType.Continious)
                     {
                         // Continuous tracking needs a LookAtConstraint component on the prefab.
-                        LookAtConstraint constraint = doNotDeleteSpawner.GetComponent<LookAtConstraint>();
+                        LookAtConstraint constraint = spawnedEffect.GetComponent<LookAtConstraint>();
                         constraint.target = target.gameObject;
                     }
                     
@@ -804,7 +804,7 @@ public class Character : Entity
                         ps.startLifetime = dist / ps.startSpeed;
                     }
                     
-                    StartCoroutine(DestroyParticleSystemAfterTime(doNotDeleteSpawner, 5.0f));
+                    StartCoroutine(DestroyParticleSystemAfterTime(spawnedEffect, 5.0f));
                     
                     ps.Play();
                 }
@@ -814,14 +814,14 @@ public class Character : Entity
                     // The destination effect is placed at the prefab's offset from the target,
                     // turned by the target's rotation, and parented to the target so it moves with
                     // it.
-                    GameObject doNotDeleteSpawner = (GameObject)GameObject.Instantiate(destinationSpawner, destinationSpawner.transform.position + target.Position,
+                    GameObject spawnedEffect = (GameObject)GameObject.Instantiate(destinationSpawner, destinationSpawner.transform.position + target.Position,
                         target.Rotation * destinationSpawner.transform.rotation);
-                    doNotDeleteSpawner.transform.parent = target.transform;
-                    target.m_addedEffects.Add(doNotDeleteSpawner);
+                    spawnedEffect.transform.parent = target.transform;
+                    target.m_addedEffects.Add(spawnedEffect);
                     
-                    StartCoroutine(DestroyParticleSystemAfterTime(doNotDeleteSpawner, 5.0f));
+                    StartCoroutine(DestroyParticleSystemAfterTime(spawnedEffect, 5.0f));
                     
-                    ParticleSystem ps = doNotDeleteSpawner.GetComponent< ParticleSystem > ();
+                    ParticleSystem ps = spawnedEffect.GetComponent< ParticleSystem > ();
                     
                     ps.Play();
                 }
