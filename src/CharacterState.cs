@@ -39,10 +39,8 @@ public class CharacterState : State
 	{
 		get
 		{
-			int count = Character.MaxFleeCount;
-			
 			// A negative MaxFleeCount means unlimited fleeing.
-			if( count >= 0 && Character.m_fleeCount >= Character.MaxFleeCount )
+			if( Character.MaxFleeCount >= 0 && Character.m_fleeCount >= Character.MaxFleeCount )
 			{
 				return false;
 			}
