@@ -698,7 +698,7 @@ public class BrainsssApplication : MonoBehaviour, IApplicationGlobals
 		// set there, so it must still be false when the worker starts.
 		_instance.StartCoroutine(_instance.RageWorker());
 		float l_rageScale = 1.0f + LevelUpgradeManager.RageTimeScale;
-		GlobalDebug.Log((object)("Time Scale " + _instance.m_rageDepleteTime * l_rageScale));
+		GlobalDebug.Log("Time Scale " + _instance.m_rageDepleteTime * l_rageScale);
 		// The GUI depletion time and the worker's countdown use the same product, e.g. 10 s with a
 		// RageTimeScale of 0.5 gives 15 s.
 		BrainsssLevel.DoRageDeplete(
@@ -716,7 +716,7 @@ public class BrainsssApplication : MonoBehaviour, IApplicationGlobals
 		BrainsssGlobals.RageActive = true;
 		float l_rageTimeScale = 1.0f + LevelUpgradeManager.RageTimeScale;
 		float l_depleteValue = m_rageDepleteTime * l_rageTimeScale;
-		GlobalDebug.Log((object)("Time Scale " + _instance.m_rageDepleteTime * l_rageTimeScale));
+		GlobalDebug.Log("Time Scale " + _instance.m_rageDepleteTime * l_rageTimeScale);
 		while(l_depleteValue > 0.0f)
 		{
 			// Counts down in fixed steps, so Time.timeScale changes such as fast forward and pause
@@ -2183,7 +2183,7 @@ public class BrainsssApplication : MonoBehaviour, IApplicationGlobals
 				Vector3 l_newIconPosition = l_comicButton.transform.position;
 				// Slots are placed one snap width apart after the canvas offset, e.g. i = 0 sits
 				// at one snap.
-				l_newIconPosition.x = (float)(i + 1) * l_slideCanvas.SnapX() + l_slideCanvas.totalSlideX;
+				l_newIconPosition.x = (i + 1) * l_slideCanvas.SnapX() + l_slideCanvas.totalSlideX;
 				unlockedCount++;
 				GameObject l_comicIconBlankInstance = Instantiate(l_comicIconBlank.gameObject) as GameObject;
 				l_comicIconBlankInstance.transform.position = l_newIconPosition;
