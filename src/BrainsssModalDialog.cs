@@ -540,9 +540,9 @@ public static class BrainsssModalDialog
     /// <summary>
     /// Shows one dialog per CSV row. Any extra rows beyond the first are queued behind it.
     /// </summary>
-    public static void ShowFromFile( string m_file )
+    public static void ShowFromFile( string p_file )
     {
-        List<List<string>>  theDialogList   = CSVIO.Read( m_file, 1, 1 );
+        List<List<string>>  theDialogList   = CSVIO.Read( p_file, 1, 1 );
         foreach( List<string> dialogData in theDialogList )
         {
             ShowFromStringList( dialogData );
@@ -577,28 +577,28 @@ public static class BrainsssModalDialog
     /// Rows shorter than the full column set are ignored. A semicolon in the title or button text
     /// becomes a line break, because a raw newline would split the CSV row.
     /// </summary>
-    public static void ShowFromStringList( List<string> m_data )
+    public static void ShowFromStringList( List<string> p_data )
     {
-        if( null == m_data || m_data.Count < (int)CSV_Dialog.ENUM_SIZE )
+        if( null == p_data || p_data.Count < (int)CSV_Dialog.ENUM_SIZE )
         {
             return;
         }
 
-        string  temp = m_data[(int)CSV_Dialog.Title].Replace( ";", "\n" );
-        string  temp1 = m_data[(int)CSV_Dialog.Content].Replace( ";", "\n" );
+        string  l_title = p_data[(int)CSV_Dialog.Title].Replace( ";", "\n" );
+        string  l_content = p_data[(int)CSV_Dialog.Content].Replace( ";", "\n" );
 
-        string  temp2 = m_data[(int)CSV_Dialog.LeftButton].Replace( ";", "\n" );
-        string  temp3 = m_data[(int)CSV_Dialog.CenterButton].Replace( ";", "\n" );
-        string  temp4 = m_data[(int)CSV_Dialog.RightButton].Replace( ";", "\n" );
+        string  l_leftButton = p_data[(int)CSV_Dialog.LeftButton].Replace( ";", "\n" );
+        string  l_centerButton = p_data[(int)CSV_Dialog.CenterButton].Replace( ";", "\n" );
+        string  l_rightButton = p_data[(int)CSV_Dialog.RightButton].Replace( ";", "\n" );
 
-        ShowDialog( temp, temp1,  //   title,content
-            temp2, temp3, temp4,
-            CSVHelper.ParseBool( m_data[(int)CSV_Dialog.Modal] ),
-            m_data[(int)CSV_Dialog.LeftURL], m_data[(int)CSV_Dialog.CenterURL], m_data[(int)CSV_Dialog.RightURL],
-            CSVHelper.StringToEnum<BrainsssMenuItem>( m_data[(int)CSV_Dialog.LeftMO], true, BrainsssMenuItem.NONE ),
-            CSVHelper.StringToEnum<BrainsssMenuItem>( m_data[(int)CSV_Dialog.CenterMO], true, BrainsssMenuItem.NONE ),
-            CSVHelper.StringToEnum<BrainsssMenuItem>( m_data[(int)CSV_Dialog.RightMO], true, BrainsssMenuItem.NONE ),
-            m_data[(int)CSV_Dialog.LeftButtonParams], m_data[(int)CSV_Dialog.CenterButtonParams], m_data[(int)CSV_Dialog.RightButtonParams] );
+        ShowDialog( l_title, l_content,
+            l_leftButton, l_centerButton, l_rightButton,
+            CSVHelper.ParseBool( p_data[(int)CSV_Dialog.Modal] ),
+            p_data[(int)CSV_Dialog.LeftURL], p_data[(int)CSV_Dialog.CenterURL], p_data[(int)CSV_Dialog.RightURL],
+            CSVHelper.StringToEnum<BrainsssMenuItem>( p_data[(int)CSV_Dialog.LeftMO], true, BrainsssMenuItem.NONE ),
+            CSVHelper.StringToEnum<BrainsssMenuItem>( p_data[(int)CSV_Dialog.CenterMO], true, BrainsssMenuItem.NONE ),
+            CSVHelper.StringToEnum<BrainsssMenuItem>( p_data[(int)CSV_Dialog.RightMO], true, BrainsssMenuItem.NONE ),
+            p_data[(int)CSV_Dialog.LeftButtonParams], p_data[(int)CSV_Dialog.CenterButtonParams], p_data[(int)CSV_Dialog.RightButtonParams] );
     }
     #endregion
 }

@@ -353,9 +353,9 @@ public static class BrainsssModalSplash
     #endregion
 
     #region File I/O
-    public static void ShowFromFile( string m_file )
+    public static void ShowFromFile( string p_file )
     {
-        List<List<string>>  theDialogList   = CSVIO.Read( m_file, 1, 1 );
+        List<List<string>>  theDialogList   = CSVIO.Read( p_file, 1, 1 );
         foreach( List<string> dialogData in theDialogList )
         {
             ShowFromStringList( dialogData );
@@ -382,14 +382,14 @@ public static class BrainsssModalSplash
         }
     }
 
-    public static void ShowFromStringList( List<string> m_data )
+    public static void ShowFromStringList( List<string> p_data )
     {
-        if( null == m_data || m_data.Count < (int)CSV_Dialog.ENUM_SIZE )
+        if( null == p_data || p_data.Count < (int)CSV_Dialog.ENUM_SIZE )
         {
             return;
         }
 
-        ShowDialog( CSVHelper.StringToEnum<BrainsssMenuItem>( m_data[(int)CSV_Dialog.MO], true, BrainsssMenuItem.NONE ), m_data[(int)CSV_Dialog.ButtonParams], m_data[(int)CSV_Dialog.URL], m_data[(int)CSV_Dialog.SplashURL] );
+        ShowDialog( CSVHelper.StringToEnum<BrainsssMenuItem>( p_data[(int)CSV_Dialog.MO], true, BrainsssMenuItem.NONE ), p_data[(int)CSV_Dialog.ButtonParams], p_data[(int)CSV_Dialog.URL], p_data[(int)CSV_Dialog.SplashURL] );
     }
     #endregion
 }
