@@ -69,7 +69,7 @@ public static class BrainsssModalSplash
     /// <summary>
     /// Column order of one splash row. ENUM_SIZE is the minimum column count.
     /// </summary>
-    private enum CSV_Dialog
+    private enum CSV_Splash
     {
         URL           = 0,
         MO         = 1,
@@ -384,12 +384,12 @@ public static class BrainsssModalSplash
 
     public static void ShowFromStringList( List<string> p_data )
     {
-        if( null == p_data || p_data.Count < (int)CSV_Dialog.ENUM_SIZE )
+        if( null == p_data || p_data.Count < (int)CSV_Splash.ENUM_SIZE )
         {
             return;
         }
 
-        ShowDialog( CSVHelper.StringToEnum<BrainsssMenuItem>( p_data[(int)CSV_Dialog.MO], true, BrainsssMenuItem.NONE ), p_data[(int)CSV_Dialog.ButtonParams], p_data[(int)CSV_Dialog.URL], p_data[(int)CSV_Dialog.SplashURL] );
+        ShowDialog( CSVHelper.StringToEnum<BrainsssMenuItem>( p_data[(int)CSV_Splash.MO], true, BrainsssMenuItem.NONE ), p_data[(int)CSV_Splash.ButtonParams], p_data[(int)CSV_Splash.URL], p_data[(int)CSV_Splash.SplashURL] );
     }
     #endregion
 }
