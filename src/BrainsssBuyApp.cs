@@ -90,14 +90,14 @@ public static class BrainsssBuyApp
 	private static BuyStatus GetBuyStatus()
 	{
 		// The key includes the version, so each new version starts again from NONE.
-		return (BuyStatus)SaveGameData.GetInt("bta_"+BrainsssGlobals.Version(), 0);
+		return (BuyStatus)SaveGameData.GetInt("bta_"+BrainsssGlobals.Version(), (int)BuyStatus.NONE);
 	}
 	
 	/// <summary>
-	/// Sets the rate status.
+	/// Sets the buy status.
 	/// </summary>
 	/// <param name="p_status">The new status.</param>
-	private static void SetRateStatus(BuyStatus p_status)
+	private static void SetBuyStatus(BuyStatus p_status)
 	{
 		SaveGameData.SetInt("bta_"+BrainsssGlobals.Version(), (int)p_status);
 		// Saved immediately so the choice survives the app closing while the store opens.
@@ -111,7 +111,7 @@ public static class BrainsssBuyApp
 	{
 		Hide();
 		
-		SetRateStatus(BuyStatus.REMIND);
+		SetBuyStatus(BuyStatus.REMIND);
 	}
 	
 	/// <summary>
@@ -121,7 +121,7 @@ public static class BrainsssBuyApp
 	{
 		// Status is saved before opening the store so the choice is kept even if the app leaves
 		// the foreground.
-		SetRateStatus(BuyStatus.YES);
+		SetBuyStatus(BuyStatus.YES);
 		
 		BrainsssGlobals.OpenURL(BrainsssGlobals.PaidStoreURL);
 		
