@@ -17,8 +17,8 @@ public static class BrainsssRateApp
             return;
         }
         
-        RateStatus v_currentStars = GetRateStatus();
-        if (v_currentStars == RateStatus.NO || v_currentStars == RateStatus.YES)
+        RateStatus l_rateStatus = GetRateStatus();
+        if (l_rateStatus == RateStatus.NO || l_rateStatus == RateStatus.YES)
         {
             return;
         }
@@ -36,24 +36,24 @@ public static class BrainsssRateApp
             return;
         }
         
-        RateStatus v_currentStars = GetRateStatus();
-        if (v_currentStars == RateStatus.NO || v_currentStars == RateStatus.YES)
+        RateStatus l_rateStatus = GetRateStatus();
+        if (l_rateStatus == RateStatus.NO || l_rateStatus == RateStatus.YES)
         {
             return;
         }
 
-        bool v_query = false;
+        bool l_show = false;
         
-        if (v_currentStars == RateStatus.NONE)
+        if (l_rateStatus == RateStatus.NONE)
         {
-            v_query = UserQuery.Query("rta", 5, 24 * 60);  // 5 starts, 24 hours
+            l_show = UserQuery.Query("rta", 5, 24 * 60);  // 5 starts, 24 hours
         }
-        else if (v_currentStars == RateStatus.REMIND)
+        else if (l_rateStatus == RateStatus.REMIND)
         {
-            v_query = UserQuery.Query("rta", 2, 24 * 60);  // 2 starts, 24 hours
+            l_show = UserQuery.Query("rta", 2, 24 * 60);  // 2 starts, 24 hours
         }
         
-        if (v_query)
+        if (l_show)
         {
             Show();
         }
