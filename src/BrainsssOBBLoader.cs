@@ -258,9 +258,9 @@ public class BrainsssOBBLoader : MonoBehaviour
 
       if (m_loadingBar != null)
       {
-         Rect p = m_loadingBar.pixelInset;
-         p.width = Mathf.Lerp(1, m_targetLoadingBarPixelInset.width, p_value);
-         m_loadingBar.pixelInset = p;
+         Rect l_inset = m_loadingBar.pixelInset;
+         l_inset.width = Mathf.Lerp(1, m_targetLoadingBarPixelInset.width, p_value);
+         m_loadingBar.pixelInset = l_inset;
       }
     }
     
