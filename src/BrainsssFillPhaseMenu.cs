@@ -13,7 +13,7 @@ public class BrainsssFillPhaseMenu : MonoBehaviour
 	public bool reset;
 
 	public float m_xScreenWidthBase = 960;
-	public float m_yScreenWidthBase = 640;
+	public float m_yScreenHeightBase = 640;
 	
 	public GameObject m_unlockedGroup;
 	public GameObject m_lockedGroup;
@@ -52,7 +52,7 @@ public class BrainsssFillPhaseMenu : MonoBehaviour
 		
 		float ratio = 1;
 		// Scales by height only, so for a 1920×1280 screen with scale 1 the ratio is 1280/640 = 2.
-		ratio = (newScreenRes.y/m_yScreenWidthBase)*scale;
+		ratio = (newScreenRes.y/m_yScreenHeightBase)*scale;
 		
 		val *= ratio;
 		
@@ -64,14 +64,14 @@ public class BrainsssFillPhaseMenu : MonoBehaviour
 	{
 		if (p_val==float.MinValue) return p_val;
 		
-		float val = p_val*m_yScreenWidthBase;
+		float val = p_val*m_yScreenHeightBase;
 		
 		Vector2 newScreenRes = ScreenHelper.Get().GetVec2();
 		
 		float scale = ScreenResScaleKey.GetScale(m_scaleKeys, 1);
 		
 		float ratio = 1;
-		ratio = (newScreenRes.y/m_yScreenWidthBase)*scale;
+		ratio = (newScreenRes.y/m_yScreenHeightBase)*scale;
 		
 		val *= ratio;
 		

@@ -18,7 +18,7 @@ public class FillLevelMenu : MonoBehaviour
 	public Texture	m_levelTypeTimeTrialIcon;
 	public List<ScreenResScaleKey> m_scaleKeys;
 	public float	m_xScreenWidthBase = 960.0f;
-	public float	m_yScreenWidthBase = 640.0f;
+	public float	m_yScreenHeightBase = 640.0f;
 	public int phaseMask=1;
 
 	public void ClearFill()
@@ -44,7 +44,7 @@ public class FillLevelMenu : MonoBehaviour
 		Vector2 screenRes = ScreenHelper.Get().GetVec2();
 		float val_scale = ScreenResScaleKey.GetScale(m_scaleKeys, 1.0f);
 		float val_ratio = 1.0f;
-		val_ratio =  screenRes.y  / m_yScreenWidthBase * val_scale;
+		val_ratio =  screenRes.y  / m_yScreenHeightBase * val_scale;
 		val *= val_ratio;
 		
 		return val/screenRes.x;
