@@ -125,9 +125,9 @@ public class BrainsssFillPhaseMenu : MonoBehaviour
 			title.text = "Strategy Mode";
 		}
 		
-		Vector2 lactualSpacing = Spacing();
+		Vector2 actualSpacing = Spacing();
 		// Assumes symetry of widgets
-		Vector2 halfSpacing = new Vector2(lactualSpacing.x/2, lactualSpacing.y/2);
+		Vector2 halfSpacing = new Vector2(actualSpacing.x/2, actualSpacing.y/2);
 		float actualPageSpacing = PageSpacing();
 		
 		if (BrainsssGlobals.BrainsssFree && !BrainsssUserStats.FullGameBought)
@@ -150,7 +150,7 @@ public class BrainsssFillPhaseMenu : MonoBehaviour
 			}
 			
 			// Phases fill four slots per page: top-left, top-right, bottom-left, bottom-right.
-			int offsetIdx = (int)Mathf.FloorToInt(i%4);
+			int offsetIdx = Mathf.FloorToInt(i%4);
 			
 			Vector2 finalOffset = Vector2.zero;
 			if (offsetIdx==0) { finalOffset = offset0; }
@@ -159,7 +159,7 @@ public class BrainsssFillPhaseMenu : MonoBehaviour
 			if (offsetIdx==3) { finalOffset = offset3; }
 			
 			// Page index is i/4, so phase 5 (i = 4) starts the second page.
-			float pageOffset = (Mathf.Floor((float)i/(float)4))*actualPageSpacing;
+			float pageOffset = (Mathf.Floor((float)i/4))*actualPageSpacing;
 			
 			bool buyThisApp = true;
 			
@@ -181,7 +181,7 @@ public class BrainsssFillPhaseMenu : MonoBehaviour
 					
 					// The purchase tile is centred horizontally on the page rather than placed in
 					// a column slot.
-					toAddObj.transform.localPosition += new Vector3(pageOffset+lactualSpacing.x/2, finalOffset.y, 0);
+					toAddObj.transform.localPosition += new Vector3(pageOffset+actualSpacing.x/2, finalOffset.y, 0);
 					slideCanvas.m_attachedGUIs.Add(toAddObj);
 					
 					toAddObj.GetComponent<LinkEnable>().enabled = true;
