@@ -146,10 +146,9 @@ public class FillLevelMenu : MonoBehaviour
 			
 			// Set up level icon
 			string iconPath = "Images/LevelIcons/"+ levels[i].UID +"_icon";
-			string pathToUse = iconPath;
 			// LOAD TIME
 			
-			StartCoroutine(UpdateTextureAsync(pathToUse, group.icon, 0.15f ));
+			StartCoroutine(UpdateTextureAsync(iconPath, group.icon, 0.15f ));
 			
 			GUIWobble[] wobbles = go.GetComponentsInChildren<GUIWobble>(true); // find all children
 			float wobbledelay = -1.0f;
