@@ -2875,7 +2875,7 @@ public class BrainsssApplication : MonoBehaviour, IApplicationGlobals
 		BrainsssUserStats.SuperStar = AntiCrackBinding.IsCracked();
 		BrainsssUserStats.FreeBird = FreeBirdBinding.IsFreeBird();
 		m_GUIAudioSources = new List<AudioSource>();
-		GUIAudioSource.m_AudioSources = m_GUIAudioSources;
+		GUIAudioSource.s_audioSources = m_GUIAudioSources;
 		SetDeviceTypeAndName();
 		
 		BrainsssIAP.Initialize();

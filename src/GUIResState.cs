@@ -8,7 +8,7 @@ using UnityEngine;
 [Serializable]
 public class GUIResState
 {
-	private static float m_latestVersion = 1.0f;
+	private static float s_latestVersion = 1.0f;
 	
 	public string m_name;
 	
@@ -75,7 +75,7 @@ public class GUIResState
 	{
 		// Stamps the current version; SwitchState applies m_scale and camera size only when
 		// m_version is 1 or more.
-		m_version = m_latestVersion;
+		m_version = s_latestVersion;
 		
 		m_resolution = resolution;
 		
