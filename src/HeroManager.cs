@@ -267,8 +267,8 @@ public static class HeroManager
                     }
                         
                     var newBg = dict[ sourceBackground.gameObject ];
-                    var newBgGUIText = newBg.GetComponent<GUITexture>();
-                    newBgGUIText.texture = bgTexture;
+                    var newBgGUITexture = newBg.GetComponent<GUITexture>();
+                    newBgGUITexture.texture = bgTexture;
 
                     var newTitle = dict[ sourceTitle.gameObject ];
                     var newTitleGUIText = newTitle.GetComponent<GUIText>();
