@@ -128,11 +128,11 @@ public class GUITextureParticleLinker : MonoBehaviour
         m_playing = m_particleSystem.enableEmission;
 
         // Particles contain array of a struct.
-        var particles = m_particleSystem.GetParticles(m_particles);
+        var particleCount = m_particleSystem.GetParticles(m_particles);
 
         Vector3 parentPos = m_particleSystem.transform.position;
 
-        for (int i = 0; i < particles; ++i)
+        for (int i = 0; i < particleCount; ++i)
         {
             // caching the struct to keep getting errors!
             var particle = m_particles[i];
@@ -197,7 +197,7 @@ public class GUITextureParticleLinker : MonoBehaviour
         }
 
         // Slots beyond the live count are hidden, not destroyed, so they can be reused.
-        for (int i = particles; i < m_GUIParticles.Length; i++)
+        for (int i = particleCount; i < m_GUIParticles.Length; i++)
         {
             if (m_GUIParticles[i] == null)
                 continue;
