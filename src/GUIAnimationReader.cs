@@ -149,15 +149,15 @@ public class GUIAnimationReader : MonoBehaviour
 		if ( doEnabledAnimation && enableData != null )
 		{
 			// Turn off!
-			bool enabled = true;
+			bool visible = true;
 			
 			// Visibility is never blended; the truncated frame decides.
-			enabled = enableData[(int)index];
+			visible = enableData[(int)index];
 
 			for ( int i = 0; i < m_renderers.Count; i++)
-				m_renderers[i].enabled = enabled;
+				m_renderers[i].enabled = visible;
 			for ( int i = 0; i < m_behaviours.Count; i++)
-				m_behaviours[i].enabled = enabled;
+				m_behaviours[i].enabled = visible;
 		}
 		
 		
