@@ -61,7 +61,7 @@ public static class HeroManager
         var go = BrainsssLevel.InstantiateCharacter( p_heroPrefab, pos, rot ) as GameObject;
         Object.Destroy( p_current.gameObject );
         
-        BrainsssLevel.EntityManger.Add( (Entity)go.GetComponent<Zombie>() );
+        BrainsssLevel.EntityManger.Add( go.GetComponent<Zombie>() );
         BrainsssEntityManager.m_hero = go.GetComponent<Zombie>();
     }
 
@@ -186,7 +186,6 @@ public static class HeroManager
                 // Each hero sits one snap step further along. For example, with SnapX 2, the third
                 // hero (placeIndex 2) is offset by 4.
                 var offset  = new Vector3( sx, 0, 0 );
-                var offset3d = new Vector3( (sx*screenVec.x), 0, 0 );
 
                 int placeIndex = 0;
 
@@ -316,7 +315,7 @@ public static class HeroManager
                 // 0.5 + 1 = -2.5 and maxX -0.5.
                 if( s_active == false )
                 {
-                    slideCanvas.minX = -slideCanvas.snapX * (float)(HeroDef.s_instancedDefs.Count-1) - slideCanvas.maxX + slideCanvas.snapX;
+                    slideCanvas.minX = -slideCanvas.snapX * (HeroDef.s_instancedDefs.Count-1) - slideCanvas.maxX + slideCanvas.snapX;
                     slideCanvas.maxX = -slideCanvas.snapX + slideCanvas.maxX;
 
                     // The starting page is clamped to 1..Count-1, so when the first hero is
