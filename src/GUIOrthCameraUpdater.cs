@@ -23,7 +23,7 @@ public class GUIOrthCameraUpdater : MonoBehaviour {
 		
 		// Half the screen height in pixels makes one world unit equal one pixel at m_scale 1; e.g.
 		// a 960 pixel tall screen gives a size of 480.
-		attachedCamera.orthographicSize = (((float)res.m_height)/2f) * m_scale;
+		attachedCamera.orthographicSize = (res.m_height/2f) * m_scale;
 	}
 	
 	private void Update()

@@ -100,10 +100,9 @@ public class GUIResManager : MonoBehaviour
 	static Vector2 GetRes()
 	{
 		ScreenRes screenRes = ScreenHelper.Get();
-		float w = (float)screenRes.m_width;
-		float h = (float)screenRes.m_height;
-		Vector2 res = new Vector2(w, h);
-		return res;
+		float w = screenRes.m_width;
+		float h = screenRes.m_height;
+		return new Vector2(w, h);
 	}
 	
 	static bool ResEquals(Vector2 p_resA, Vector2 p_resB)
