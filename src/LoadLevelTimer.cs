@@ -14,7 +14,7 @@ public class LoadLevelTimer : MonoBehaviour
     {
         // Both objects must survive the load, or the coroutine and the result text would be
         // destroyed with the old scene.
-        DontDestroyOnLoad( base.gameObject );
+        DontDestroyOnLoad( gameObject );
         DontDestroyOnLoad( m_text.gameObject );
 
         yield return new WaitForSeconds( m_delay );
