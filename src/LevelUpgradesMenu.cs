@@ -75,23 +75,23 @@ public class LevelUpgradesMenu : MonoBehaviour
 		ClearSlot4();
 	}
 	
-	public void ClearSlot(LevelUpgradeGroup m_upgradeGroup)
+	public void ClearSlot(LevelUpgradeGroup p_upgradeGroup)
 	{
-		m_upgradeGroup.m_background_slot.enabled = false;
-		m_upgradeGroup.m_background_slot.texture = m_button_locked;
+		p_upgradeGroup.m_background_slot.enabled = false;
+		p_upgradeGroup.m_background_slot.texture = m_button_locked;
 		// The button object is hidden along with the rest of the slot's visuals.
-		m_upgradeGroup.m_button_slot.gameObject.active = false;
-		m_upgradeGroup.m_icon_slot.enabled = false;
-		m_upgradeGroup.m_active_slot.enabled = false;
-		m_upgradeGroup.m_text_slot.text = string.Empty;
-		m_upgradeGroup.m_text_slot.material = m_text_locked;
+		p_upgradeGroup.m_button_slot.gameObject.active = false;
+		p_upgradeGroup.m_icon_slot.enabled = false;
+		p_upgradeGroup.m_active_slot.enabled = false;
+		p_upgradeGroup.m_text_slot.text = string.Empty;
+		p_upgradeGroup.m_text_slot.material = m_text_locked;
 		
 		// The parameters and option are reset, so a hidden slot's button carries no level or
 		// powerup from an earlier setup.
-		m_upgradeGroup.m_button_slot.parameters = string.Empty;
-		m_upgradeGroup.m_buy_slot.enabled = false;
-		m_upgradeGroup.m_cost_slot.text = string.Empty;
-		m_upgradeGroup.m_button_slot.m_menuOption = BrainsssMenuItem.NONE;
+		p_upgradeGroup.m_button_slot.parameters = string.Empty;
+		p_upgradeGroup.m_buy_slot.enabled = false;
+		p_upgradeGroup.m_cost_slot.text = string.Empty;
+		p_upgradeGroup.m_button_slot.m_menuOption = BrainsssMenuItem.NONE;
 	}
 
 	public void SetSlot(LevelDef m_levelDef, LevelPowerupDef m_levelPowerupDef, LevelUpgradeGroup m_upgradeGroup)
@@ -159,23 +159,23 @@ public class LevelUpgradesMenu : MonoBehaviour
 		ClearSlot(m_slot4);
 	}
 	
-	public void SetSlot1(LevelDef m_levelDef, LevelPowerupDef m_levelPowerupDef)
+	public void SetSlot1(LevelDef p_levelDef, LevelPowerupDef p_levelPowerupDef)
 	{
-		SetSlot(m_levelDef, m_levelPowerupDef, m_slot1);
+		SetSlot(p_levelDef, p_levelPowerupDef, m_slot1);
 	}
 	
-	public void SetSlot2(LevelDef m_levelDef, LevelPowerupDef m_levelPowerupDef)
+	public void SetSlot2(LevelDef p_levelDef, LevelPowerupDef p_levelPowerupDef)
 	{
-		SetSlot(m_levelDef, m_levelPowerupDef, m_slot2);
+		SetSlot(p_levelDef, p_levelPowerupDef, m_slot2);
 	}
 
-	public void SetSlot3(LevelDef m_levelDef, LevelPowerupDef m_levelPowerupDef)
+	public void SetSlot3(LevelDef p_levelDef, LevelPowerupDef p_levelPowerupDef)
 	{
-		SetSlot(m_levelDef, m_levelPowerupDef, m_slot3);
+		SetSlot(p_levelDef, p_levelPowerupDef, m_slot3);
 	}
 	
-	public void SetSlot4(LevelDef m_levelDef, LevelPowerupDef m_levelPowerupDef)
+	public void SetSlot4(LevelDef p_levelDef, LevelPowerupDef p_levelPowerupDef)
 	{
-		SetSlot(m_levelDef, m_levelPowerupDef, m_slot4);
+		SetSlot(p_levelDef, p_levelPowerupDef, m_slot4);
 	}
 }
