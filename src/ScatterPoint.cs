@@ -1,0 +1,5 @@
+#region ScatterPoint Class
+public class ScatterPoint
+{
+}
+#endregion
