@@ -337,9 +337,9 @@ public class Scene
 		m_scenes = new List<Scene>();
 		m_sceneNames = new List<string>();
 
-        int fcut = 1;
-        int fSceneName = 2;
-        int fkey = 3;
+        int fSceneName = 1;
+        int fKey = 2;
+        int fIsFallback = 3;
         int fPath = 4;
         int numFields = 5;
 		
@@ -358,13 +358,13 @@ public class Scene
 			bool isFallback = false;
 		    // Each field is selected by its constant, and these indices assume the leading empty
 		    // field of each line was dropped by the split.
-		    if (Int32.TryParse(dataString[fkey], out isFb))
+		    if (Int32.TryParse(dataString[fIsFallback], out isFb))
 			{
 				isFallback = (isFb == 1);
 			}
 
-			string name = dataString[fcut].Trim("\"".ToCharArray());
-			string key = dataString[fSceneName].Trim("\"".ToCharArray());
+			string name = dataString[fSceneName].Trim("\"".ToCharArray());
+			string key = dataString[fKey].Trim("\"".ToCharArray());
 			string path = dataString[fPath].Trim("\"".ToCharArray());
 			Set(name, key, path, isFallback);
 		}
