@@ -92,30 +92,30 @@ public static class ArrayFunc
 	/// Cartesian product: one item from each source set, in set order. For sets {a,b} and {c,d} the
 	/// result is [a,c],[a,d],[b,c],[b,d].
 	/// </summary>
-	public static List<List<GameObject>> GetAllCombinations<GameObject>(List<List<GameObject>> allSourceSets){
-        List<List<GameObject>> results = new List<List<GameObject>>();
+	public static List<List<T>> GetAllCombinations<T>(List<List<T>> allSourceSets){
+        List<List<T>> results = new List<List<T>>();
 
         if (allSourceSets == null || allSourceSets.Count == 0)
             return results;
 
         // With a single set each item is a combination of its own.
         if (allSourceSets.Count == 1){
-            allSourceSets[0].ForEach(item => results.Add(new List<GameObject> { item }));
+            allSourceSets[0].ForEach(item => results.Add(new List<T> { item }));
             return results;
         }
 
 
         // Builds the product of the remaining sets first, then prefixes each item of the head set
         // to it.
-        List<List<GameObject>> sourceWithoutHeadCombinations = GetAllCombinations(allSourceSets.GetRange(1, allSourceSets.Count - 1));
+        List<List<T>> sourceWithoutHeadCombinations = GetAllCombinations(allSourceSets.GetRange(1, allSourceSets.Count - 1));
 
-        List<List<GameObject>> combinations = new List<List<GameObject>>();
+        List<List<T>> combinations = new List<List<T>>();
 
-        foreach (GameObject sourceGameObject in allSourceSets[0]){
-			foreach (List<GameObject> set in sourceWithoutHeadCombinations)
+        foreach (T sourceItem in allSourceSets[0]){
+			foreach (List<T> set in sourceWithoutHeadCombinations)
             {
-                List<GameObject> newCombination = new List<GameObject>();
-                newCombination.Add(sourceGameObject);
+                List<T> newCombination = new List<T>();
+                newCombination.Add(sourceItem);
                 newCombination.AddRange(set);
                 combinations.Add(newCombination);
             }
