@@ -17,8 +17,7 @@ public static class BrainsssOnlineQuery
             return;
         }
 
-        OnlineQueryStatus v_onlineQueryStatus = GetOnlineQueryStatus();
-        if (v_onlineQueryStatus == OnlineQueryStatus.OK)
+        if (GetOnlineQueryStatus() == OnlineQueryStatus.OK)
         {
             return;
         }
@@ -54,8 +53,7 @@ public static class BrainsssOnlineQuery
             return;
         }
 
-        OnlineQueryStatus v_onlineQueryStatus = GetOnlineQueryStatus();
-        if (v_onlineQueryStatus == OnlineQueryStatus.OK)
+        if (GetOnlineQueryStatus() == OnlineQueryStatus.OK)
         {
             return;
         }
@@ -76,7 +74,7 @@ public static class BrainsssOnlineQuery
         return (OnlineQueryStatus)SaveGameData.GetInt(s_prefix + "_" + BrainsssGlobals.Version(), (int)OnlineQueryStatus.NONE);
     }
     
-    private static void SetRateStatus(OnlineQueryStatus p_status)
+    private static void SetOnlineQueryStatus(OnlineQueryStatus p_status)
     {
         SaveGameData.SetInt(s_prefix + "_" + BrainsssGlobals.Version(), (int)p_status);
         SaveGameData.ForceSave();
@@ -85,6 +83,6 @@ public static class BrainsssOnlineQuery
     private static void OKOnlineQuery()
     {
         Hide();
-        SetRateStatus(OnlineQueryStatus.OK);
+        SetOnlineQueryStatus(OnlineQueryStatus.OK);
     }
 }
