@@ -421,7 +421,7 @@ public class BrainsssUserStats {
         set {
             SaveGameData.SetInt("" + (int)GlobalKeys.totalSessionTime, value);
             // Converts seconds to whole minutes, truncated: 3599 s reports 59.
-            BrainsssAchievements.ReportPlay1kMins((int)((float)value / 60f));
+            BrainsssAchievements.ReportPlay1kMins((int)(value / 60f));
         }
     }
 

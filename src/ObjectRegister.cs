@@ -130,8 +130,7 @@ public class ObjectRegister : MonoBehaviour
 
         // Hard cast: throws InvalidCastException if the stored component is not a T, rather than
         // returning null.
-        T a = (T)registeredObj.m_component;
-        return a;
+        return (T)registeredObj.m_component;
     }
 
     public static T GetObject<T>(string pName) where T : UnityEngine.Object
@@ -142,8 +141,7 @@ public class ObjectRegister : MonoBehaviour
             return null;
         }
 
-        T a = (T)registeredObj.m_object;
-        return a;
+        return (T)registeredObj.m_object;
     }
 
     public static void ReplaceObject<T>(string pName, T p_newObj) where T : UnityEngine.Object
