@@ -810,17 +810,17 @@ public static class BrainsssGlobals
         {
             // The 4-star achievement counts only when no level powerup upgrade was active. The
             // loop stops at the first active upgrade.
-            bool any = true;
+            bool noPowerupUsed = true;
             foreach (LevelPowerupDef powerup in s_currentLevel.Powerups)
             {
                 bool powerupStatus = LevelUpgradeManager.GetLevelUpgradeStatus(s_currentLevel, powerup);
                 if(!powerupStatus)
                     continue;
 
-                any = false;
+                noPowerupUsed = false;
                 break;
             }
-            if (any)
+            if (noPowerupUsed)
                 BrainsssAchievements.Report4StarLevel(s_currentLevel);
         }
      
