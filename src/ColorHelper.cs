@@ -22,7 +22,7 @@ public static class ColorHelper {
 	public static Color RandomBright(float alpha, float colorStep) {
 		int baseInd;
 		Color baseColor;
-        baseInd = Random.Range(0, 3);
+        baseInd = Random.Range(0, BrightBases.Length);
         baseColor = BrightBases[baseInd];
 		int colorInd = Random.Range(0, 2);
 		// Picks which channel gets overwritten: magenta gets 0 or 2, cyan gets 1 or 2, yellow gets
