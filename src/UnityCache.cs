@@ -59,14 +59,14 @@ public class UnityCache
 	/// <summary>
 	/// The distance between the two positions, or -1 when the other has no cache.
 	/// </summary>
-	public void GetDistance(IUnityCache p_other, out float r_distance)
+	public void GetDistance(IUnityCache p_other, out float o_distance)
 	{
 		if(p_other == null || p_other.UnityCache == null)
 		{
-			r_distance = -1;
+			o_distance = -1;
 			return;
 		}
 
-		r_distance = Vector3.Distance(Position, p_other.UnityCache.Position);
+		o_distance = Vector3.Distance(Position, p_other.UnityCache.Position);
 	}
 }
