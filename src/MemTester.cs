@@ -61,7 +61,7 @@ public class MemTester : MonoBehaviour {
 			
 			// The per-item value is the total divided by size; for example, 4,000,000 bytes over
 			// 1,000,000 items is 4 b. It includes the list's spare capacity.
-			var output = totalMem/1024.0f + "kb total @ "+((float)totalMem / (float)size)+"b per float\n";
+			var output = totalMem/1024.0f + "kb total @ "+((float)totalMem / size)+"b per float\n";
 			
 			Start();
 			// List.Clear keeps the list's capacity. For value-type lists the backing array stays
@@ -70,7 +70,7 @@ public class MemTester : MonoBehaviour {
 			allFloats.Clear();
 			End();
 
-			output += "Recovered " + totalMem/1024.0f + "kb total @ "+((float)totalMem / (float)size)+"b per float\n";
+			output += "Recovered " + totalMem/1024.0f + "kb total @ "+((float)totalMem / size)+"b per float\n";
 	
 			GlobalDebug.Log( output);
 			
@@ -88,14 +88,14 @@ public class MemTester : MonoBehaviour {
 			
 			End();
 			
-			var output = totalMem/1024.0f + "kb total @ "+((float)totalMem / (float)size)+"b per int\n";
+			var output = totalMem/1024.0f + "kb total @ "+((float)totalMem / size)+"b per int\n";
 			
 			Start();
 			allInts[size-1] = 1;
 			allInts.Clear();
 			End();
 
-			output += "Recovered " + totalMem/1024.0f + "kb total @ "+((float)totalMem / (float)size)+"b per int\n";
+			output += "Recovered " + totalMem/1024.0f + "kb total @ "+((float)totalMem / size)+"b per int\n";
 	
 			GlobalDebug.Log( output);
 			
@@ -113,14 +113,14 @@ public class MemTester : MonoBehaviour {
 			
 			End();
 			
-			var output = totalMem/1024.0f + "kb total @ "+((float)totalMem / (float)size)+"b per vector3\n";
+			var output = totalMem/1024.0f + "kb total @ "+((float)totalMem / size)+"b per vector3\n";
 			
 			Start();
 			allVecs[size-1] = Vector3.one;
 			allVecs.Clear();
 			End();
 
-			output += "Recovered " + totalMem/1024.0f + "kb total @ "+((float)totalMem / (float)size)+"b per vector3\n";
+			output += "Recovered " + totalMem/1024.0f + "kb total @ "+((float)totalMem / size)+"b per vector3\n";
 	
 			GlobalDebug.Log( output);
 			
@@ -138,14 +138,14 @@ public class MemTester : MonoBehaviour {
 			
 			End();
 			
-			var output = totalMem/1024.0f + "kb total @ "+((float)totalMem / (float)size)+"b per List<Vector3>\n";
+			var output = totalMem/1024.0f + "kb total @ "+((float)totalMem / size)+"b per List<Vector3>\n";
 			
 			Start();
 			allVecs[size-1] = new List<Vector3>();
 			allVecs.Clear();
 			End();
 
-			output += "Recovered " + totalMem/1024.0f + "kb total @ "+((float)totalMem / (float)size)+"b per List<Vector3>\n";
+			output += "Recovered " + totalMem/1024.0f + "kb total @ "+((float)totalMem / size)+"b per List<Vector3>\n";
 	
 			GlobalDebug.Log( output);
 			
@@ -163,14 +163,14 @@ public class MemTester : MonoBehaviour {
 			
 			End();
 			
-			var output = totalMem/1024.0f + "kb total @ "+((float)totalMem / (float)size)+"b per List<int>\n";
+			var output = totalMem/1024.0f + "kb total @ "+((float)totalMem / size)+"b per List<int>\n";
 			
 			Start();
 			allVecs[size-1] = new List<int>();
 			allVecs.Clear();
 			End();
 
-			output += "Recovered " + totalMem/1024.0f + "kb total @ "+((float)totalMem / (float)size)+"b per List<int>\n";
+			output += "Recovered " + totalMem/1024.0f + "kb total @ "+((float)totalMem / size)+"b per List<int>\n";
 	
 			GlobalDebug.Log( output);
 			
@@ -188,14 +188,14 @@ public class MemTester : MonoBehaviour {
 			
 			End();
 			
-			var output = totalMem/1024.0f + "kb total @ "+((float)totalMem / (float)size)+"b per List<int>\n";
+			var output = totalMem/1024.0f + "kb total @ "+((float)totalMem / size)+"b per List<int>\n";
 			
 			Start();
 			allVecs[size-1] = new int[0];
 			allVecs.Clear();
 			End();
 
-			output += "Recovered " + totalMem/1024.0f + "kb total @ "+((float)totalMem / (float)size)+"b per List<int>\n";
+			output += "Recovered " + totalMem/1024.0f + "kb total @ "+((float)totalMem / size)+"b per List<int>\n";
 	
 			GlobalDebug.Log( output);
 			

@@ -25,7 +25,7 @@ public class ScaleOverTime : MonoBehaviour
 		// Needs a renderer with a material on the target; each access to material gives that
 		// renderer its own material instance.
 		Vector2 startTexScale = p_target.renderer.material.mainTextureScale;
-		Vector2 endTexScale = new Vector3( startTexScale.x * p_scale.x, startTexScale.y * p_scale.y, startScale.z * p_scale.z); 
+		Vector2 endTexScale = new Vector2( startTexScale.x * p_scale.x, startTexScale.y * p_scale.y); 
 		// Stops once elapsed time reaches p_time, so the last frame may leave factor just under 1.
 		while ( (Time.time - startTime) < p_time )
 		{

@@ -155,7 +155,7 @@ public class SpiralTest : MonoBehaviour
 		
 		for(int i = 0; i < bakedList.Count; i++)
 		{
-			Gizmos.color = Color.Lerp(startColor, endColor, ((float)i)/((float)bakedList.Count));
+			Gizmos.color = Color.Lerp(startColor, endColor, (float)i / bakedList.Count);
 			Gizmos.DrawSphere( bakedList[i] * m_3rdTypeScale, 0.5f );
 		}
 
