@@ -258,7 +258,7 @@ public class ParticleTester : MonoBehaviour
 		{
 			// In edit mode Time.time does not advance, so seconds since midnight from the wall
 			// clock are used; 10,000,000 ticks make one second.
-			curTime = (System.DateTime.Now.Ticks - System.DateTime.Today.Ticks) / (10f * 1000f * 1000f);
+			curTime = (System.DateTime.Now.Ticks - System.DateTime.Today.Ticks) / (float)System.TimeSpan.TicksPerSecond;
 			
 			if (lastUpdate < float.Epsilon)
 				lastUpdate = curTime;
