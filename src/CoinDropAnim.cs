@@ -38,9 +38,7 @@ public class CoinDropAnim : MonoBehaviour {
     void Update () {
         if (m_time <= 0.0f)
             return;
-        Vector3 pos = transform.localPosition;
-
-        Vector3 basePos = pos;
+        Vector3 basePos = transform.localPosition;
 
         float catchupHeight = m_height + m_realHeightRandom;
 
