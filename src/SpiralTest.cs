@@ -164,10 +164,10 @@ public class SpiralTest : MonoBehaviour
 	private string PrintBaked()
 	{
 		string msg = "new Vector2["+bakedList.Count+"] {";
-		foreach(Vector3 list in bakedList)
+		foreach(Vector3 point in bakedList)
 		{
 			// Prints each point in C# array syntax to paste back into code.
-			msg += ("nV2("+list.x.ToString("0.00f")+", "+list.y.ToString("0.00f")+"), ");
+			msg += ("nV2("+point.x.ToString("0.00f")+", "+point.y.ToString("0.00f")+"), ");
 		}
 		msg += ("\n};");
 		return msg;
