@@ -55,11 +55,11 @@ public class MaterialFader : MonoBehaviour {
 			return;
 		}
 
-		Color to = material.color;
-		to.a = p_start;
-		material.color = to;
+		Color start = material.color;
+		start.a = p_start;
+		material.color = start;
 		
-		Color target = to;
+		Color target = start;
 		target.a = p_end;
 		StartCoroutine(FadeOverTime(material, target, p_time));
 	}
