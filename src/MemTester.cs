@@ -154,11 +154,11 @@ public class MemTester : MonoBehaviour {
 		
 		if( testListInt == true )
 		{
-			var allVecs = new List<List<int>>();
+			var allLists = new List<List<int>>();
 			Start ();
 			for( int i=0;i<size;++i )
 			{
-				allVecs.Add( new List<int>() );
+				allLists.Add( new List<int>() );
 			}
 			
 			End();
@@ -166,8 +166,8 @@ public class MemTester : MonoBehaviour {
 			var output = totalMem/1024.0f + "kb total @ "+((float)totalMem / size)+"b per List<int>\n";
 			
 			Start();
-			allVecs[size-1] = new List<int>();
-			allVecs.Clear();
+			allLists[size-1] = new List<int>();
+			allLists.Clear();
 			End();
 
 			output += "Recovered " + totalMem/1024.0f + "kb total @ "+((float)totalMem / size)+"b per List<int>\n";
@@ -179,11 +179,11 @@ public class MemTester : MonoBehaviour {
 		
 		if( testArrayInt == true )
 		{
-			var allVecs = new List<int[]>();
+			var allArrays = new List<int[]>();
 			Start ();
 			for( int i=0;i<size;++i )
 			{
-				allVecs.Add( new int[0] );
+				allArrays.Add( new int[0] );
 			}
 			
 			End();
@@ -191,8 +191,8 @@ public class MemTester : MonoBehaviour {
 			var output = totalMem/1024.0f + "kb total @ "+((float)totalMem / size)+"b per List<int>\n";
 			
 			Start();
-			allVecs[size-1] = new int[0];
-			allVecs.Clear();
+			allArrays[size-1] = new int[0];
+			allArrays.Clear();
 			End();
 
 			output += "Recovered " + totalMem/1024.0f + "kb total @ "+((float)totalMem / size)+"b per List<int>\n";
