@@ -418,7 +418,7 @@ public class CharacterRadar : MonoBehaviour
 			
 			// Pool index matches the character index; the pool holds at least m_rects.Count
 			// entries after Awake.
-			GUITexture tex = m_blitCacheGUITextures[pos] as GUITexture;
+			GUITexture tex = m_blitCacheGUITextures[pos];
 			
 			if( m_showIcon[pos] == false || m_valid[pos] == false )
 			{
