@@ -18,7 +18,7 @@ public class LevelStateResult
 
     // the internal list of all the things that can
     // happen as results of a level state.
-    private static List<LevelStateResult> m_allResults;
+    private static List<LevelStateResult> s_allResults;
     
     /// <summary>
     /// Initializes a new instance of the <see cref="LevelStateResult"/> class.
@@ -27,7 +27,7 @@ public class LevelStateResult
     /// <param name="description">The description of this level state result</param>
     public LevelStateResult(string name, string description)
     {
-        // The constructor does not register the result. Only Create adds it to m_allResults, so
+        // The constructor does not register the result. Only Create adds it to s_allResults, so
         // Get cannot find BaseSuccess, BaseFailure or directly built results.
         m_name = name;
         _description = description;
@@ -72,14 +72,14 @@ public class LevelStateResult
     {
         LevelStateResult newResult = new LevelStateResult(name, description);
         
-        if (m_allResults == null)
+        if (s_allResults == null)
         {
-            m_allResults = new List<LevelStateResult>();
+            s_allResults = new List<LevelStateResult>();
         }
         
         // Names are not checked for duplicates. Get returns the earliest created result with a
         // given name.
-        m_allResults.Add(newResult);
+        s_allResults.Add(newResult);
         
         return newResult;
     }
@@ -93,16 +93,16 @@ public class LevelStateResult
     public static LevelStateResult Get(string pName)
     {
         // The list stays null until the first Create.
-        if (m_allResults == null || m_allResults.Count == 0)
+        if (s_allResults == null || s_allResults.Count == 0)
         {
             return null;
         }
         
-        for (int index = 0; index < m_allResults.Count; index++)
+        for (int index = 0; index < s_allResults.Count; index++)
         {
-            if (m_allResults[index].m_name == pName)
+            if (s_allResults[index].m_name == pName)
             {
-                return m_allResults[index];
+                return s_allResults[index];
             }
         }
         
