@@ -679,8 +679,8 @@ public class InterfaceManager {
 
 		// Both flags start true, meaning "not present"; they flip to false only when a matching
 		// fingerId is seen.
-		bool touch0Found = true;
-		bool touch1Found = true;
+		bool touch0Missing = true;
+		bool touch1Missing = true;
 		Touch touch0 = new Touch();
 		Touch touch1 = new Touch();
 		if (Input.touchCount > 0)
@@ -690,14 +690,12 @@ public class InterfaceManager {
 				if (t.fingerId == 0)
 				{
 					touch0 = t;
-					// The "Found" flags are inverted: false means the finger is present this
-					// frame, true means it is absent.
-					touch0Found = false;
+					touch0Missing = false;
 				}
 				else if (t.fingerId > 0)
 				{
 					touch1 = t;
-					touch1Found = false;
+					touch1Missing = false;
 					// Only the first touch with a positive fingerId is kept as the second finger;
 					// any further touches are ignored.
 					break;
@@ -705,7 +703,7 @@ public class InterfaceManager {
 			}
 		}
 
-		if (touch0Found == false)
+		if (touch0Missing == false)
 		{
 			m_bDown0 = touch0.phase == TouchPhase.Began;
 			m_bDrag0 = touch0.phase == TouchPhase.Moved || touch0.phase == TouchPhase.Stationary;
@@ -714,7 +712,7 @@ public class InterfaceManager {
 			m_bDownRelPos0 = touch0.deltaPosition;
 		}
 
-		if (touch1Found == false)
+		if (touch1Missing == false)
 		{
 			m_bDown1 = touch1.phase == TouchPhase.Began;
 			m_bDrag1 = touch1.phase == TouchPhase.Moved || touch1.phase == TouchPhase.Stationary;
