@@ -254,7 +254,7 @@ public class InterfaceManager {
 			selectedZombies = new List<Zombie>();
 		}
 
-		bool selectionDelta = true;
+		bool noNewUnits = true;
 		foreach (Zombie m in group)
 		{
 			if (m == null || m.Killed)
@@ -267,18 +267,18 @@ public class InterfaceManager {
 				continue;
 			}
 
-			// Despite its name, selectionDelta stays true only when every live unit of the group
+			// noNewUnits stays true only when every live unit of the group
 			// was already selected, and only then does the camera jump.
-			if (selectionDelta && oldSelection.Contains(m) == false)
+			if (noNewUnits && oldSelection.Contains(m) == false)
 			{
-				selectionDelta = false;
+				noNewUnits = false;
 			}
 
 			selectedZombies.Add(m);
 			m.SetSelection(true);
 		}
 
-		if (selectionDelta)
+		if (noNewUnits)
 		{
 			PanCameraToInstant(SelectedCenter(), BrainsssLevel.CasualCameraOffset);
 		}
@@ -1187,7 +1187,7 @@ public class InterfaceManager {
 
 
 	/// <summary>
-	/// Same as PanCameraTo but jumps in one frame; used when a recalled group differs from the
+	/// Same as PanCameraTo but jumps in one frame; used when a recalled group adds nothing to the
 	/// previous selection.
 	/// </summary>
 	private void PanCameraToInstant(Vector2 p_point, float p_zOffset)
