@@ -1149,14 +1149,14 @@ public class InterfaceManager {
 		// At most 2 world units of the push-back go into the target position; any excess is
 		// applied to the transform at once. For example, an offset of 5 moves the transform 3 now,
 		// and the remaining 2 goes into the target.
-		float m_MaxOffset = 2;
-		if (fullOffset.magnitude >= m_MaxOffset)
+		float maxOffset = 2;
+		if (fullOffset.magnitude >= maxOffset)
 		{
 			Vector3 diff = fullOffset.normalized;
-			newPosition += fullOffset - diff * m_MaxOffset;
+			newPosition += fullOffset - diff * maxOffset;
 			s_cameraPanTransform.position = newPosition;
 
-			fullOffset = diff * m_MaxOffset;
+			fullOffset = diff * maxOffset;
 		}
 
 		s_cameraPositionTarget = newPosition + fullOffset;
