@@ -331,31 +331,31 @@ public class InterfaceManager {
 			m_selectionGroups = new Dictionary<int, List<Zombie>>();
 		}
 
-		foreach (int p_groupID in p_groupIDs)
+		foreach (int groupID in p_groupIDs)
 		{
 			// Group IDs below 1 are skipped.
-			if (p_groupID < 1)
+			if (groupID < 1)
 			{
 				continue;
 			}
 
-			if (m_selectionGroups.ContainsKey(p_groupID))
+			if (m_selectionGroups.ContainsKey(groupID))
 			{
-				if (m_selectionGroups[p_groupID] == null)
+				if (m_selectionGroups[groupID] == null)
 				{
-					 m_selectionGroups[p_groupID] = new List<Zombie>();
+					 m_selectionGroups[groupID] = new List<Zombie>();
 				}
 
-				if (!m_selectionGroups[p_groupID].Contains(p_zombie))
+				if (!m_selectionGroups[groupID].Contains(p_zombie))
 				{
-					m_selectionGroups[p_groupID].Add(p_zombie);
+					m_selectionGroups[groupID].Add(p_zombie);
 				}
 			}
 			else
 			{
-				m_selectionGroups.Add(p_groupID, new List<Zombie>());
+				m_selectionGroups.Add(groupID, new List<Zombie>());
 
-				m_selectionGroups[p_groupID].Add(p_zombie);
+				m_selectionGroups[groupID].Add(p_zombie);
 			}
 		}
 
