@@ -363,14 +363,14 @@ public struct OBB2D
 
 			// When called from the other box, directions are flipped so the push always refers to
 			// the same box.
-			Vector2 tHalf = reverse ? -axisNormalized[a] : axisNormalized[a];
+			Vector2 axisDir = reverse ? -axisNormalized[a] : axisNormalized[a];
 			// The minimum length of the vector is the smallest overlap found
 			if (left > 0 && left < overlapResult.Min)
 			{
 				// Adds 0.001 so that after the push the boxes are slightly apart instead of
 				// exactly touching, where they would still test as overlapping.
 				overlapResult.Min = left + 0.001f;
-				overlapResult.axisNormalized = tHalf;
+				overlapResult.axisNormalized = axisDir;
 				overlapResult.sourceOBB2D = this;
 			}
 
@@ -378,7 +378,7 @@ public struct OBB2D
 			if (right > 0 && right < overlapResult.Min)
 			{
 				overlapResult.Min = right + 0.001f;
-				overlapResult.axisNormalized = -tHalf;
+				overlapResult.axisNormalized = -axisDir;
 				overlapResult.sourceOBB2D = this;
 			}
 		}
