@@ -46,8 +46,7 @@ public static class LevelUpgradeManager {
 		if( levelUpgradeUnlocked == false )
 			return false;
 		
-        var statusValue = BrainsssUserStats.GetLevelPowerup( p_levelDef, p_levelPowerupDef, false );
-		return statusValue;
+		return BrainsssUserStats.GetLevelPowerup( p_levelDef, p_levelPowerupDef, false );
 	}
 
     /// <summary>
@@ -65,9 +64,7 @@ public static class LevelUpgradeManager {
 	
 	public static bool GetLevelUpgradeUnlocked( LevelDef p_levelDef, LevelPowerupDef p_levelPowerupDef )
 	{
-        var unlockedValue = BrainsssUserStats.GetLevelPowerupUnlocked( p_levelDef, p_levelPowerupDef, false );
-        
-        return unlockedValue;
+        return BrainsssUserStats.GetLevelPowerupUnlocked( p_levelDef, p_levelPowerupDef, false );
 	}
 
 	

@@ -77,7 +77,6 @@ public class NavUserLink : NavLink
         float within = index - lowerBound;
         Vector3 lower = m_steps[lowerBound];
         Vector3 upper = m_steps[upperBound];
-        Vector3 result = Vector3.Lerp(lower, upper, within);
-        return result;
+        return Vector3.Lerp(lower, upper, within);
     }
 }
