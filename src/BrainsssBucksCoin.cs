@@ -66,13 +66,11 @@ public class BrainsssBucksCoin : MonoBehaviour
 	{
 		m_collected = true;
 		
-		float curTime = GetTime();
-		
 		// The random pause of up to 0.3 s staggers coins collected on the same frame; the flight
 		// is timed from its end.
 		yield return new WaitForSeconds(Random.Range(0, 0.3f));
 		
-		curTime = GetTime();
+		float curTime = GetTime();
 		float flyUpStartTime = curTime;
 		
 		Vector3 startPos = transform.localPosition;
