@@ -1277,7 +1277,7 @@ public class InterfaceManager {
 		
 	private void DoSelection()
 	{
-		Vector2 c_pos = GetRelativeScreenPos(m_touchLastPos0);
+		Vector2 relPos = GetRelativeScreenPos(m_touchLastPos0);
 
 		if (InDeadZone(m_touchLastPos0))
 		{
@@ -1388,7 +1388,7 @@ public class InterfaceManager {
 
 		int layer = 14; // zombies are layer 14
 		RaycastHit[] rhs = new RaycastHit[0];
-        bool didSingleCast = DoHit(c_pos, pickDistance, layer, out rhs);
+        bool didSingleCast = DoHit(relPos, pickDistance, layer, out rhs);
 
 		if (m_colliderEntityCache == null)
 		{
@@ -1794,9 +1794,9 @@ public class InterfaceManager {
 
 		if (m_showInitialTarget && BrainsssLevel.IgnoreFirstTap == false)
 		{
-			Vector2 c_pos = GetRelativeScreenPos(m_touchLastPos0);
+			Vector2 relPos = GetRelativeScreenPos(m_touchLastPos0);
 			RaycastHit hit = new RaycastHit();
-			bool didNavHit = DoHit(c_pos, layer, out hit);
+			bool didNavHit = DoHit(relPos, layer, out hit);
 
 			if (didNavHit)
 			{
@@ -1837,9 +1837,9 @@ public class InterfaceManager {
 
 		if (m_targetSet)
 		{
-			Vector2 c_pos = GetRelativeScreenPos(m_touchLastPos0);
+			Vector2 relPos = GetRelativeScreenPos(m_touchLastPos0);
 			RaycastHit hit = new RaycastHit();
-			bool didNavHit = DoHit(c_pos, layer, out hit);
+			bool didNavHit = DoHit(relPos, layer, out hit);
 
 			// Commits are rate-limited to one per 0.25 s.
 			if (didNavHit && Time.realtimeSinceStartup - m_lastSetTarget >= 0.250f)
