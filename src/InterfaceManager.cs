@@ -254,7 +254,7 @@ public class InterfaceManager {
 			selectedZombies = new List<Zombie>();
 		}
 
-		bool selectionDelta = true;
+		bool noNewUnits = true;
 		foreach (Zombie m in group)
 		{
 			if (m == null || m.Killed)
@@ -267,18 +267,18 @@ public class InterfaceManager {
 				continue;
 			}
 
-			// Despite its name, selectionDelta stays true only when every live unit of the group
+			// noNewUnits stays true only when every live unit of the group
 			// was already selected, and only then does the camera jump.
-			if (selectionDelta && oldSelection.Contains(m) == false)
+			if (noNewUnits && oldSelection.Contains(m) == false)
 			{
-				selectionDelta = false;
+				noNewUnits = false;
 			}
 
 			selectedZombies.Add(m);
 			m.SetSelection(true);
 		}
 
-		if (selectionDelta)
+		if (noNewUnits)
 		{
 			PanCameraToInstant(SelectedCenter(), BrainsssLevel.CasualCameraOffset);
 		}
@@ -331,31 +331,31 @@ public class InterfaceManager {
 			m_selectionGroups = new Dictionary<int, List<Zombie>>();
 		}
 
-		foreach (int p_groupID in p_groupIDs)
+		foreach (int groupID in p_groupIDs)
 		{
 			// Group IDs below 1 are skipped.
-			if (p_groupID < 1)
+			if (groupID < 1)
 			{
 				continue;
 			}
 
-			if (m_selectionGroups.ContainsKey(p_groupID))
+			if (m_selectionGroups.ContainsKey(groupID))
 			{
-				if (m_selectionGroups[p_groupID] == null)
+				if (m_selectionGroups[groupID] == null)
 				{
-					 m_selectionGroups[p_groupID] = new List<Zombie>();
+					 m_selectionGroups[groupID] = new List<Zombie>();
 				}
 
-				if (!m_selectionGroups[p_groupID].Contains(p_zombie))
+				if (!m_selectionGroups[groupID].Contains(p_zombie))
 				{
-					m_selectionGroups[p_groupID].Add(p_zombie);
+					m_selectionGroups[groupID].Add(p_zombie);
 				}
 			}
 			else
 			{
-				m_selectionGroups.Add(p_groupID, new List<Zombie>());
+				m_selectionGroups.Add(groupID, new List<Zombie>());
 
-				m_selectionGroups[p_groupID].Add(p_zombie);
+				m_selectionGroups[groupID].Add(p_zombie);
 			}
 		}
 
@@ -679,8 +679,8 @@ public class InterfaceManager {
 
 		// Both flags start true, meaning "not present"; they flip to false only when a matching
 		// fingerId is seen.
-		bool touch0Found = true;
-		bool touch1Found = true;
+		bool touch0Missing = true;
+		bool touch1Missing = true;
 		Touch touch0 = new Touch();
 		Touch touch1 = new Touch();
 		if (Input.touchCount > 0)
@@ -690,14 +690,12 @@ public class InterfaceManager {
 				if (t.fingerId == 0)
 				{
 					touch0 = t;
-					// The "Found" flags are inverted: false means the finger is present this
-					// frame, true means it is absent.
-					touch0Found = false;
+					touch0Missing = false;
 				}
 				else if (t.fingerId > 0)
 				{
 					touch1 = t;
-					touch1Found = false;
+					touch1Missing = false;
 					// Only the first touch with a positive fingerId is kept as the second finger;
 					// any further touches are ignored.
 					break;
@@ -705,7 +703,7 @@ public class InterfaceManager {
 			}
 		}
 
-		if (touch0Found == false)
+		if (touch0Missing == false)
 		{
 			m_bDown0 = touch0.phase == TouchPhase.Began;
 			m_bDrag0 = touch0.phase == TouchPhase.Moved || touch0.phase == TouchPhase.Stationary;
@@ -714,7 +712,7 @@ public class InterfaceManager {
 			m_bDownRelPos0 = touch0.deltaPosition;
 		}
 
-		if (touch1Found == false)
+		if (touch1Missing == false)
 		{
 			m_bDown1 = touch1.phase == TouchPhase.Began;
 			m_bDrag1 = touch1.phase == TouchPhase.Moved || touch1.phase == TouchPhase.Stationary;
@@ -1151,14 +1149,14 @@ public class InterfaceManager {
 		// At most 2 world units of the push-back go into the target position; any excess is
 		// applied to the transform at once. For example, an offset of 5 moves the transform 3 now,
 		// and the remaining 2 goes into the target.
-		float m_MaxOffset = 2;
-		if (fullOffset.magnitude >= m_MaxOffset)
+		float maxOffset = 2;
+		if (fullOffset.magnitude >= maxOffset)
 		{
 			Vector3 diff = fullOffset.normalized;
-			newPosition += fullOffset - diff * m_MaxOffset;
+			newPosition += fullOffset - diff * maxOffset;
 			s_cameraPanTransform.position = newPosition;
 
-			fullOffset = diff * m_MaxOffset;
+			fullOffset = diff * maxOffset;
 		}
 
 		s_cameraPositionTarget = newPosition + fullOffset;
@@ -1189,7 +1187,7 @@ public class InterfaceManager {
 
 
 	/// <summary>
-	/// Same as PanCameraTo but jumps in one frame; used when a recalled group differs from the
+	/// Same as PanCameraTo but jumps in one frame; used when a recalled group adds nothing to the
 	/// previous selection.
 	/// </summary>
 	private void PanCameraToInstant(Vector2 p_point, float p_zOffset)
@@ -1279,7 +1277,7 @@ public class InterfaceManager {
 		
 	private void DoSelection()
 	{
-		Vector2 c_pos = GetRelativeScreenPos(m_touchLastPos0);
+		Vector2 relPos = GetRelativeScreenPos(m_touchLastPos0);
 
 		if (InDeadZone(m_touchLastPos0))
 		{
@@ -1390,7 +1388,7 @@ public class InterfaceManager {
 
 		int layer = 14; // zombies are layer 14
 		RaycastHit[] rhs = new RaycastHit[0];
-        bool didSingleCast = DoHit(c_pos, pickDistance, layer, out rhs);
+        bool didSingleCast = DoHit(relPos, pickDistance, layer, out rhs);
 
 		if (m_colliderEntityCache == null)
 		{
@@ -1796,9 +1794,9 @@ public class InterfaceManager {
 
 		if (m_showInitialTarget && BrainsssLevel.IgnoreFirstTap == false)
 		{
-			Vector2 c_pos = GetRelativeScreenPos(m_touchLastPos0);
+			Vector2 relPos = GetRelativeScreenPos(m_touchLastPos0);
 			RaycastHit hit = new RaycastHit();
-			bool didNavHit = DoHit(c_pos, layer, out hit);
+			bool didNavHit = DoHit(relPos, layer, out hit);
 
 			if (didNavHit)
 			{
@@ -1839,9 +1837,9 @@ public class InterfaceManager {
 
 		if (m_targetSet)
 		{
-			Vector2 c_pos = GetRelativeScreenPos(m_touchLastPos0);
+			Vector2 relPos = GetRelativeScreenPos(m_touchLastPos0);
 			RaycastHit hit = new RaycastHit();
-			bool didNavHit = DoHit(c_pos, layer, out hit);
+			bool didNavHit = DoHit(relPos, layer, out hit);
 
 			// Commits are rate-limited to one per 0.25 s.
 			if (didNavHit && Time.realtimeSinceStartup - m_lastSetTarget >= 0.250f)
