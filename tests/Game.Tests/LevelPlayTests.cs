@@ -125,7 +125,7 @@ public class LevelPlayTests : GameTest
 	}
 
 	[Fact]
-	public void A10_PlayOnTheLevelMenuLoadsTheLevelBehindItsLoadingScreen()
+	public void PlayOnTheLevelMenuLoadsTheLevelBehindItsLoadingScreen()
 	{
 		Boot();
 		foreach (string l_button in new[] { "PlayButton", "StrategyButton", "PhaseButton" })
@@ -148,7 +148,7 @@ public class LevelPlayTests : GameTest
 	}
 
 	[Fact]
-	public void G1_G2_APaintedSelectionWalksRoundTheBlockToATapAndADoubleTapAddsAWaypoint()
+	public void APaintedSelectionWalksRoundTheBlockToATapAndADoubleTapAddsAWaypoint()
 	{
 		Play("Level_1_1");
 		List<Zombie> l_zombies = Alive<Zombie>();
@@ -178,7 +178,7 @@ public class LevelPlayTests : GameTest
 	}
 
 	[Fact]
-	public void G3_A3_SelectAllSplitAndGroupButtonsOnTheLeftHandedSide()
+	public void SelectAllSplitAndGroupButtonsOnTheLeftHandedSide()
 	{
 		Boot();
 		BrainsssUserStats.SetValue(BrainsssUserStats.GlobalKeys.groupingToolbar, true);
@@ -207,7 +207,7 @@ public class LevelPlayTests : GameTest
 	}
 
 	[Fact]
-	public void G4_TwoFingersPanTheCameraWithinItsLimitsAndKeysZoom()
+	public void TwoFingersPanTheCameraWithinItsLimitsAndKeysZoom()
 	{
 		Play("Level_1_1");
 		Transform l_pan = BrainsssLevel.CameraPanTransform;
@@ -241,7 +241,7 @@ public class LevelPlayTests : GameTest
 	}
 
 	[Fact]
-	public void A11_PauseFreezesTheLevelAndShowsItsGoalAndStarTargetsThenResumes()
+	public void PauseFreezesTheLevelAndShowsItsGoalAndStarTargetsThenResumes()
 	{
 		Play("Level_1_1");
 		PaintZombies();
@@ -287,7 +287,7 @@ public class LevelPlayTests : GameTest
 	}
 
 	[Fact]
-	public void A11_InCasualModeThePauseMenuShowsTheCasualStarTargets()
+	public void InCasualModeThePauseMenuShowsTheCasualStarTargets()
 	{
 		Play("Level_1_1", true);
 		Run(0.5f);
@@ -300,7 +300,7 @@ public class LevelPlayTests : GameTest
 	}
 
 	[Fact]
-	public void A12_RestartAndQuitAskFirstThenReloadOrLeave()
+	public void RestartAndQuitAskFirstThenReloadOrLeave()
 	{
 		Play("Level_1_1");
 		PaintZombies();
@@ -341,7 +341,7 @@ public class LevelPlayTests : GameTest
 	}
 
 	[Fact]
-	public void G5_G12_ZombiesConvertEveryHumanAndConversionsDropBucks()
+	public void ZombiesConvertEveryHumanAndConversionsDropBucks()
 	{
 		Play("Level_1_1");
 		PaintZombies();
@@ -367,7 +367,7 @@ public class LevelPlayTests : GameTest
 	}
 
 	[Fact]
-	public void G6_HumansFleeAndPoliceShootWhileZombiesConvertThem()
+	public void HumansFleeAndPoliceShootWhileZombiesConvertThem()
 	{
 		Play("Level_1_2");
 		PaintZombies();
@@ -385,7 +385,7 @@ public class LevelPlayTests : GameTest
 	}
 
 	[Fact]
-	public void G6_AMedicsCureTurnsAWoundedZombieBackIntoAHuman()
+	public void AMedicsCureTurnsAWoundedZombieBackIntoAHuman()
 	{
 		Play("Level_2_2");
 		Run(0.5f);
@@ -404,7 +404,7 @@ public class LevelPlayTests : GameTest
 	}
 
 	[Fact]
-	public void G7_G10_ForcedToFleeHumansEscapeATowerDefenseLevelAndFailIt()
+	public void ForcedToFleeHumansEscapeATowerDefenseLevelAndFailIt()
 	{
 		Play("Level_2_1");
 		PaintZombies();
@@ -420,7 +420,7 @@ public class LevelPlayTests : GameTest
 	}
 
 	[Fact]
-	public void G10_EveryZombieEscapingWithTheEscapeTargetMetWinsTheLevel()
+	public void EveryZombieEscapingWithTheEscapeTargetMetWinsTheLevel()
 	{
 		Play("Level_1_1");
 		BrainsssLevelStateManager l_rules = BrainsssGlobals.LevelStateManager;
@@ -440,7 +440,7 @@ public class LevelPlayTests : GameTest
 	}
 
 	[Fact]
-	public void G7_APatrolTheZonesAFearZoneAndATriggerEachDoWhatTheyAreMadeFor()
+	public void APatrolTheZonesAFearZoneAndATriggerEachDoWhatTheyAreMadeFor()
 	{
 		// Level_2_2 holds them: a user path into a scare zone, a fear zone, stun and pull zones, a trigger
 		Play("Level_2_2");
@@ -490,7 +490,7 @@ public class LevelPlayTests : GameTest
 	}
 
 	[Fact]
-	public void A14_LosingEveryZombieShowsTheFailureScreenWithATip()
+	public void LosingEveryZombieShowsTheFailureScreenWithATip()
 	{
 		Play("Level_1_2");
 		PaintZombies();
@@ -512,7 +512,7 @@ public class LevelPlayTests : GameTest
 	}
 
 	[Fact]
-	public void A13_ConvertingEveryHumanScoresStarsAndBucksThenLeadsToTheNextLevel()
+	public void ConvertingEveryHumanScoresStarsAndBucksThenLeadsToTheNextLevel()
 	{
 		Play("Level_1_1");
 		ConvertAll();
@@ -538,7 +538,7 @@ public class LevelPlayTests : GameTest
 	}
 
 	[Fact]
-	public void A13_InCasualModeStarsAndTheNextStarTargetFollowTheCasualThresholds()
+	public void InCasualModeStarsAndTheNextStarTargetFollowTheCasualThresholds()
 	{
 		Play("Level_1_1", true);
 		// casual mode selects every zombie itself; a slow finish, past the normal two-star time (with no time limit)
@@ -558,7 +558,7 @@ public class LevelPlayTests : GameTest
 	}
 
 	[Fact]
-	public void G8_RageFillsFromConversionsAndItsButtonBoostsTheZombiesForItsTime()
+	public void RageFillsFromConversionsAndItsButtonBoostsTheZombiesForItsTime()
 	{
 		Play("Level_1_1");
 		// the level kept going when its humans are gone, so the rage can run out
@@ -589,7 +589,7 @@ public class LevelPlayTests : GameTest
 	}
 
 	[Fact]
-	public void G5_G8_A24_ZombiesWreckTheHumanStructureWhichCountsForTheTotalRageAndItsAchievement()
+	public void ZombiesWreckTheHumanStructureWhichCountsForTheTotalRageAndItsAchievement()
 	{
 		Play("Level_1_2");
 		HumanStructure l_structure = (HumanStructure)UnityEngine.Object.FindObjectOfType(typeof(HumanStructure));
@@ -630,7 +630,7 @@ public class LevelPlayTests : GameTest
 	}
 
 	[Fact]
-	public void G9_FastForwardComesAfterTheLevelsTimeAndDoublesTheGameSpeed()
+	public void FastForwardComesAfterTheLevelsTimeAndDoublesTheGameSpeed()
 	{
 		Play("Level_1_1");
 		PaintZombies();
@@ -658,7 +658,7 @@ public class LevelPlayTests : GameTest
 	}
 
 	[Fact]
-	public void G9_FastForwardEndsWithTheLevelAndLeavesNoSpeedButtonBehind()
+	public void FastForwardEndsWithTheLevelAndLeavesNoSpeedButtonBehind()
 	{
 		Play("Level_1_1");
 		PaintZombies();
@@ -673,7 +673,7 @@ public class LevelPlayTests : GameTest
 	}
 
 	[Fact]
-	public void G9_OtherLevelTypesOfferFastForwardOnlyOnceTheyHaveThreeStars()
+	public void OtherLevelTypesOfferFastForwardOnlyOnceTheyHaveThreeStars()
 	{
 		Play("Level_1_2");
 		PaintZombies();
@@ -686,7 +686,7 @@ public class LevelPlayTests : GameTest
 	}
 
 	[Fact]
-	public void G11_TheChosenHeroTakesItsSlotAndItsPowerupCounts()
+	public void TheChosenHeroTakesItsSlotAndItsPowerupCounts()
 	{
 		Play("Level_1_1");
 		Zombie l_hero = BrainsssEntityManager.m_hero;
@@ -699,7 +699,7 @@ public class LevelPlayTests : GameTest
 	}
 
 	[Fact]
-	public void G13_TheRadarMarksCharactersOffScreen()
+	public void TheRadarMarksCharactersOffScreen()
 	{
 		Play("Level_1_1");
 		Run(0.5f);
@@ -721,7 +721,7 @@ public class LevelPlayTests : GameTest
 	}
 
 	[Fact]
-	public void G14_CharactersSpeakTheirVoiceLinesUnderASpeechBubble()
+	public void CharactersSpeakTheirVoiceLinesUnderASpeechBubble()
 	{
 		// before the voice table is read no character has an expression
 		System.Reflection.FieldInfo l_voices = typeof(VoiceBox).GetField("m_instances", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
