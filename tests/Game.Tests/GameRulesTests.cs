@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Rules of playing a level checked against slips: awareness limits, the level bundle wait, zoom states and shots.
+/// Rules of playing a level: awareness limits, the level bundle wait, zoom states and shots.
 /// </summary>
 public class GameRulesTests : GameTest
 {

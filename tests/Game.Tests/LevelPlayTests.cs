@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Playing a level from the player (jobs A10-A14, G1-G14): the levels of the scene map as the player builds them,
+/// Playing a level from the player: the levels of the scene map as the player builds them,
 /// driven through the game's own menus, taps and drags, and the rules they rest on.
 /// </summary>
 public class LevelPlayTests : GameTest
@@ -263,7 +263,7 @@ public class LevelPlayTests : GameTest
 		Assert.Contains("ScoreNeeded3: 01:00 OR FASTER TIME", l_screen);
 		Assert.DoesNotContain("button GamePauseButton", l_screen);
 
-		// A9 in a level: the pause menu opens the level's upgrades, and their back button returns to it
+		// in a level, the pause menu opens the level's upgrades, and their back button returns to it
 		Assert.True(Tap("PauseUpgradesButton"));
 		Run(0.5f);
 		Assert.Equal(BrainsssGameState.GAME_LEVEL_UPGRAGES, BrainsssGlobals.GameState);

@@ -6,7 +6,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// The menu screens (jobs A2-A9, A15) as a player taps through them, and the rules they rest on.
+/// The menu screens as a player taps through them, and the rules they rest on.
 /// </summary>
 public class MenuTests : GameTest
 {

@@ -58,7 +58,7 @@ public class PublicCallsTests : GameTest
 		}
 	}
 
-	#region L1 tables
+	#region Tables
 
 	[Fact]
 	public void ShippedTablesParseIntoTheDefsTheJobsRead()
@@ -258,7 +258,7 @@ public class PublicCallsTests : GameTest
 
 	#endregion
 
-	#region L2 collections and numbers
+	#region Collections and numbers
 
 	[Fact]
 	public void ArrayFuncComparesAndCombinesSets()
@@ -378,7 +378,7 @@ public class PublicCallsTests : GameTest
 
 	#endregion
 
-	#region L3 geometry
+	#region Geometry
 
 	[Fact]
 	public void OrientedBoxesOverlapSplitAndPushApart()
@@ -427,7 +427,7 @@ public class PublicCallsTests : GameTest
 
 	#endregion
 
-	#region L4 scene map
+	#region Scene map
 
 	[Fact]
 	public void SceneMapRoundTripKeepsFallbackFirst()
@@ -468,7 +468,7 @@ public class PublicCallsTests : GameTest
 
 	#endregion
 
-	#region L5 save store
+	#region Save store
 
 	[Fact]
 	public void SaveStoreKeepsTypedValuesThroughItsFiles()

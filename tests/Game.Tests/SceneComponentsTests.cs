@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Scene components (jobs M1-M6): each is placed on a GameObject in a running scene and the value it changes is read.
+/// Scene components: each is placed on a GameObject in a running scene and the value it changes is read.
 /// </summary>
 public class SceneComponentsTests : GameTest
 {
@@ -112,7 +112,7 @@ public class SceneComponentsTests : GameTest
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	#region M1 GUI text helpers
+	#region GUI text helpers
 
 	[Fact]
 	public void TextHelpersMirrorRevealAndLookUp()
@@ -161,7 +161,7 @@ public class SceneComponentsTests : GameTest
 
 	#endregion
 
-	#region M2 GUITexture animation
+	#region GUITexture animation
 
 	[Fact]
 	public void TextureAnimationsWobbleCyclePlaySwapAndDelay()
@@ -235,7 +235,7 @@ public class SceneComponentsTests : GameTest
 
 	#endregion
 
-	#region M3 GUI widgets
+	#region GUI widgets
 
 	[Fact]
 	public void WidgetsToggleRollOverAndDrag()
@@ -426,7 +426,7 @@ public class SceneComponentsTests : GameTest
 
 	#endregion
 
-	#region M4 Motion
+	#region Motion
 
 	[Fact]
 	public void MotionComponentsMoveSpinScaleBounceAndLook()
@@ -568,7 +568,7 @@ public class SceneComponentsTests : GameTest
 
 	#endregion
 
-	#region M5 Fades and materials
+	#region Fades and materials
 
 	[Fact]
 	public void FadesChangeMaterialAlpha()
@@ -693,7 +693,7 @@ public class SceneComponentsTests : GameTest
 
 	#endregion
 
-	#region M6 Procedural meshes and curves
+	#region Procedural meshes and curves
 
 	[Fact]
 	public void StreakAndPlotBuildMeshes()

@@ -1,4 +1,4 @@
-// Jobs A16-A26, the services around the menus: dialogs and splash, help, rating, buying, ads, cloud, server
+// The services around the menus: dialogs and splash, help, rating, buying, ads, cloud, server
 // updates, achievements, the social and quit buttons and the saves, driven as the player drives the game.
 using System;
 using System.Collections.Generic;
@@ -83,7 +83,6 @@ public class ServicesTests : GameTest
 		return Player.ScreenText();
 	}
 
-	// A16
 	[Fact]
 	public void PushedDialogAndSplashShowOnResumeOneAtATimeAndTheirFilesGo()
 	{
@@ -143,7 +142,7 @@ public class ServicesTests : GameTest
 		return ObjectRegister.GetComponent<GUITexture>("BannerSplashGUI.image");
 	}
 
-	// A16, the rules: one dialog at a time, a repeat while waiting is dropped, only a modal one blocks the menu
+	// the rules: one dialog at a time, a repeat while waiting is dropped, only a modal one blocks the menu
 	[Fact]
 	public void DialogsWaitTheirTurnRepeatsAreDroppedAndOnlyModalOnesBlock()
 	{
@@ -183,7 +182,6 @@ public class ServicesTests : GameTest
 		Assert.DoesNotContain("SplashButton", Shown());
 	}
 
-	// A17
 	[Fact]
 	public void HelpDialogBlocksTheMenuUntilItsCloseButton()
 	{
@@ -204,7 +202,6 @@ public class ServicesTests : GameTest
 		Assert.Contains("button PlayButton\n", Shown());
 	}
 
-	// A18
 	[Fact]
 	public void RatePromptAfterFiveLaunchesAndADayYesGivesBucksAndOpensTheStore()
 	{
@@ -224,7 +221,7 @@ public class ServicesTests : GameTest
 		Assert.Contains("button PlayButton\n", Shown());
 	}
 
-	// A18, the rule: five starts and a day; "Remind me" asks again after two more and a day; "No thanks" never
+	// the rule: five starts and a day; "Remind me" asks again after two more and a day; "No thanks" never
 	[Fact]
 	public void RatePromptCountsStartsWaitsADayRemindsAfterTwoAndNoEndsIt()
 	{
@@ -261,7 +258,7 @@ public class ServicesTests : GameTest
 		Assert.Equal(0, BrainsssUserStats.TotalBrainsssBucks);
 	}
 
-	// A19: the anti-crack check says clean, so the buy prompt never shows, however due it is
+	// the anti-crack check says clean, so the buy prompt never shows, however due it is
 	[Fact]
 	public void BuyAppPromptStaysHiddenOnACleanInstall()
 	{
@@ -275,7 +272,7 @@ public class ServicesTests : GameTest
 		Assert.DoesNotContain("full version", Shown());
 	}
 
-	// A20: bought from the phase menu, whose bucks the processing screen's OK brings up to date
+	// bought from the phase menu, whose bucks the processing screen's OK brings up to date
 	[Fact]
 	public void BucksPackIsRefusedByTheStoreUnlessItAnswersPaid()
 	{
@@ -320,7 +317,6 @@ public class ServicesTests : GameTest
 		Assert.False(BrainsssUserStats.FullGameBought);
 	}
 
-	// A21
 	[Fact]
 	public void BannersShowWhileTheGameAndALevelLoadAndGoOnceTheyAreUp()
 	{
@@ -345,7 +341,7 @@ public class ServicesTests : GameTest
 		Until(() => BrainsssGlobals.GameState == BrainsssGameState.LEVEL && AdMobAndroid.s_banner == null);
 	}
 
-	// A22: the platform binding reports no cloud; the options' cloud buttons take its error path, saves untouched
+	// the platform binding reports no cloud; the options' cloud buttons take its error path, saves untouched
 	[Fact]
 	public void CloudButtonsFindNoCloudAndLeaveTheSavesAlone()
 	{
@@ -375,7 +371,6 @@ public class ServicesTests : GameTest
 		return l_rows[0] + "\n" + string.Join("\t", l_cells) + "\n";
 	}
 
-	// A23
 	[Fact]
 	public void SignedServerUpdateWritesItsFileAndReloadsTheTablesAndAResumeSendsTheSaves()
 	{
@@ -406,7 +401,7 @@ public class ServicesTests : GameTest
 		}
 	}
 
-	// A23: the same update signed with another key is refused
+	// the same update signed with another key is refused
 	[Fact]
 	public void ServerUpdateSignedWithAnotherKeyIsRefused()
 	{
@@ -431,7 +426,6 @@ public class ServicesTests : GameTest
 		}
 	}
 
-	// A24
 	[Fact]
 	public void AchievementsFollowTheStatsAndResumeAndGameCenterListsThem()
 	{
@@ -454,7 +448,6 @@ public class ServicesTests : GameTest
 		Assert.Equal(1, BrainsssUserStats.TotalAchievementsMenu);
 	}
 
-	// A25
 	[Fact]
 	public void TwitterAndFacebookOpenTheirPagesAndCountAndQuitEndsTheApp()
 	{
@@ -470,7 +463,6 @@ public class ServicesTests : GameTest
 		Assert.True(EngineHost.QuitRequested);
 	}
 
-	// A26
 	[Fact]
 	public void EverySettingStarBestAndCounterSurvivesARestart()
 	{
@@ -517,7 +509,7 @@ public class ServicesTests : GameTest
 		Assert.Equal(1, BrainsssUserStats.TotalTwitterMenu);
 	}
 
-	// A26, the rules: a broken save falls back to the backup that each save keeps; a patch file is taken once
+	// the rules: a broken save falls back to the backup that each save keeps; a patch file is taken once
 	[Fact]
 	public void ABrokenSaveFallsBackToTheBackupAndAPatchIsTakenOnce()
 	{

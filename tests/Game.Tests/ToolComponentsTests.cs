@@ -91,7 +91,7 @@ public class ToolComponentsTests : GameTest
 		return l_res;
 	}
 
-	#region M7 screen capture and blur
+	#region Screen capture and blur
 
 	[Fact]
 	public void ScreenBlurShowsAQuarterSizeCaptureThatFadesIn()
@@ -170,7 +170,7 @@ public class ToolComponentsTests : GameTest
 
 	#endregion
 
-	#region M8 camera helpers
+	#region Camera helpers
 
 	[Fact]
 	public void CameraHelpersSetAspectFovOrthoSizeAndQuadSize()
@@ -216,7 +216,7 @@ public class ToolComponentsTests : GameTest
 
 	#endregion
 
-	#region M9 lifecycle and registries
+	#region Lifecycle and registries
 
 	[Fact]
 	public void TimedComponentsSwitchOffAndDestroyTheirObjects()
@@ -430,7 +430,7 @@ public class ToolComponentsTests : GameTest
 
 	#endregion
 
-	#region M10 debug and test tools
+	#region Debug and test tools
 
 	[Fact]
 	public void DebugReadoutsReportScreenCloudComponentsAndPasses()
@@ -589,7 +589,7 @@ public class ToolComponentsTests : GameTest
 
 	#endregion
 
-	#region M11 editor-time tools
+	#region Editor-time tools
 
 	[Fact]
 	public void EditorToolsGenerateLinkAndKeepTheirData()
