@@ -27,9 +27,9 @@ public abstract class GameTest : IDisposable
 	/// </summary>
 	protected static void Run(float p_seconds)
 	{
-		for (float l_time = 0; l_time < p_seconds; l_time += 1.0f / 30.0f)
+		for (float l_time = 0; l_time < p_seconds; l_time += Player.c_step)
 		{
-			EngineHost.Step(1.0f / 30.0f);
+			EngineHost.Step(Player.c_step);
 		}
 	}
 

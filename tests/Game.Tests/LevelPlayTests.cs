@@ -252,7 +252,7 @@ public class LevelPlayTests : GameTest
 		bool l_flash = false;
 		for (int i = 0; i < 60; i++)
 		{
-			Run(1f / 30f);
+			Run(Player.c_step);
 			l_flash |= Screen().Contains("LevelTimer: --:--");
 		}
 		Assert.Equal(BrainsssGameState.PAUSE_MENU, BrainsssGlobals.GameState);

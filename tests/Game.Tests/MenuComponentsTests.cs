@@ -19,16 +19,16 @@ public class MenuComponentsTests : GameTest
 			l_canvas.m_attachedGUIs = new List<GameObject> { l_tile };
 		});
 		o_tile = l_tile;
-		EngineHost.Step(1.0f / 30.0f);
+		EngineHost.Step(Player.c_step);
 		return l_canvas;
 	}
 
 	private static void Drag(float p_fromX, float p_toX)
 	{
 		EngineHost.SetMouse(new Vector3(p_fromX, 320, 0), true);
-		EngineHost.Step(1.0f / 30.0f);
+		EngineHost.Step(Player.c_step);
 		EngineHost.SetMouse(new Vector3(p_toX, 320, 0), true);
-		EngineHost.Step(1.0f / 30.0f);
+		EngineHost.Step(Player.c_step);
 	}
 
 	[Fact]

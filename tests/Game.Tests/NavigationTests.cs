@@ -160,7 +160,7 @@ public class NavigationTests : GameTest
 
 		for (int f = 0; f < 450 && l_zombie.StateMachine.CurrentState.Name == "followingPath"; f++)
 		{
-			EngineHost.Step(1f / 30f);
+			EngineHost.Step(Player.c_step);
 			Assert.False(InGap(l_zombie.Position), "walked into the gap at " + l_zombie.Position);
 		}
 		Assert.Equal("idle", l_zombie.StateMachine.CurrentState.Name);
@@ -182,7 +182,7 @@ public class NavigationTests : GameTest
 		l_zombie.StateMachine.ForceState("idleWander");
 		for (int f = 0; f < 12; f++)
 		{
-			EngineHost.Step(1f / 30f);
+			EngineHost.Step(Player.c_step);
 			Assert.Equal("idleWander", l_zombie.StateMachine.CurrentState.Name);
 			Assert.True(l_anim.IsPlaying("walk") && !l_anim.IsPlaying("idle"), "frame " + f);
 		}
@@ -211,7 +211,7 @@ public class NavigationTests : GameTest
 		List<string> l_states = new List<string> { "idle" };
 		for (int f = 0; f < 150 && l_human.GetHealth() > 40f; f++)
 		{
-			EngineHost.Step(1f / 30f);
+			EngineHost.Step(Player.c_step);
 			string l_name = l_zombie.StateMachine.CurrentState.Name;
 			if (l_name != l_states[l_states.Count - 1])
 				l_states.Add(l_name);

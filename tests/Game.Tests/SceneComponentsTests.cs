@@ -33,7 +33,7 @@ public class SceneComponentsTests : GameTest
 
 	static void Frames(int p_count)
 	{
-		for (int i = 0; i < p_count; i++) EngineHost.Step(1f / 30f);
+		for (int i = 0; i < p_count; i++) EngineHost.Step(Player.c_step);
 	}
 
 	static void Touch(float p_x, float p_y, TouchPhase p_phase)
