@@ -1,4 +1,4 @@
-// Loader for the views and prefabs of Resources/ (plain JSON files standing in for Unity's prefab assets, see GUIDE.md).
+// Loader for the views and prefabs of Resources/ (plain JSON files standing in for Unity's prefab assets).
 using System;
 using System.Collections;
 using System.Collections.Generic;

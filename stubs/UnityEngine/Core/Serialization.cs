@@ -1,4 +1,4 @@
-// What Unity's serializer does for Instantiate and for loading views and prefabs (here plain JSON files, see GUIDE.md).
+// What Unity's serializer does for Instantiate and for loading views and prefabs (here plain JSON files).
 using System;
 using System.Collections;
 using System.Collections.Generic;
