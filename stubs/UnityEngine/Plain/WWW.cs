@@ -162,7 +162,7 @@ namespace UnityEngine
 				{
 					m_assetBundle = new AssetBundle();
 					m_assetBundle.name = Path.GetFileNameWithoutExtension(m_url);
-					if (bytes.Length > 0 && bytes[0] == (byte)'{')
+					if (bytes.Length > 0 && bytes[0] == '{')
 					{
 						m_assetBundle.m_mainAsset = JsonView.Load(text, m_assetBundle.name);
 					}
