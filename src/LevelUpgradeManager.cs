@@ -46,7 +46,8 @@ public static class LevelUpgradeManager {
 		if( levelUpgradeUnlocked == false )
 			return false;
 		
-		return BrainsssUserStats.GetLevelPowerup( p_levelDef, p_levelPowerupDef, false );
+        var statusValue = BrainsssUserStats.GetLevelPowerup( p_levelDef, p_levelPowerupDef, false );
+		return statusValue;
 	}
 
     /// <summary>
@@ -64,7 +65,9 @@ public static class LevelUpgradeManager {
 	
 	public static bool GetLevelUpgradeUnlocked( LevelDef p_levelDef, LevelPowerupDef p_levelPowerupDef )
 	{
-        return BrainsssUserStats.GetLevelPowerupUnlocked( p_levelDef, p_levelPowerupDef, false );
+        var unlockedValue = BrainsssUserStats.GetLevelPowerupUnlocked( p_levelDef, p_levelPowerupDef, false );
+        
+        return unlockedValue;
 	}
 
 	
